@@ -1,0 +1,352 @@
+using System;
+using UnityEngine;
+
+public class GUIFightingHUD : MonoBehaviour
+{
+	public float Reticle2LerpSpeed = 2f;
+
+	public static GUIFightingHUD Me;
+
+	public UISprite icnReticle1;
+
+	public UISprite icnReticle2;
+
+	public GUIDFC guiDFC;
+
+	public GUITarget SampleAirTarget;
+
+	public GUITarget SampleGroundTarget;
+
+	public UILabel lblSecondaryReady;
+
+	public Color colLocked;
+
+	public Color colSecLocked;
+
+	public Color colNotLocked;
+
+	public Color colSupport;
+
+	public AnimationCurve BlinkCurve;
+
+	public AnimationCurve curvNameScale;
+
+	public AnimationCurve curvNameAlpha;
+
+	public UITexture texGoalIndic;
+
+	public AudioSource AudDirectBeep;
+
+	public AudioSource AudNoDirectBeep;
+
+	private GUITarget[] iconAirTargets = new GUITarget[10];
+
+	private GUITarget[] iconGroundTargets = new GUITarget[10];
+
+	private Vector2 DFCGUIRelative = Vector2.zero;
+
+	private float IndicPosX = 0.5f;
+
+	private float IndicPosY = 0.5f;
+
+	private bool DirectBeep;
+
+	private bool NoDirectBeep;
+
+	/// <summary>
+	/// Ten pooled marker icons are built per kind. Update indexes these pools by the mission's
+	/// force arrays, so those arrays must hold at most ten entries each.
+	/// </summary>
+	private void Awake()
+	{
+		Me = this;
+		SampleAirTarget.gameObject.SetActive(value: false);
+		SampleGroundTarget.gameObject.SetActive(value: false);
+		for (int i = 0; i < iconAirTargets.Length; i++)
+		{
+			iconAirTargets[i] = UnityEngine.Object.Instantiate(SampleAirTarget.gameObject, base.transform).GetComponent<GUITarget>();
+			iconAirTargets[i].Initialize();
+		}
+		for (int j = 0; j < iconGroundTargets.Length; j++)
+		{
+			iconGroundTargets[j] = UnityEngine.Object.Instantiate(SampleGroundTarget.gameObject, base.transform).GetComponent<GUITarget>();
+			iconGroundTargets[j].Initialize();
+		}
+		lblSecondaryReady.alpha = 0f;
+		lblSecondaryReady.gameObject.SetActive(value: true);
+		guiDFC.gameObject.SetActive(value: true);
+		icnReticle1.transform.localScale = Vector3.zero;
+		icnReticle1.gameObject.SetActive(value: true);
+		icnReticle1.gameObject.SetActive(value: true);
+		icnReticle2.gameObject.SetActive(value: true);
+	}
+
+	private void Update()
+	{
+		// The beep flags are cleared every frame and set again while markers are drawn, so a beep
+		// plays only while some target keeps raising it.
+		DirectBeep = false;
+		NoDirectBeep = false;
+		if (GameManager.GameMode != GameMODE.Strike)
+		{
+			return;
+		}
+		float deltaTime = Time.deltaTime;
+		Vector3 vector = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.MyWeapons.Turret.transform.position + Player.Me.MyWeapons.Turret.transform.forward * 100f);
+        // The aim reticle eases toward the screen point 100 units ahead of the turret. Both
+        // anchors on each axis get the same value, which pins the widget to one point.
+        icnReticle2.leftAnchor.relative = icnReticle2.rightAnchor.relative = Mathf.Lerp(icnReticle2.rightAnchor.relative, vector.x / (float)Screen.width, Reticle2LerpSpeed * deltaTime);
+        icnReticle2.topAnchor.relative = icnReticle2.bottomAnchor.relative = Mathf.Lerp(icnReticle2.topAnchor.relative, vector.y / (float)Screen.height, Reticle2LerpSpeed * deltaTime);
+		for (int i = 0; i < MissionManager.Me.AIAirForces.Length; i++)
+		{
+			AIForce aIForce = MissionManager.Me.AIAirForces[i];
+			GUITarget gUITarget = iconAirTargets[i];
+			if (aIForce == null || aIForce.IsDead)
+			{
+				if (gUITarget.gameObject.activeInHierarchy)
+				{
+					gUITarget.gameObject.SetActive(value: false);
+				}
+			}
+			else
+			{
+				ShowGUITargetOnAI(gUITarget, aIForce, isAir: true);
+			}
+		}
+		for (int j = 0; j < MissionManager.Me.AIGroundForces.Length; j++)
+		{
+			AIForce aIForce2 = MissionManager.Me.AIGroundForces[j];
+			GUITarget gUITarget2 = iconGroundTargets[j];
+			if (aIForce2 == null || aIForce2.IsDead)
+			{
+				if (gUITarget2.gameObject.activeInHierarchy)
+				{
+					gUITarget2.gameObject.SetActive(value: false);
+				}
+			}
+			else
+			{
+				ShowGUITargetOnAI(gUITarget2, aIForce2, isAir: false);
+			}
+		}
+		// The secondary-weapon label blinks only once its timer is at least 99% of the interval.
+		if (Mathf.Min(1f, PlayerWeapons.Me.SecMissleTimer / PlayerWeapons.Me.SecInterval) > 0.99f)
+		{
+			lblSecondaryReady.alpha = BlinkCurve.Evaluate(Time.time);
+		}
+		else
+		{
+			lblSecondaryReady.alpha = 0f;
+		}
+		// Direct (locked) beep takes priority over the lock-in-progress beep. At most one of them
+		// plays at a time.
+		if (DirectBeep && !AudDirectBeep.isPlaying)
+		{
+			AudDirectBeep.Play();
+			AudNoDirectBeep.Stop();
+		}
+		else if (NoDirectBeep && !AudNoDirectBeep.isPlaying)
+		{
+			AudDirectBeep.Stop();
+			AudNoDirectBeep.Play();
+		}
+		else if (!DirectBeep && !NoDirectBeep)
+		{
+			AudDirectBeep.Stop();
+			AudNoDirectBeep.Stop();
+		}
+		if (Player.Me.LockedEnemy == null || Player.Me.LockedEnemy.IsDead)
+		{
+			guiDFC.ShowPercent = 0f;
+		}
+		else if (Player.Me.LockedEnemy.Kind == AIForce.AIKind.AirForce)
+		{
+			Vector3 vector2 = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.LockedEnemy.transform.position);
+			DFCGUIRelative = Vector2.Lerp(DFCGUIRelative, new Vector2(vector2.x / (float)Screen.width, vector2.y / (float)Screen.height), deltaTime);
+			guiDFC.wdgMe.leftAnchor.relative = (guiDFC.wdgMe.rightAnchor.relative = DFCGUIRelative.x);
+			guiDFC.wdgMe.topAnchor.relative = (guiDFC.wdgMe.bottomAnchor.relative = DFCGUIRelative.y);
+			// Progress is 0 until LockTimePassed reaches LockDuration, then rises to 1 over
+			// DFCStartDuration. With lock 2 and DFC 1, a time of 2.5 gives 0.5.
+			guiDFC.ShowPercent = Mathf.Clamp01((Player.Me.LockedEnemy.LockTimePassed - Player.Me.LockDuration - Player.Me.DFCStartDuration) / Player.Me.DFCStartDuration + 1f);
+		}
+		// This is the radius, in screen fractions around centre, that the goal indicator is kept
+		// within.
+		float num = 0.25f;
+		if (MissionManager.IsOnlineOperation || MissionManager.RemainingEnemies == 0)
+		{
+			texGoalIndic.alpha = 0f;
+		}
+		else if (Player.Me.CandidatedEnemyTrans != null)
+		{
+			Vector3 vector3 = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.CandidatedEnemyTrans.position);
+			float num2 = 0f;
+			float num3 = 0f;
+			// For points behind the camera (z < 0) the coordinates are mirrored, so the arrow
+			// points toward the side the target is on.
+			num2 = Mathf.Sign(vector3.z) * (vector3.x / (float)Screen.width) - 0.5f;
+			num3 = Mathf.Sign(vector3.z) * (vector3.y / (float)Screen.height) - 0.5f;
+			float num4 = Mathf.Sqrt(num2 * num2 + num3 * num3);
+			// The offset is clamped to length 0.25 around centre. An offset of (0.4, 0.3) has
+			// length 0.5 and becomes (0.2, 0.15), placing the indicator at (0.7, 0.65).
+			num2 = num2 / num4 * Mathf.Min(num4, num) + 0.5f;
+			num3 = num3 / num4 * Mathf.Min(num4, num) + 0.5f;
+			IndicPosX = Mathf.Lerp(IndicPosX, num2, 5f * Time.deltaTime);
+			IndicPosY = Mathf.Lerp(IndicPosY, num3, 5f * Time.deltaTime);
+			texGoalIndic.leftAnchor.relative = texGoalIndic.rightAnchor.relative = IndicPosX;
+			texGoalIndic.topAnchor.relative = texGoalIndic.bottomAnchor.relative = IndicPosY;
+			if (vector3.z < 0f)
+			{
+				texGoalIndic.alpha = 1f;
+			}
+			else
+			{
+				// For targets in front of the camera, the indicator fades in only beyond the clamp
+				// radius and is fully opaque at twice that radius (0.5).
+				texGoalIndic.alpha = Mathf.Clamp01(num4 / num - 1f);
+			}
+		}
+        icnReticle1.transform.localScale = Vector3.Lerp(icnReticle1.transform.localScale, Vector3.zero, 8f * deltaTime);
+		icnReticle1.alpha = Mathf.Lerp(icnReticle1.alpha, 0f, 8f * deltaTime);
+	}
+
+	/// <summary>
+	/// This pops the hit reticle to full size and opacity. Update shrinks it back each frame.
+	/// </summary>
+	public static void PlayerHitSth()
+	{
+		Me.icnReticle1.transform.localScale = Vector3.one;
+		Me.icnReticle1.alpha = 1f;
+	}
+
+	private void ShowGUITargetOnAI(GUITarget iconTarget, AIForce aiForce, bool isAir)
+	{
+		Vector3 vector = Vector3.zero;
+		if (isAir)
+		{
+			vector = Player.Me.PlayerCamera.WorldToScreenPoint(((AIAirForce)aiForce).MyFighter.transform.position);
+		}
+		else
+		{
+			vector = Player.Me.PlayerCamera.WorldToScreenPoint(aiForce.transform.position);
+		}
+		// IsInsight is reset on every call and set again only when the target lies within the
+		// central 90% of the screen.
+		aiForce.IsInsight = false;
+		bool flag = aiForce.MyPilot.Team == Player.Me.MyPilot.Team;
+		// Allied units have their lock effect hidden, but an allied unit whose effect is already
+		// inactive falls into the else branch, which shows it and updates lock progress.
+		if (flag && iconTarget.effLock.gameObject.activeInHierarchy)
+		{
+			iconTarget.effLock.gameObject.SetActive(value: false);
+		}
+		else
+		{
+			if (!iconTarget.effLock.gameObject.activeInHierarchy)
+			{
+				iconTarget.effLock.gameObject.SetActive(value: true);
+			}
+			iconTarget.effLock.Percent = aiForce.LockTimePassed / Player.Me.LockDuration;
+		}
+		if (vector.z > 0f)
+		{
+			iconTarget.prgsHealth.value = aiForce.Hitpoint / aiForce.MyProps.MaxHitpoint;
+			if (!iconTarget.gameObject.activeInHierarchy)
+			{
+				iconTarget.gameObject.SetActive(value: true);
+			}
+			float num = vector.x / (float)Screen.width;
+			float num2 = vector.y / (float)Screen.height;
+			float magnitude = (aiForce.transform.position - Player.Me.transform.position).magnitude;
+			CommonDB.FighterData fighterData = CommonDB.Fighters[Player.Me.MyOnlinePlayer.sharedData.fighter];
+			iconTarget.wdgMe.leftAnchor.relative = (iconTarget.wdgMe.rightAnchor.relative = num);
+			iconTarget.wdgMe.topAnchor.relative = (iconTarget.wdgMe.bottomAnchor.relative = num2);
+			iconTarget.lblDistant.text = Dist2string(magnitude);
+			iconTarget.lblName.text = aiForce.MyPilot.Name;
+			if (0.05f < num && num < 0.95f && 0.05f < num2 && num2 < 0.95f)
+			{
+				aiForce.IsInsight = true;
+			}
+			if (magnitude < (float)fighterData.Radar * 100f)
+			{
+				if (!iconTarget.icnMain.gameObject.activeInHierarchy)
+				{
+					iconTarget.icnMain.gameObject.SetActive(value: true);
+				}
+			}
+			else if (iconTarget.icnMain.gameObject.activeInHierarchy)
+			{
+				iconTarget.icnMain.gameObject.SetActive(value: false);
+			}
+			// This is the ratio of radar reach to distance, where above 1 means in radar range.
+			// Radar 20 gives 2000 units, so at 4000 units the name curves are evaluated at 0.5.
+			float num3 = (float)fighterData.Radar * 100f / magnitude;
+			iconTarget.lblName.transform.localScale = Vector3.one * curvNameScale.Evaluate(num3);
+			iconTarget.lblName.alpha = curvNameAlpha.Evaluate(num3);
+			if (flag)
+			{
+				if (iconTarget.icnLocked.gameObject.activeInHierarchy)
+				{
+					iconTarget.icnLocked.gameObject.SetActive(value: false);
+				}
+				Color color2 = (iconTarget.icnGrad.color = (iconTarget.lblName.effectColor = (iconTarget.icnMain.color = (iconTarget.lblDistant.color = colSupport))));
+				iconTarget.icnGrad.alpha = 0.8f;
+			}
+			else
+			{
+				UILabel lblName = iconTarget.lblName;
+				Color color2 = (iconTarget.icnGrad.color = (lblName.effectColor = colLocked));
+				iconTarget.icnGrad.alpha = 0.8f;
+				if (aiForce.LockTimePassed < Player.Me.LockDuration)
+				{
+					if (iconTarget.icnLocked.gameObject.activeInHierarchy)
+					{
+						iconTarget.icnLocked.gameObject.SetActive(value: false);
+					}
+					if (aiForce.SecLockTimePassed > 0f)
+					{
+						iconTarget.icnMain.color = colSecLocked;
+						iconTarget.lblDistant.color = colSecLocked;
+					}
+					else
+					{
+						iconTarget.icnMain.color = colNotLocked;
+						iconTarget.lblDistant.color = colNotLocked;
+						iconTarget.lblDistant.alpha = 1f;
+						if (aiForce.LockTimePassed > 0.01f)
+						{
+							NoDirectBeep = true;
+							iconTarget.lblDistant.alpha = BlinkCurve.Evaluate(Time.time);
+						}
+						Vector3 vector2 = aiForce.transform.position - Player.Me.transform.position;
+						if (vector2.sqrMagnitude > Player.Me.MyWeapons.LockRange * Player.Me.MyWeapons.LockRange)
+						{
+							iconTarget.lblDistant.alpha = 1f;
+						}
+					}
+				}
+				else
+				{
+					DirectBeep = true;
+					iconTarget.icnMain.color = colLocked;
+					iconTarget.lblDistant.color = colLocked;
+					if (!iconTarget.icnLocked.gameObject.activeInHierarchy)
+					{
+						iconTarget.icnLocked.gameObject.SetActive(value: true);
+					}
+				}
+			}
+		}
+		else
+		{
+			// Targets behind the camera are moved off-screen to -1 rather than deactivated, so the
+			// object stays active.
+			iconTarget.wdgMe.leftAnchor.relative = (iconTarget.wdgMe.rightAnchor.relative = -1f);
+			iconTarget.wdgMe.topAnchor.relative = (iconTarget.wdgMe.bottomAnchor.relative = -1f);
+		}
+	}
+
+	private string Dist2string(float dist)
+	{
+		return $"{dist:N0}";
+	}
+}

@@ -1,0 +1,72 @@
+using UnityEngine;
+
+public class GUIKillEffect : MonoBehaviour
+{
+	public class KillEffect
+	{
+		public SafeInt Money = new SafeInt(0);
+
+		public KillEffect(int money)
+		{
+			Money = (SafeInt)money;
+		}
+	}
+
+	public UISprite icnGlow;
+
+	public UILabel lblScore;
+
+	public AnimationCurve MoveCurve;
+
+	public AnimationCurve GlowCurve;
+
+	public AnimationCurve AlphaCurve;
+
+	public AnimationCurve ScaleCurve;
+
+	public float Duration;
+
+	public float AmountMltplyr;
+
+	public bool IsActive;
+
+	private float StartTime;
+
+	private Vector3 InitLocal;
+
+	private void Start()
+	{
+		InitLocal = base.transform.localPosition;
+	}
+
+	public void Show(int score)
+	{
+		lblScore.text = $"+{score:N0}";
+		StartTime = Time.unscaledTime;
+		base.gameObject.SetActive(value: true);
+		IsActive = true;
+	}
+
+	private void Update()
+	{
+		// Unscaled time keeps the effect running while the game is paused or slowed. A Duration of
+		// zero would make num infinite or NaN.
+		float num = (Time.unscaledTime - StartTime) / Duration;
+		// Evaluation still runs this frame after deactivation, with num above 1.
+		if (num > 1f)
+		{
+			base.gameObject.SetActive(value: false);
+			IsActive = false;
+		}
+		icnGlow.alpha = GlowCurve.Evaluate(num) * AmountMltplyr;
+		lblScore.alpha = AlphaCurve.Evaluate(num) * AmountMltplyr;
+		lblScore.transform.localScale = new Vector3(1f, 1f, 1f) * ScaleCurve.Evaluate(num) * AmountMltplyr;
+		// A one-in-three chance per frame jitters the effect by the curve amount. The Lerp below
+		// then pulls it back toward its start point.
+		if (UnityEngine.Random.Range(0, 3) == 2)
+		{
+			base.transform.localPosition = InitLocal + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0f) * MoveCurve.Evaluate(num);
+		}
+		base.transform.localPosition = Vector3.Lerp(base.transform.localPosition, InitLocal, 10f * Time.deltaTime);
+	}
+}

@@ -1,0 +1,65 @@
+using UnityEngine;
+
+public class GUIKillItem : MonoBehaviour
+{
+	public UILabel lblKiller;
+
+	public UISprite gradKiller;
+
+	public UILabel lblKilled;
+
+	public UISprite gradKilled;
+
+	public UISprite iconMissile;
+
+	public Color colOurTeam;
+
+	public Color colEnemyTeam;
+
+	public float Duration = 10f;
+
+	public AnimationCurve curveScale;
+
+	private float StartTime;
+
+	internal Vector3 DesPos;
+
+	private Vector3 vecUnity = new Vector3(1f, 1f, 1f);
+
+	private void Update()
+	{
+		// Unscaled time lets the kill feed expire during a pause. At num > 1, 10 seconds by
+		// default, the item hides itself.
+		float num = (Time.unscaledTime - StartTime) / Duration;
+		if (num > 1f)
+		{
+			base.gameObject.SetActive(value: false);
+		}
+		base.transform.transform.localPosition = Vector3.Lerp(base.transform.transform.localPosition, DesPos, 5f * Time.deltaTime);
+		base.transform.localScale = vecUnity * curveScale.Evaluate(num);
+	}
+
+	public void Initialize(int killerTeam, string killerName, int killedTeam, string killedName, int missileIndex)
+	{
+		base.gameObject.SetActive(value: true);
+		// A negative missileIndex selects the "none" sprite. Any other value must be a valid index
+		// into CommonDB.Missiles.
+		if (missileIndex < 0)
+		{
+			iconMissile.spriteName = "none";
+		}
+		else
+		{
+			iconMissile.spriteName = $"Missile {CommonDB.Missiles[missileIndex].SprNo}";
+		}
+		lblKiller.text = killerName;
+		lblKilled.text = killedName;
+		gradKiller.color = ((Player.Me.MyPilot.Team == killerTeam) ? colOurTeam : colEnemyTeam);
+		gradKilled.color = ((Player.Me.MyPilot.Team == killedTeam) ? colOurTeam : colEnemyTeam);
+		StartTime = Time.unscaledTime;
+		base.transform.transform.localPosition = Vector3.zero;
+		// DesPos starts at the origin. Other code can move it later so the item slides toward its
+		// new slot.
+		DesPos = base.transform.localPosition;
+	}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+[RequireComponent(typeof(UITexture))]
+public class GUIWorlMapBack : MonoBehaviour 
+{
+    UITexture MyTexture;
+
+    float U;
+
+	// Use this for initialization
+	void Start ()
+    {
+        MyTexture = GetComponent<UITexture>();	
+	}
+
+    void OnEnable()
+    {
+        U = 0;
+    }
+	
+	// Update is called once per frame
+	void Update ()
+    {
+        MyTexture.uvRect = new Rect(U, 0, 1, 1);
+        // Scrolls the texture left at 0.004 UV per second; OnEnable resets the offset to zero.
+        U -= Time.deltaTime * 0.004f;
+	}
+}

@@ -8,7 +8,7 @@ public class FailSafeCamera : MonoBehaviour
     void Start()
     {
         // GameManager.Me must already be set when this Start runs.
-        if (GameManager.Me.DebugMode == GameManager.eDebugMode.None)
+        if (GameManager.Me.DebugMode == DebugMODE.Release)
         {
             gameObject.SetActive(false);
         }

@@ -159,7 +159,7 @@ public class GUIFightingHUD : MonoBehaviour
 		{
 			guiDFC.ShowPercent = 0f;
 		}
-		else if (Player.Me.LockedEnemy.Kind == AIForce.AIKind.AirForce)
+		else if (Player.Me.LockedEnemy.Kind == FORCE_KIND.Air)
 		{
 			Vector3 vector2 = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.LockedEnemy.transform.position);
 			DFCGUIRelative = Vector2.Lerp(DFCGUIRelative, new Vector2(vector2.x / (float)Screen.width, vector2.y / (float)Screen.height), deltaTime);

@@ -94,7 +94,7 @@ public class GUIManager : MonoBehaviour
     }
 
     /*--------------------------------------------------------*/
-    public static void GoToSection(SECTION section, string additionalData)
+    public static void GoToSection(SECTION section, string additionalData = "")
     {
         // Asking for the section that is already current does nothing, so the section's Show is
         // never replayed.
@@ -157,7 +157,7 @@ public class GUIManager : MonoBehaviour
 
         // Spin-wheel requests in this region go to the privacy popup until a consent tag exists.
         // The "spinWheel" data tells that popup where to continue afterwards.
-        if (popupMessage == POPUP.Spinwheel && GameDic.Store.Region == Region.Iran && ZenrilorAnalytics.GetTag<int>("gdpr_consent", -1) == -1)
+        if (popupMessage == POPUP.Spinwheel && GameDic.Store.Region == MarketRegion.Iran && ZenrilorAnalytics.GetTag<int>("gdpr_consent", -1) == -1)
         {
             popupMessage = POPUP.PrivacyPolicy;
             serializedData = "spinWheel";
@@ -549,7 +549,7 @@ public class GUIManager : MonoBehaviour
         // so the counter settles on the exact amount.
         GoldAmount = Mathf.Lerp(GoldAmount, GameManager.Client.gold, Time.deltaTime * 10);
         if (Mathf.Abs(GoldAmount - GameManager.Client.gold) < 5)
-            GoldAmount = GameManager.Client.gold;
+            GoldAmount = (float)GameManager.Client.gold;
         TopWidget.lblGold.text = string.Format("{0:N0}", (int)(float)GoldAmount);
     }
 }

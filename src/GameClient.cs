@@ -367,7 +367,7 @@ public class GameClient
 		UpdateMongoClient();
 		// In debug modes an unencrypted copy is also stored next to the encrypted one.
 		PlayerPrefs.SetString("ClientData",Cipher.Encrypt(JsonConvert.SerializeObject(MongoClient)));
-        if ((GameManager.Me != null) && GameManager.Me.DebugMode != GameManager.eDebugMode.None)
+        if ((GameManager.Me != null) && GameManager.Me.DebugMode != DebugMODE.Release)
 			PlayerPrefs.SetString("ClientDataDecipher",JsonConvert.SerializeObject(MongoClient));
     }
 

@@ -61,7 +61,7 @@ public class GameDic : MonoBehaviour
 
         // Only Global stores may follow the saved language. Other regions are pinned to the store
         // default even when an override is saved.
-        if (Store.Region == AppStore.AppRegion.Global)
+        if (Store.Region == MarketRegion.Global)
         {
             // IsDefined is case-sensitive and also accepts a numeric string such as "1" that
             // equals a defined value. An empty string fails it, so the store default is kept.

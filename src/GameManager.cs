@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
-using Zenrilor.IO;
 using Newtonsoft.Json;
 
 public class GameManager : MonoBehaviour
@@ -51,6 +50,7 @@ public class GameManager : MonoBehaviour
 	public const int MaxSupportCount = 3;
 	public const int AntiMissileID = 15;
 	public const int SupportID = 16;
+	public const int TotalTeamCount = 8;
 
 	public static int ServerClientTimeDifference = 0;
 

@@ -4,6 +4,7 @@ using UnityEngine;
 
 public enum SECTION
 {
+  None, SplashScreen, LoadScene, Home, FreeHangarCam, Missiles, Equipments, BuyFighter, Profile, SelectMissionCareer, SelectMissionEndless, StrikeBegin,
   MissionMenu,
   Strike,
   StrikeEnding,
@@ -13,7 +14,7 @@ public enum SECTION
   StrikeEnd
 }
 
-public enum END_REASON { Victory, Defeat, Out, Fuel }
+public enum END_REASON { Victory, Defeat, Out, Fuel, ToHangar, LostConnection }
 
 public enum END_CAM { Explosion, FarCamera, Continue }
 

@@ -533,7 +533,7 @@ public class PacketManager : MonoBehaviour
         gold = MissionManager.CalcGold4Score(MissionManager.OperationUID);
         //league prize
         leaguePrize = 0;
-        if (endReason == END_REASON.Win)
+        if (endReason == END_REASON.Victory)
             leaguePrize = (int)CommonDB.Leagues[leagueNo].PrizeMoney;
         //Calculate Missiles Ammo
         TotMissileAmount(Player.Slot1UID, out missile1Ammo);
@@ -550,7 +550,7 @@ public class PacketManager : MonoBehaviour
         client.missiles_data[Player.Slot3UID].Ammo += missile3Ammo;
         client.missiles_data[16].Ammo += supportAmmo;
         client.missiles_data[15].Ammo += antiMissileAmmo;
-        if (MissionManager.OperationUID == (int)OPERATION_TYPE.NormalStory)
+        if (MissionManager.OperationUID == (int)OPERATION_TYPE.Endless)
         {
             client.wave = (MissionManager.WaveNo - 1);
         }

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+// Player is the local player: the same value as None.
+public enum PILOT { None = 0, Player = None, Human, AI }
+
 public class Pilot
 {
 	public string id;

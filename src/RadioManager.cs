@@ -62,7 +62,7 @@ public class RadioManager : MonoBehaviour
     {
         LangRadioClips RadioClips = null;
 
-        if (GameDic.Lang.EnumLang == Language.Fa)
+        if (GameDic.Lang.EnumLang == EnumLangs.Fa)
             RadioClips = Me.FaRadioClips;
         else
             RadioClips = Me.EnRadioClip;

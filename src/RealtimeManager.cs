@@ -285,7 +285,7 @@ public class RealtimeManager : MonoBehaviour
 		dic["match"] = MatchInfo.MatchId;
 		dic["slot"] = slotNo.ToString();
 		dic["target"] = targetId;
-        
+		socketIO.Emit("shot", new JSONObject(dic));
 	}
 
 	public static void SendRespawn(string id)

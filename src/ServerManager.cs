@@ -251,7 +251,7 @@ public class ServerManager : MonoBehaviour {
         string newDBName = "CommonDB.info";
 
 
-        if (GM.DebugMode == DebugMode.Release)
+        if (GM.DebugMode == DebugMODE.Release)
         {
             //Getting DB file name
             

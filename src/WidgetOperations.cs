@@ -24,7 +24,7 @@ public class WidgetOperations : MenuWidget
         }
 
         // The matchmaking score label is only shown in debug modes.
-        if (GameManager.Me.DebugMode == DBG_MODE.None)
+        if (GameManager.Me.DebugMode == DebugMODE.Release)
         {
             lblMMScore.gameObject.SetActive(false);
         }

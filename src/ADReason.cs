@@ -1,0 +1,5 @@
+// Names are used in analytics tags.
+public enum ADReason
+{
+    SpinWheel, Energy, Interstitial
+}

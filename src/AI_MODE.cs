@@ -1,0 +1,4 @@
+public enum AI_MODE
+{
+    None
+}

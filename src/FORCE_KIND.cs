@@ -1,0 +1,4 @@
+public enum FORCE_KIND
+{
+    Air, Ground
+}

@@ -1,0 +1,4 @@
+public enum GameMODE
+{
+    None, Menu, Hangar, StrikeBegining, Strike, StrikeEnding
+}

@@ -1,0 +1,4 @@
+public enum MarketRegion
+{
+    Global, Iran, CafeBazaar
+}

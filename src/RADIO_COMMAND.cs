@@ -1,0 +1,4 @@
+public enum RADIO_COMMAND
+{
+    Kill, Death, CommanderStartWave, PlayerStartWave
+}

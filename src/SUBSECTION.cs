@@ -1,0 +1,5 @@
+// No sub-section: GUIManager.GoToSubSection(None) just closes them all.
+public enum SUBSECTION
+{
+    None
+}

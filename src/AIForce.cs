@@ -30,6 +30,9 @@ public abstract class AIForce : Instrument
         MissileTime = Time.time + props.MslIntrvl;
         Missile4Time = Time.time + props.Msl4Intrvl;
         BurstEnd = 0;
+        // The clone carries its own weapon templates; they stay off, only their copies fly.
+        SampleBullet.gameObject.SetActive(false);
+        SampleMissile.gameObject.SetActive(false);
         gameObject.SetActive(true);
     }
 

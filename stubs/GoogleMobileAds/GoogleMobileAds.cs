@@ -32,9 +32,9 @@ namespace GoogleMobileAds.Api
 
     public class RewardBasedVideoAd
     {
-        // Real seconds after a show before the next video is ready (a real network needs time to fill again;
-        // the game's loading panel shows every ready video while it waits).
-        public static float NextVideoSeconds = 30f;
+        // Real seconds after a show before the next video is ready: outside Iran the game's loading panel stays
+        // up for its wait and shows every video that is ready meanwhile.
+        public static float NextVideoSeconds = 10f;
         public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
 
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdStarted, OnAdClosed, OnAdLeavingApplication;

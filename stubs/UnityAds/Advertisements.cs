@@ -22,8 +22,8 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        // Real seconds after a show before the next video is ready.
-        public static float NextVideoSeconds = 30f;
+        // Real seconds after a show before the next video is ready (see RewardBasedVideoAd.NextVideoSeconds).
+        public static float NextVideoSeconds = 10f;
         static bool initialized;
         static DateTime readyAt;
 

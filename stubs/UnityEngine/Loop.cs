@@ -280,6 +280,7 @@ namespace UnityEngine
         static object CopyValue(object v, Dictionary<object, object> map)
         {
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+            if (v is Delegate) return v;
             if (v is Array a)
             {
                 var b = (Array)a.Clone();
@@ -292,6 +293,17 @@ namespace UnityEngine
                 var n = (IList)Activator.CreateInstance(v.GetType());
                 foreach (var x in l) n.Add(CopyValue(x, map));
                 return n;
+            }
+            // Serializable plain classes are copied by value, their references pointed at the copies.
+            if (v != null && v.GetType().IsClass && v.GetType().IsSerializable && !(v is IEnumerable))
+            {
+                if (map.TryGetValue(v, out var done)) return done;
+                var c = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(v.GetType());
+                map[v] = c;
+                for (var t = v.GetType(); t != typeof(object); t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        f.SetValue(c, CopyValue(f.GetValue(v), map));
+                return c;
             }
             return v;
         }
@@ -435,7 +447,8 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => EngineLoop.down.Contains(key);
         public static bool GetKey(KeyCode key) => EngineLoop.down.Contains(key);
         public static float GetAxis(string axisName) => 0f;
-        public static bool GetButtonDown(string buttonName) => false;
+        // The project's input settings map the "Pause" button to the phone's back key (Escape).
+        public static bool GetButtonDown(string buttonName) => buttonName == "Pause" && EngineLoop.down.Contains(KeyCode.Escape);
     }
 
     public static class Debug

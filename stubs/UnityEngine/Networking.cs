@@ -58,7 +58,9 @@ namespace UnityEngine.Networking
             {
                 var r = (HttpWebRequest)WebRequest.Create(url);
                 r.Method = method;
-                if (r.RequestUri.IsLoopback) r.Proxy = null;
+                // The phone here reaches this machine only: any other host answers as no network.
+                if (!r.RequestUri.IsLoopback) throw new WebException("No network to " + r.RequestUri.Host);
+                r.Proxy = null;
                 if (timeout > 0) r.Timeout = r.ReadWriteTimeout = timeout * 1000;
                 foreach (var h in headers)
                     if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) r.ContentType = h.Value;

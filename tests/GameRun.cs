@@ -1,0 +1,80 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+
+// Runs the game as the README does: the server stand-in (started once for the test run, unless one
+// already listens on port 80 and GAME_SERVER_DATA names its data folder) and the start on a script.
+public static class GameRun
+{
+    public const string Password = "aircombat";
+    public static readonly string Root = FindRoot();
+    static string serverData = Environment.GetEnvironmentVariable("GAME_SERVER_DATA");
+    static Process server;
+
+    static string FindRoot()
+    {
+        var d = AppDomain.CurrentDomain.BaseDirectory;
+        while (!File.Exists(Path.Combine(d, "README.md"))) d = Path.GetDirectoryName(d.TrimEnd('/'));
+        return d;
+    }
+
+    static bool Listening(int port)
+    {
+        try { using (var c = new TcpClient("127.0.0.1", port)) return true; } catch (SocketException) { return false; }
+    }
+
+    static Process Mono(string args) => Process.Start(new ProcessStartInfo("mono", args)
+    { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+
+    static void EnsureServer()
+    {
+        if (server != null || (Listening(80) && serverData != null)) return;
+        serverData = NewFolder();
+        server = Mono($"stubs/GameServer/bin/Debug/GameServer.exe --data {serverData} --files src/Resources --cipher {Password}");
+        server.OutputDataReceived += (s, e) => { };
+        server.BeginOutputReadLine();
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch (InvalidOperationException) { } };
+        for (int i = 0; i < 100 && !Listening(80); i++) Thread.Sleep(100);
+    }
+
+    public static string NewFolder()
+    {
+        string d = Path.Combine(Path.GetTempPath(), "aircombat-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(d);
+        return d;
+    }
+
+    // Starts the game on a data folder, types the commands and returns what it printed.
+    public static string Play(string data, params string[] commands)
+    {
+        EnsureServer();
+        string script = Path.Combine(data, "script.txt");
+        File.WriteAllLines(script, commands);
+        var p = Mono($"tests/bin/Debug/Host.exe --data {data} --password {Password} --script {script}");
+        p.ErrorDataReceived += (s, e) => { };
+        p.BeginErrorReadLine();
+        string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return output;
+    }
+
+    // A new player's first start (the tutorial) and second start, which ends on the hangar's Home screen.
+    public static string NewPlayer()
+    {
+        string data = NewFolder();
+        Play(data, "wait 10");
+        return data;
+    }
+
+    // The account the server stand-in keeps for this data folder's player (found by its ClientUN).
+    public static JObject Account(string data)
+    {
+        string un = (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")))["ClientUN"];
+        foreach (var a in ((JObject)JObject.Parse(File.ReadAllText(Path.Combine(serverData, "accounts.json")))["accounts"]).Properties())
+            if ((string)a.Value["client_un"] == un) return (JObject)a.Value;
+        return null;
+    }
+}

@@ -16,9 +16,10 @@ public static class GameRun
 
     static string FindRoot()
     {
-        var d = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(d, "README.md"))) d = Path.GetDirectoryName(d.TrimEnd('/'));
-        return d;
+        foreach (var start in new[] { Environment.GetEnvironmentVariable("PWD") ?? ".", AppDomain.CurrentDomain.BaseDirectory })
+            for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
+                if (File.Exists(Path.Combine(d.FullName, "src/Game.csproj"))) return d.FullName;
+        return null;
     }
 
     static bool Listening(int port)
@@ -53,11 +54,14 @@ public static class GameRun
         EnsureServer();
         string script = Path.Combine(data, "script.txt");
         File.WriteAllLines(script, commands);
-        var p = Mono($"tests/bin/Debug/Host.exe --data {data} --password {Password} --script {script}");
-        p.ErrorDataReceived += (s, e) => { };
+        var p = Mono($"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe")} --data {data} --password {Password} --script {script}");
+        var errors = new System.Text.StringBuilder();
+        p.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
         p.BeginErrorReadLine();
         string output = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
+        File.WriteAllText(Path.Combine(data, "output.txt"), output);
+        lock (errors) File.WriteAllText(Path.Combine(data, "errors.txt"), errors.ToString());
         return output;
     }
 

@@ -147,6 +147,10 @@ class HttpServer
                 if (acc == null)
                     return "none";
                 acc["inv_cnt"] = ((int?)acc["inv_cnt"] ?? 0) + 1;
+                // The inviter gets the gold through later/{id} at its next start (the game adds later_add).
+                var add = JObject.Parse((string)acc["later_add"] ?? "{}");
+                add["gold"] = "int$" + (int.Parse(((string)add["gold"] ?? "int$0").Split('$')[1]) + int.Parse(a[1]));
+                acc["later_add"] = add.ToString(Formatting.None);
                 Save();
                 return "ok";
 
@@ -171,9 +175,8 @@ class HttpServer
                 return new JArray(users).ToString(Formatting.None);
 
             case "GET leader_board":
-                string by = a[0] == "1" ? "wave" : "trophy";
-                var rows = Accounts.Properties().Where(p => p.Value["trophy"] != null)
-                    .OrderByDescending(p => (int?)p.Value[by] ?? 0).ToList();
+                string by = a[0] == "1" ? "wave" : "score";
+                var rows = Accounts.Properties().OrderByDescending(p => (int?)p.Value[by] ?? 0).ToList();
                 int rank = rows.FindIndex(p => p.Name == a[2]);
                 var board = new JArray(new JObject { ["myRank"] = rank < 0 ? -1 : rank + 1 });
                 foreach (var p in rows.Take(int.Parse(a[1])))

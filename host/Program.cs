@@ -100,6 +100,10 @@ static class Program
                 inp.value = q.Length > 1 ? q[1] : "";
                 inp.Submit();
                 break;
+            case "slide":
+                var sl = arg.Split(' ');
+                Find(sl[0]).GetComponent<UIProgressBar>().value = float.Parse(sl[1]);
+                break;
             case "press":
             case "release":
                 Find(arg).SendMessage("OnPress", p[0] == "press", SendMessageOptions.DontRequireReceiver);
@@ -125,7 +129,7 @@ static class Program
                 break;
             case "screen": foreach (var t in Roots()) Print(t, 0); break;
             case "quit": return false;
-            default: Console.WriteLine("! commands: tap type press release steer back wait screen quit"); break;
+            default: Console.WriteLine("! commands: tap type slide press release steer back wait screen quit"); break;
         }
         return true;
     }

@@ -30,7 +30,8 @@ static class Scenes
         "WidgetEndlessSelectMission.MissionIcons=16 WidgetEndlessSelectMission.MissionButtons=16 WidgetOnlineSearch.Planes=8 " +
         "WidgetStrikeEnded.btnLeftRight=2 GUIHitmanager.HitEffects=4 WidgetStrike.lblScores=8 WidgetStrike.sprHealthes=4 " +
         "WidgetStrike.iconSupports=3 LastKillManager.CameraFOVAnimations=1 LastKillManager.CameraXAngleAnimations=1 " +
-        "LastKillManager.CameraYAngleAnimations=1");
+        "LastKillManager.CameraYAngleAnimations=1 AIFighter.Skins=3 " +
+        "AIAirForce.SparkPositions=2 PlayerFighter.PrimMissilePos=2 PlayerFighter.SecMissilePos=2 Player.SupportPositions=3");
 
     // Components a scene object carries beside the one a field names (by type or Type.Field).
     static readonly Dictionary<string, string[]> With = Table(
@@ -177,6 +178,26 @@ static class Scenes
         T One<T>() => all.OfType<T>().FirstOrDefault();
         foreach (var l in all.OfType<Loading>()) { l.FadeSpeed = 1; l.LoadDelay = 1; }
         foreach (var p in all.OfType<GUILookTouchPad>()) p.Smoothing = 1;
+        // Degrees a fixed step per unit of stick or bank: a jet turns at about 50 degrees a second.
+        foreach (var f in all.OfType<PlayerFighter>()) { f.RollChangeSpeed = 0.03f; f.PitchChangeSpeed = 1; }
+        foreach (var w in all.OfType<WidgetPauseAmmo>())
+            foreach (var s in new[] { w.sldTurret, w.sldMissile1, w.sldMissile2, w.sldSupport, w.sldAntiMissile }) s.value = 0;
+        foreach (var e in all.OfType<GUINextWaveEffect>()) { e.SpeedMltplyr = 2; e.AmountMltplyr = 1; }
+        foreach (var e in all.OfType<GUIKillEffect>()) { e.Duration = 2; e.AmountMltplyr = 1; }
+        foreach (var w in all.OfType<PlayerWeapons>()) { w.SupportInterval = 10; w.AntMissileInterval = 3; }
+        foreach (var m in all.OfType<AbstractMissile>()) m.gameObject.tag = "Missile";
+        // The start button the info popup shows or hides is the one wired to its click.
+        foreach (var w in all.OfType<WidgetEndlessInfo>()) w.btnStartOperation = w.transform.Find("btnStartMission").GetComponent<UIButton>();
+        // Each alert shows a label with its text while it is on.
+        foreach (var a in all.OfType<GUIMissileWarning>())
+        {
+            var l = Obj(a.gameObject, "lblAlert").AddComponent<UILabel>();
+            l.text = a.name == "guiMissileAlert" ? "Missile alert" : a.name == "guiLowAltAlert" ? "Low altitude" : "Outside the area";
+            a.wdgAll = new UIWidget[] { l };
+        }
+        // The results banner's clip shows its effect, then hands back to the results screen.
+        foreach (var w in all.OfType<GUIStrikeEndWings>())
+            w.GetComponent<Animator>().events.AddRange(new[] { new KeyValuePair<float, string>(1, "ShowEffect"), new KeyValuePair<float, string>(2, "AnimationFinished") });
         foreach (var l in all.OfType<LevelManager>()) { l.TerrainSize = 3000; l.MinAltitude = 300; l.MaxAltitude = 1500; }
         var server = One<ServerManager>();
         if (server != null)
@@ -194,7 +215,8 @@ static class Scenes
                 StoreName = Opt.Store, EnumStore = store, DefaultEnumLang = (EnumLangs)Enum.Parse(typeof(EnumLangs), Opt.Lang),
                 Region = store == EnumStores.GooglePlay ? MarketRegion.Global : MarketRegion.Iran,
                 ProjectName = "aircombat", PortNo = "1", IpAddress = Opt.Server, Website = Opt.Website,
-                RSAKey = "", IABIntent = "", IABPackage = "", ShowOnlyObjects = new GameObject[0]
+                RSAKey = "stand-in", IABIntent = "", IABPackage = "", ShowOnlyObjects = new GameObject[0],
+                PrivacyPolicyURL = "http://" + Opt.Website + "/privacy.html"
             });
             foreach (var f in Directory.GetFiles(Opt.Resources, "Dic*.txt"))
             {
@@ -213,11 +235,43 @@ static class Scenes
             One<WidgetToast>().gameObject.SetActive(false);
             One<GUILoadingAd>().gameObject.SetActive(false);
             // Typed text reaches the labels the code reads through an input on them.
-            foreach (var w in all.OfType<WidgetChangeName>()) w.txtInput.label = w.lblInput;
+            foreach (var w in all.OfType<WidgetChangeName>())
+            {
+                w.txtInput.label = w.lblInput;
+                // The shown name follows the typing (OK checks its length).
+                var show = w.txtInput.gameObject.AddComponent<GUIInput>();
+                show.ShowLable = w.lblName;
+                w.txtInput.onChange.Add(new EventDelegate(show, "ShowText"));
+            }
+            // The avatar sample waits, off, in the avatar panel for its copies.
+            foreach (var w in all.OfType<WidgetSetting>())
+            {
+                w.SampleSmallAvatar.transform.SetParent(w.contAvatar.transform, false);
+                w.SampleSmallAvatar.gameObject.SetActive(false);
+            }
+            // Each wheel segment has its own prize label; the prize install button installs too.
+            foreach (var w in all.OfType<WidgetWheelOfFortune>())
+                for (int i = 0; i < w.WheelSections.Length; i++) w.WheelSections[i].lblValue = Obj(w.gameObject, "lblValue" + i).AddComponent<UILabel>();
+            foreach (var w in all.OfType<WidgetOurGames>())
+            {
+                w.btnInstallPrize.onClick.Add(new EventDelegate(w, "btnInstall_Clicked"));
+                w.lblInstall.transform.SetParent(w.btnInstallPrize.transform, false);
+            }
+            // The ranking rows sit in their tab, a pool as large as the board the game asks for.
+            foreach (var r in all.OfType<WidgetRanking>())
+            {
+                r.SampleTopPlayer.transform.SetParent(r.wdgLeaderBoard.transform, false);
+                r.SampleTopWave.transform.SetParent(r.wdgTopWave.transform, false);
+                r.TopPlayerCnt = r.TopWaveCnt = 100;
+            }
             foreach (var l in all.OfType<UILabel>().Where(l => l.name == "lblInput" || l.name == "lblUserIDRestore").ToList())
                 if (!all.OfType<UIInput>().Any(i => i.label == l)) l.gameObject.AddComponent<UIInput>().label = l;
             var ops = One<WidgetOperations>().operationButtons;
             for (int i = 0; i < ops.Length; i++) ops[i].OperationUID = i;
+            // The respawn buttons the widget shows and hides are the ones wired to its clicks.
+            var spawn = One<WidgetWaiting4Spawn>();
+            spawn.btnRespawnFree = spawn.transform.Find("btnSpawnedFree").GetComponent<UIButton>();
+            spawn.btnRespawnPaid = spawn.transform.Find("btnSpawnedPaid").GetComponent<UIButton>();
         }
     }
 
@@ -295,6 +349,10 @@ static class Scenes
             var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
             b.onClick.Add(new EventDelegate(c, m.Name));
         }
+        // Each *_Changed method runs when the slider of that name moves.
+        foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            if (f.GetValue(c) is UIProgressBar bar && c.GetType().GetMethod(f.Name + "_Changed", System.Type.EmptyTypes) != null)
+                bar.onChange.Add(new EventDelegate(c, f.Name + "_Changed"));
     }
 
     static GameObject Root(string name, params string[] comps)

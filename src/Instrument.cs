@@ -6,7 +6,8 @@ using UnityEngine;
 /// </summary>
 public abstract class Instrument : MonoBehaviour
 {
-    internal Pilot MyPilot;
+    // A pilot from the start: the mission compares each new AI's team with the player's, which may spawn later.
+    internal Pilot MyPilot = new Pilot("", "", 0, PILOT.Player);
     internal InstrumentProps MyProps;
     internal FORCE_KIND Kind;
     internal bool IsDead;

@@ -949,14 +949,13 @@ public class VideoADManager : MonoBehaviour
         return null;
     }
     /// <summary>
-    /// Records the reason and the request, and shows the loading panel for every reason except
-    /// SpinWheel. It calls no network's show method itself.
+    /// Records the reason and the request, and shows the loading panel, which plays the video. It
+    /// calls no network's show method itself.
     /// </summary>
     public static void ShowRewardVideo(ADReason reason)
     {
         CurReason = reason;
-        if (CurReason != ADReason.SpinWheel)
-            GUIManager.Me.LoadingAd.Show();
+        GUIManager.Me.LoadingAd.Show();
         ZenrilorAnalytics.AddTag($"vid_req_{reason}", 1);
     }
 

@@ -209,7 +209,7 @@ public class WidgetWheelOfFortune : MenuWidget
 
                 Stage = STAGE.WheelSpinned;
 
-                PlayerPrefs.SetInt("LastWheelSpin", GameManager.CurrentTimeRough);
+                PlayerPrefs.SetInt("LastWheelSpin", LastTimeWheelSpin = GameManager.CurrentTimeRough);
 
                 int kind, reward;
 

@@ -118,25 +118,28 @@ class RealtimeServer
         }
     }
 
-    // Assigns teams (humans alternate, all on team 0 in operation 4), fills each team with bots and tells each human.
+    // Assigns teams (humans alternate, all on team 0 in operation 4, one team each in the free battle, operation 3),
+    // fills each team with bots and tells each human.
     void Begin(Match m)
     {
         waiting.Remove(m);
+        int[] teams = m.Op == 3 ? Enumerable.Range(0, TeamSize * Teams.Length).ToArray() : Teams;
+        int size = m.Op == 3 ? 1 : TeamSize;
         var count = new Dictionary<int, int>();
-        foreach (int t in Teams)
+        foreach (int t in teams)
             count[t] = 0;
         var players = new List<JObject>();
         for (int i = 0; i < m.Humans.Count; i++)
         {
             var pd = JObject.Parse(m.Entries[i].Replace("'", "\"").Replace("\\", "\""));
-            int team = m.Op == 4 ? Teams[0] : Teams[i % Teams.Length];
+            int team = m.Op == 4 ? teams[0] : teams[i % teams.Length];
             pd["team"] = team;
             count[team]++;
             players.Add(pd);
         }
         int botNo = 0;
-        foreach (int t in Teams)
-            for (; count[t] < TeamSize; count[t]++, botNo++)
+        foreach (int t in teams)
+            for (; count[t] < size; count[t]++, botNo++)
                 players.Add(new JObject { ["id"] = "bot-" + m.Id + "-" + botNo, ["name"] = "Bot " + botNo, ["team"] = t, ["league"] = 0, ["fighter"] = 0, ["slot1"] = 0, ["slot2"] = 5, ["slot3"] = 10 });
         string playersData = string.Concat(players.Select(p => p.ToString(Formatting.None).Replace("\"", "'") + "#"));
         var info = new JObject { ["matchId"] = m.Id, ["host"] = m.Humans[0].Id, ["operation"] = m.Op, ["playersData"] = playersData };

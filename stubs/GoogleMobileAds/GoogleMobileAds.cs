@@ -14,7 +14,7 @@ namespace GoogleMobileAds.Api
     {
         public class Builder
         {
-            public Builder AddExtra(string key, string value) => this;
+            public Builder AddExtra(string key, string value) { Debug.Log("AdMob: request extra " + key + " = " + value); return this; }
             public AdRequest Build() => new AdRequest();
         }
     }

@@ -52,7 +52,8 @@ namespace UnityEngine
 
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
+        static float level = 1f;
+        public static float volume { get => level; set { level = value; Debug.Log("AudioListener: volume " + value); } }
     }
 
     public class ParticleSystem : Component
@@ -97,8 +98,16 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        // Events of the clip a trigger starts (seconds, method), as the scene's controller holds them.
+        public readonly List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
         public void SetFloat(string name, float value) => parameters[name] = value;
-        public void SetTrigger(string name) => parameters[name] = true;
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            foreach (var e in events)
+                foreach (var b in GetComponents<MonoBehaviour>())
+                    if (EngineLoop.FindMethod(b.GetType(), e.Value, 0) != null) b.Invoke(e.Value, e.Key);
+        }
     }
 
     public class Material : Object

@@ -51,7 +51,7 @@ namespace UnityEngine
     {
         static int level = 2;
         public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index) => level = index;
+        public static void SetQualityLevel(int index) { level = index; Debug.Log("QualitySettings: level " + index); }
     }
 
     // Values kept in PlayerPrefs.json under Application.persistentDataPath: loaded at first use, written on every change.

@@ -1,0 +1,125 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class FightTests
+{
+    // Home (daily reward and gift popups closed), Operations, the endless map with its preselected region's popup closed.
+    static readonly string[] ToMap = { "wait 8", "back", "wait 1", "back", "wait 1", "screen", "tap WidgetHome/btnStartMissionOrBuyFighter",
+        "wait 1", "tap operationButtons1/BtnMain", "wait 1.5", "back", "wait 1" };
+
+    // The first region started from the map; the intro is over and the strike screen is on.
+    static string[] Sortie(params string[] then) =>
+        ToMap.Concat(new[] { "tap MissionButtons0", "wait 1", "tap WidgetEndlessInfo/btnStartMission", "wait 12" }).Concat(then).ToArray();
+
+    static string[] Screens(string output) => output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
+
+    static int Number(string screen, string label) => int.Parse(Regex.Match(screen, label + @": ([\d,]+)").Groups[1].Value.Replace(",", ""));
+
+    static string[] Repeat(int n, params string[] commands) => Enumerable.Repeat(commands, n).SelectMany(c => c).ToArray();
+
+    // An endless sortie with the gun held and wingmen called, then left from the pause menu (J38, J43).
+    static readonly Lazy<(string data, string[] screens)> GunRun = new Lazy<(string, string[])>(() =>
+    {
+        string data = GameRun.NewPlayer();
+        return (data, Screens(GameRun.Play(data, Sortie(new[] { "press btnGun", "press btnSupport" }.Concat(Repeat(8, "wait 5", "screen"))
+            .Concat(new[] { "release btnGun", "release btnSupport", "back", "wait 1", "tap WidgetPause/btnExit", "wait 12", "screen" }).ToArray()))));
+    });
+
+    [Fact]
+    public void EndlessRegionUnlocksWithGoldOrRefusesWithoutAndStartsWaves()
+    {
+        string data = GameRun.NewPlayer();
+        string output = GameRun.Play(data, ToMap.Concat(new[] {
+            "tap MissionButtons6", "wait 1", "tap WidgetEndlessInfo/btnStartMission", "tap WidgetEndlessInfo/btnUnlockSooner", "wait 0.5", "screen",
+            "back", "wait 1", "tap MissionButtons1", "wait 1", "tap WidgetEndlessInfo/btnUnlockSooner", "wait 1", "screen",
+            "tap WidgetEndlessInfo/btnStartMission", "wait 25", "screen" }).ToArray());
+        var s = Screens(output);
+        int gold = Number(s[0], "lblGold");
+        // Open Sea (15,000 gold) is locked: no start, and the unlock is refused.
+        Assert.Contains("! tap WidgetEndlessInfo/btnStartMission: not on screen", output);
+        Assert.Contains("Not enough gold.", s[1]);
+        Assert.Contains("lblOperationName: Green Valley", s[2]);
+        Assert.Contains("lblUnlockGoldAmount: 500", s[2]);
+        Assert.Contains("[WidgetStrike]", s[3]);
+        Assert.Contains("lblWaves: Wave 1", s[3]);
+        Assert.Contains("lblName: Falcon", s[3]);
+        var account = GameRun.Account(data);
+        Assert.Equal(gold - 500, (int)account["gold"]);
+        Assert.StartsWith(";L1;", (string)account["missions_data"]);
+    }
+
+    [Fact]
+    public void EndlessGoesOnFromTheBestWaveWithAntiAirUnits()
+    {
+        string data = GameRun.NewPlayer();
+        // The best wave so far, set by an operator as a later update the next start applies.
+        string id = ((JProperty)GameRun.Account(data).Parent).Name;
+        using (var web = new WebClient())
+            web.UploadString("http://127.0.0.1/api/aircombat/client_id/" + id + "?p=1", "PUT",
+                new JObject { ["later_set"] = new JObject { ["wave"] = "int$9" }.ToString() }.ToString());
+        var s = Screens(GameRun.Play(data, Sortie("wait 3", "screen")));
+        Assert.Contains("lblWaves: Wave 10", s[1]);
+        Assert.Contains("lblName: Kestrel", s[1]);
+        Assert.Contains("lblName: Hawk", s[1]);
+        Assert.Contains("lblName: Flak Gun", s[1]);
+    }
+
+    [Fact]
+    public void KillsCountInScoreAndKillFeedAndTheWaveRises()
+    {
+        var fight = GunRun.Value.screens.Skip(1).Take(8).ToArray();
+        Assert.Contains(fight, f => f.Contains("lblKilled: Falcon"));
+        Assert.True(Number(fight[7], "lblScores0") > Number(fight[0], "lblScores0"));
+        Assert.Matches(@"lblWaves: Wave [2-9]", fight[7]);
+        Assert.Contains("lblWaves: Wave 1", fight[0]);
+    }
+
+    [Fact]
+    public void LeavingTheMissionShowsAndSavesScoreGoldAmmoAndWave()
+    {
+        var (data, s) = GunRun.Value;
+        int score = Number(s[8], "lblScores0");
+        int wave = int.Parse(Regex.Match(s[8], @"lblWaves: Wave (\d+)").Groups[1].Value);
+        Assert.Contains("[WidgetStrikeEnded]", s[9]);
+        Assert.Contains("lblTitle: Back to hangar", s[9]);
+        Assert.Contains("lblScore: " + score.ToString("N0"), s[9]);
+        var account = GameRun.Account(data);
+        Assert.Equal(score, (int)account["score"]);
+        Assert.Equal(wave - 1, (int)account["wave"]);
+        Assert.Equal(Number(s[0], "lblGold") + Number(s[9], "lblPrize"), (int)account["gold"]);
+        // Gun rounds fired are saved with the salvage added to what is left.
+        Assert.Contains("lblMissile1: +", s[9]);
+    }
+
+    [Fact]
+    public void SteeringFiringAndFlaresWorkAndTheMissileAlertShows()
+    {
+        var s = Screens(GameRun.Play(GameRun.NewPlayer(), Sortie(new[] { "screen", "steer 0 3", "wait 3", "steer 0 0", "screen",
+            "press btnGun", "wait 2", "release btnGun", "press btnMissile", "wait 2", "release btnMissile", "screen" }
+            .Concat(Repeat(18, "wait 1.5", "screen")).Concat(new[] { "press btnAntiMissile", "wait 1", "release btnAntiMissile", "screen" }).ToArray())));
+        Assert.Contains("lblSpeed: 180", s[1]);
+        Assert.Contains("lblHealth: 1,000", s[1]);
+        Assert.True(Number(s[2], "lblAltitude") > Number(s[1], "lblAltitude") + 20);
+        Assert.Contains("lblName: Falcon", s[2]);
+        var ammo = Regex.Matches(s[3], @"lblAmount: ([\d,]+)").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value.Replace(",", ""))).ToArray();
+        Assert.True(ammo[0] < 1000 && ammo[1] < 20);
+        Assert.Contains(s.Skip(4), x => x.Contains("lblAlert: Missile alert"));
+        // The enemies shoot back.
+        Assert.Contains(s.Skip(4), x => x.Contains("lblHealth: ") && Number(x, "lblHealth") < 1000);
+        Assert.Contains("lblAntiMissileCnt: 9", s.Last());
+    }
+
+    [Fact]
+    public void DivingIntoTheGroundWarnsOfLowAltitudeAndEndsInDefeat()
+    {
+        string data = GameRun.NewPlayer();
+        var s = Screens(GameRun.Play(data, Sortie(new[] { "steer 0 -10" }.Concat(Repeat(50, "wait 0.5", "screen")).ToArray())));
+        Assert.Contains(s, x => x.Contains("lblAlert: Low altitude"));
+        Assert.Contains("[WidgetStrikeEnded]\n  lblTitle: Defeat", s.Last());
+        Assert.Equal(0, (int)GameRun.Account(data)["wave"]);
+    }
+}

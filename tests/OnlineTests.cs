@@ -1,0 +1,114 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Online matches (J35, J39, J40): the realtime stand-in makes the match, players fly, shoot, die and respawn.
+public class OnlineTests
+{
+    // From the hangar's Home screen, the Operations popup and an online operation's button, then the commands.
+    static string[] Online(int op, params string[] then) =>
+        new[] { "wait 12", "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 1", $"tap operationButtons{op}/BtnMain" }.Concat(then).ToArray();
+
+    static string Name(string output) => Regex.Match(output, "lblMyName: (.+)").Groups[1].Value.Trim();
+
+    // A screen print every second for the given seconds.
+    static string[] Screens(int seconds) => Enumerable.Repeat(new[] { "screen", "wait 1" }, seconds).SelectMany(x => x).ToArray();
+
+    // The distances the fighting HUD shows to the named pilot, one for each screen print in the battle.
+    static int[] Distances(string output, string name) => output.Split(new[] { "> screen" }, StringSplitOptions.None)
+        .Select(s => Regex.Match(s, "lblDistant: (\\d+)\\s+lblName: " + name + "\\s")).Where(m => m.Success)
+        .Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+
+    [Fact]
+    public void TwoPlayersAreMatchedAndSeeEachOthersFlightAndShots()
+    {
+        var players = new[] { Task.Run(() => GameRun.NewPlayer()), Task.Run(() => GameRun.NewPlayer()) }.Select(t => t.Result).ToArray();
+        // A fires gun and missiles from the time the two fly at each other (and pays to fly on when shot down); B only flies.
+        var a = Task.Run(() => GameRun.Play(players[0], Online(2, new[] { "wait 10" }.Concat(Screens(6))
+            .Concat(new[] { "press WidgetStrike/btnMissile", "press WidgetStrike/btnGun" })
+            .Concat(Enumerable.Repeat(new[] { "wait 1", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 34).SelectMany(x => x)).ToArray())));
+        var b = Task.Run(() => GameRun.Play(players[1], Online(2, new[] { "wait 10" }.Concat(Screens(40)).ToArray())));
+        string outA = a.Result, outB = b.Result, nameA = Name(outA), nameB = Name(outB);
+
+        // Both levels loaded into the team battle, each with the other in the score table.
+        Assert.Contains("lblOurTicket: 10", outA);
+        Assert.Contains("lblOurTicket: 10", outB);
+        Assert.Contains("lblName: " + nameB, outA);
+        Assert.Contains("lblName: " + nameA, outB);
+        // Head on, B sees A close in at both speeds: 144 units in 4 s (B flying alone, 72).
+        var d = Distances(outB, nameA);
+        Assert.True(d[0] - d[4] > 108, string.Join(" ", d));
+        // A's shots fly on B's screen too: A's copy there scores a kill.
+        Assert.Matches("lblName: " + nameA + "\\s+lblScore: [1-9]", outB);
+    }
+
+    [Fact]
+    public void DeathOffersAPaidRespawnAtOnceAndAFreeOneAfterTheCountdown()
+    {
+        string data = GameRun.NewPlayer();
+        // Diving into the ground (or shot down), the pilot waits for the free respawn, then pays for the next ones.
+        string output = GameRun.Play(data, Online(2, new[] { "steer 0 -5" }
+            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree" }, 45).SelectMany(x => x))
+            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 40).SelectMany(x => x)).ToArray()));
+
+        // The first death: 5 s for free, or 200 gold now; the free button is not there while counting.
+        Assert.Matches("\\[WidgetWaiting4Spawn\\]\\s+lblRespawnPrice: 200\\s+lblRespawnTimer: 5", output);
+        Assert.Matches("lblRespawnTimer: \\d[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedFree\\s+! tap WidgetWaiting4Spawn/btnSpawnedFree: not on screen", output);
+        // After the countdown the free respawn, later a paid one at a doubled price: each puts the pilot back in the battle.
+        Assert.Matches("> tap WidgetWaiting4Spawn/btnSpawnedFree\\s+> wait 1\\s+> screen\\s+\\[WidgetStrike\\]\\s+lblSpeed: \\d+\\s+lblAltitude: \\d+\\s+lblHealth: 1,000", output);
+        Assert.Matches("lblRespawnPrice: (400|800|1,600)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\s+> wait 1\\s+> screen\\s+\\[WidgetStrike\\]", output);
+    }
+
+    [Fact]
+    public void LosingTheRealtimeServerEndsTheMatchAsLostConnection()
+    {
+        string data = GameRun.NewPlayer();
+        int gold = (int)GameRun.Account(data)["gold"];
+        // Turning away from the enemy; shot down, the pilot pays to fly on (a respawn restarts the link's clock).
+        string output = PlayAndLoseServer(data, Online(2, new[] { "steer 1 0" }
+            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 70).SelectMany(x => x)).ToArray()));
+
+        Assert.Contains("[WidgetStrikeEnded]", output);
+        Assert.Contains("lblTitle: Connection lost", output);
+        // The match's end reached the game server, with the gold paid for respawns.
+        var account = GameRun.Account(data);
+        Assert.NotNull(account["trophy"]);
+        int paid = Regex.Matches(output, "lblRespawnPrice: ([\\d,]+)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\s+>")
+            .Cast<Match>().Sum(m => int.Parse(m.Groups[1].Value.Replace(",", "")));
+        Assert.Equal(gold - paid, (int)account["gold"]);
+    }
+
+    // Plays on a realtime server of the test's own (the start's realtime setting points at it), which stops as soon as
+    // the battle shows.
+    static string PlayAndLoseServer(string data, params string[] commands)
+    {
+        int port = 20000 + new Random().Next(10000);
+        var server = Process.Start(new ProcessStartInfo("mono", $"stubs/GameServer/bin/Debug/GameServer.exe --data {GameRun.NewFolder()} " +
+            $"--files src/Resources --http-port {port + 10000} --rt-port {port} --cipher {GameRun.Password}")
+            { WorkingDirectory = GameRun.Root, UseShellExecute = false, RedirectStandardOutput = true });
+        server.StandardOutput.ReadLine();
+        server.StandardOutput.ReadLine();
+        string script = Path.Combine(data, "script.txt");
+        File.WriteAllLines(script, commands);
+        var game = Process.Start(new ProcessStartInfo("mono", $"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe")} --data {data} " +
+            $"--password {GameRun.Password} --realtime ws://127.0.0.1:{port}/socket.io/ --script {script}")
+            { WorkingDirectory = GameRun.Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+        var errors = new System.Text.StringBuilder();
+        game.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
+        game.BeginErrorReadLine();
+        var output = new System.Text.StringBuilder();
+        for (string line; (line = game.StandardOutput.ReadLine()) != null; output.AppendLine(line))
+            if (line == "[WidgetStrike]" && !server.HasExited)
+                server.Kill();
+        game.WaitForExit();
+        if (!server.HasExited)
+            server.Kill();
+        File.WriteAllText(Path.Combine(data, "output.txt"), output.ToString());
+        lock (errors) File.WriteAllText(Path.Combine(data, "errors.txt"), errors.ToString());
+        return output.ToString();
+    }
+}

@@ -9,17 +9,13 @@ using Xunit;
 // (J10, J12) and ammo (J13).
 public class EconomyTests
 {
-    // A new player's first hangar start: the daily reward and gift code popups are closed first.
-    static string Home(string data, params string[] commands) =>
-        GameRun.Play(data, new[] { "wait 8", "back", "wait 1", "back", "wait 1" }.Concat(commands).ToArray());
-
     static string[] Screens(string output) => output.Split(new[] { "> screen" }, StringSplitOptions.None);
 
     [Fact]
     public void BuyingAFighterOwnsItAndWantsItsPredecessorAndTheGold()
     {
         string data = GameRun.NewPlayer();
-        var s = Screens(Home(data,
+        var s = Screens(GameRun.Home(data,
             "tap WidgetHome/btnNextFighter", "tap WidgetHome/btnNextFighter", "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 0.3", "screen",
             "tap WidgetHome/btnPrevFighter", "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 2", "screen", "back", "wait 1",
             "tap WidgetHome/btnNextFighter", "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 0.3", "screen"));
@@ -37,7 +33,7 @@ public class EconomyTests
     public void StartingASortieSpendsEnergyFromTheOperationsPopup()
     {
         string data = GameRun.NewPlayer();
-        var s = Screens(Home(data,
+        var s = Screens(GameRun.Home(data,
             "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 1", "screen",
             "tap WidgetOperations/operationButtons4/BtnMain", "wait 0.5", "screen", "back", "wait 1",
             "tap WidgetOperations/operationButtons1/BtnMain", "wait 1", "tap WidgetEndlessInfo/btnStartMission", "wait 3", "screen"));
@@ -53,8 +49,8 @@ public class EconomyTests
     public void WithNoEnergyTheStartButtonOffersTheRefill()
     {
         string data = GameRun.NewPlayer();
-        SetEnergyTime(data, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600);
-        string s = Screens(Home(data, "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 0.5", "screen"))[1];
+        GameRun.SetClient(data, "energy_time", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600);
+        string s = Screens(GameRun.Home(data, "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 0.5", "screen"))[1];
         Assert.Contains("[WidgetFillEnergy]", s);
         Assert.DoesNotContain("[WidgetOperations]", s);
     }
@@ -65,7 +61,7 @@ public class EconomyTests
         string data = GameRun.NewPlayer();
         var steps = new[] { "1", "2", "3" }.SelectMany(n => new[] { "tap WidgetHome/btnMissileSlot" + n, "wait 1", "tap btnEquipt", "wait 0.5",
             n == "1" ? "screen" : "", "tap WidgetUnlockSooner/btnUnlock", "wait 0.5", "tap btnEquipt", "wait 0.5", "back", "wait 1" });
-        var s = Screens(Home(data, steps.Concat(new[] { "screen" }).ToArray()));
+        var s = Screens(GameRun.Home(data, steps.Concat(new[] { "screen" }).ToArray()));
         Assert.Contains("[WidgetUnlockSooner]", s[1]);
         Assert.Contains("lblSpendAmount: 500", s[1]);
         Assert.Contains("lblMain: Reach 50 trophies (Bronze league) to unlock.", s[1]);
@@ -82,7 +78,7 @@ public class EconomyTests
     public void BuyingAmmoInTheHangarAddsRoundsForGold()
     {
         string data = GameRun.NewPlayer();
-        var s = Screens(Home(data,
+        var s = Screens(GameRun.Home(data,
             "tap WidgetHome/btnSupport", "wait 0.5", "screen", "tap WidgetBuyAmmo/btnBuyAmmo", "wait 1",
             "tap WidgetHome/btnAntiMissile", "wait 0.5", "tap WidgetBuyAmmo/btnBuyAmmo", "wait 1",
             "tap WidgetHome/btnMissileSlot1", "wait 1", "tap SampleScrollItem(Clone)/btnBuyAmmo", "wait 0.5", "tap WidgetBuyAmmo/btnBuyAmmo", "wait 1", "back", "wait 1",
@@ -97,20 +93,5 @@ public class EconomyTests
         var missiles = ((string)account["missiles_data"]).Split(';');
         Assert.Equal(new[] { "A1100,U1", "A24,U1", "A15,U1", "A4,U1" }, new[] { missiles[0], missiles[5], missiles[15], missiles[16] });
         Assert.Equal(4890, (int)account["gold"]);
-    }
-
-    // Moves the stored energy time into the future (no energy left), as the game stores it.
-    static void SetEnergyTime(string data, long time)
-    {
-        var go = new GameObject("ServerManager");
-        go.SetActive(false);
-        ServerManager.Me = go.AddComponent<ServerManager>();
-        ServerManager.Me.CipherPassword = GameRun.Password;
-        string file = Path.Combine(data, "PlayerPrefs.json");
-        var prefs = JObject.Parse(File.ReadAllText(file));
-        var client = JObject.Parse(Cipher.Decrypt((string)prefs["ClientData"]));
-        client["energy_time"] = time;
-        prefs["ClientData"] = Cipher.Encrypt(client.ToString());
-        File.WriteAllText(file, prefs.ToString());
     }
 }

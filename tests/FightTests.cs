@@ -99,8 +99,8 @@ public class FightTests
     public void SteeringFiringAndFlaresWorkAndTheMissileAlertShows()
     {
         var s = Screens(GameRun.Play(GameRun.NewPlayer(), Sortie(new[] { "screen", "steer 0 3", "wait 3", "steer 0 0", "screen",
-            "press btnGun", "wait 2", "release btnGun", "press btnMissile", "wait 2", "release btnMissile", "screen" }
-            .Concat(Repeat(18, "wait 1.5", "screen")).Concat(new[] { "press btnAntiMissile", "wait 1", "release btnAntiMissile", "screen" }).ToArray())));
+            "press btnGun", "wait 2", "release btnGun", "press btnMissile", "wait 2", "release btnMissile", "screen", "press btnAntiMissile" }
+            .Concat(Repeat(76, "wait 0.5", "screen")).ToArray())));
         Assert.Contains("lblSpeed: 180", s[1]);
         Assert.Contains("lblHealth: 1,000", s[1]);
         Assert.True(Number(s[2], "lblAltitude") > Number(s[1], "lblAltitude") + 20);
@@ -110,7 +110,8 @@ public class FightTests
         Assert.Contains(s.Skip(4), x => x.Contains("lblAlert: Missile alert"));
         // The enemies shoot back.
         Assert.Contains(s.Skip(4), x => x.Contains("lblHealth: ") && Number(x, "lblHealth") < 1000);
-        Assert.Contains("lblAntiMissileCnt: 9", s.Last());
+        // Flares held: one every 3 s, each turning away the missiles homing on the player.
+        Assert.Contains(s.Skip(4), x => x.Contains("lblAntiMissileCnt: ") && Number(x, "lblAntiMissileCnt") < 9);
     }
 
     [Fact]

@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 
 // Runs the game as the README does: the server stand-in (started once for the test run, unless one
 // already listens on port 80 and GAME_SERVER_DATA names its data folder) and the start on a script.
@@ -12,6 +14,7 @@ public static class GameRun
     public const string Password = "aircombat";
     public static readonly string Root = FindRoot();
     static string serverData = Environment.GetEnvironmentVariable("GAME_SERVER_DATA");
+    public static string ServerData => serverData;
     static Process server;
 
     static string FindRoot()
@@ -27,7 +30,7 @@ public static class GameRun
         try { using (var c = new TcpClient("127.0.0.1", port)) return true; } catch (SocketException) { return false; }
     }
 
-    static Process Mono(string args) => Process.Start(new ProcessStartInfo("mono", args)
+    public static Process Mono(string args) => Process.Start(new ProcessStartInfo("mono", args)
     { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
 
     static void EnsureServer()
@@ -49,20 +52,24 @@ public static class GameRun
     }
 
     // Starts the game on a data folder, types the commands and returns what it printed.
-    public static string Play(string data, params string[] commands)
+    public static string Play(string data, params string[] commands) => PlayWith(data, "", null, commands);
+
+    // The same with more start options, and a look at each printed line as it comes.
+    public static string PlayWith(string data, string options, Action<string> onLine, params string[] commands)
     {
         EnsureServer();
         string script = Path.Combine(data, "script.txt");
         File.WriteAllLines(script, commands);
-        var p = Mono($"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe")} --data {data} --password {Password} --script {script}");
+        var p = Mono($"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe")} --data {data} --password {Password} {options} --script {script}");
         var errors = new System.Text.StringBuilder();
         p.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
         p.BeginErrorReadLine();
-        string output = p.StandardOutput.ReadToEnd();
+        var output = new System.Text.StringBuilder();
+        for (string line; (line = p.StandardOutput.ReadLine()) != null; output.AppendLine(line)) onLine?.Invoke(line);
         p.WaitForExit();
-        File.WriteAllText(Path.Combine(data, "output.txt"), output);
+        File.WriteAllText(Path.Combine(data, "output.txt"), output.ToString());
         lock (errors) File.WriteAllText(Path.Combine(data, "errors.txt"), errors.ToString());
-        return output;
+        return output.ToString();
     }
 
     // A new player's first start (the tutorial) and second start, which ends on the hangar's Home screen.
@@ -80,5 +87,30 @@ public static class GameRun
         foreach (var a in ((JObject)JObject.Parse(File.ReadAllText(Path.Combine(serverData, "accounts.json")))["accounts"]).Properties())
             if ((string)a.Value["client_un"] == un) return (JObject)a.Value;
         return null;
+    }
+
+    // A player's hangar start with the daily reward and gift code popups closed first.
+    public static string Home(string data, params string[] commands) =>
+        Play(data, new[] { "wait 8", "back", "wait 1", "back", "wait 1" }.Concat(commands).ToArray());
+
+    // The game's cipher with a password, as the game's ServerManager holds it.
+    public static void UseCipher(string password)
+    {
+        var go = new GameObject("ServerManager");
+        go.SetActive(false);
+        ServerManager.Me = go.AddComponent<ServerManager>();
+        ServerManager.Me.CipherPassword = password;
+    }
+
+    // The phone's stored player with one value set, as a player who played earlier has it.
+    public static void SetClient(string data, string key, long value)
+    {
+        UseCipher(Password);
+        string file = Path.Combine(data, "PlayerPrefs.json");
+        var prefs = JObject.Parse(File.ReadAllText(file));
+        var client = JObject.Parse(Cipher.Decrypt((string)prefs["ClientData"]));
+        client[key] = value;
+        prefs["ClientData"] = Cipher.Encrypt(client.ToString());
+        File.WriteAllText(file, prefs.ToString());
     }
 }

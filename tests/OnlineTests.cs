@@ -87,28 +87,16 @@ public class OnlineTests
     static string PlayAndLoseServer(string data, params string[] commands)
     {
         int port = 20000 + new Random().Next(10000);
-        var server = Process.Start(new ProcessStartInfo("mono", $"stubs/GameServer/bin/Debug/GameServer.exe --data {GameRun.NewFolder()} " +
-            $"--files src/Resources --http-port {port + 10000} --rt-port {port} --cipher {GameRun.Password}")
-            { WorkingDirectory = GameRun.Root, UseShellExecute = false, RedirectStandardOutput = true });
+        var server = GameRun.Mono($"stubs/GameServer/bin/Debug/GameServer.exe --data {GameRun.NewFolder()} " +
+            $"--files src/Resources --http-port {port + 10000} --rt-port {port} --cipher {GameRun.Password}");
         server.StandardOutput.ReadLine();
         server.StandardOutput.ReadLine();
-        string script = Path.Combine(data, "script.txt");
-        File.WriteAllLines(script, commands);
-        var game = Process.Start(new ProcessStartInfo("mono", $"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe")} --data {data} " +
-            $"--password {GameRun.Password} --realtime ws://127.0.0.1:{port}/socket.io/ --script {script}")
-            { WorkingDirectory = GameRun.Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-        var errors = new System.Text.StringBuilder();
-        game.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
-        game.BeginErrorReadLine();
-        var output = new System.Text.StringBuilder();
-        for (string line; (line = game.StandardOutput.ReadLine()) != null; output.AppendLine(line))
-            if (line == "[WidgetStrike]" && !server.HasExited)
-                server.Kill();
-        game.WaitForExit();
+        string output = GameRun.PlayWith(data, $"--realtime ws://127.0.0.1:{port}/socket.io/", line =>
+        {
+            if (line == "[WidgetStrike]" && !server.HasExited) server.Kill();
+        }, commands);
         if (!server.HasExited)
             server.Kill();
-        File.WriteAllText(Path.Combine(data, "output.txt"), output.ToString());
-        lock (errors) File.WriteAllText(Path.Combine(data, "errors.txt"), errors.ToString());
-        return output.ToString();
+        return output;
     }
 }

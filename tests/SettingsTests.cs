@@ -7,21 +7,6 @@ using Xunit;
 // Settings, support links, consent, push, analytics and the saved language (J24, J25, J28, J44, J45, J01).
 public class SettingsTests
 {
-    // GameRun.Play with start options added (a store); runs after GameRun.NewPlayer has the server up.
-    static string Play(string data, string options, params string[] commands)
-    {
-        string script = Path.Combine(data, "script.txt");
-        File.WriteAllLines(script, commands);
-        string host = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe");
-        var p = Process.Start(new ProcessStartInfo("mono", $"{host} --data {data} --password {GameRun.Password} {options} --script {script}")
-        { WorkingDirectory = GameRun.Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-        p.ErrorDataReceived += (s, e) => { };
-        p.BeginErrorReadLine();
-        string output = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        return output;
-    }
-
     static JObject Prefs(string data) => JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
 
     // What the game printed from the given command on.
@@ -79,7 +64,7 @@ public class SettingsTests
     {
         string data = GameRun.NewPlayer();
         // Iran region: the wheel opens the privacy policy until it is answered, then the wheel.
-        string iran = Play(data, "--store CafeBazaar", "wait 12", "tap WidgetHome/btnSpecialPrize", "wait 1", "screen",
+        string iran = GameRun.PlayWith(data, "--store CafeBazaar", null, "wait 12", "tap WidgetHome/btnSpecialPrize", "wait 1", "screen",
             "tap btnAccept", "wait 1", "screen");
         string asked = From(iran, "screen");
         Assert.Contains("[WidgetPrivacyPolicy]", asked.Substring(0, asked.IndexOf("> tap btnAccept")));
@@ -152,7 +137,7 @@ public class SettingsTests
         Assert.Equal("سلام عليكم", (string)GameRun.Account(data)["name"]);
 
         // An Iran-region store keeps its own language whatever was saved.
-        string iran = Play(data, "--store CafeBazaar", "wait 12", "tap GUITop/btnProfile", "wait 1", "tap WidgetSetting/btnSettings",
+        string iran = GameRun.PlayWith(data, "--store CafeBazaar", null, "wait 12", "tap GUITop/btnProfile", "wait 1", "tap WidgetSetting/btnSettings",
             "tap contSetting/btnResolution", "wait 0.5", "screen");
         Assert.Contains("lblPlayerName: سلام عليكم", From(iran, "screen"));
         Assert.Contains("lblMainText: Restart the game to apply this change.", From(iran, "screen"));

@@ -10,45 +10,25 @@ using Xunit;
 // video and interstitial ads (J18, J19), our games (J26) and rate us (J27).
 public class ShopTests
 {
-    // A player's hangar start with the daily reward and gift code popups closed first.
-    static string Home(string data, params string[] commands) =>
-        GameRun.Play(data, new[] { "wait 8", "back", "wait 1", "back", "wait 1" }.Concat(commands).ToArray());
-
     static string[] Screens(string output) => output.Split(new[] { "> screen" }, StringSplitOptions.None);
 
     static string After(string output, string command) => output.Substring(output.IndexOf("> " + command));
 
     static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-    // The phone's stored player with one value set, as a player who played earlier has it.
-    static void SetClient(string data, string key, long value)
-    {
-        var go = new GameObject("ServerManager");
-        go.SetActive(false);
-        ServerManager.Me = go.AddComponent<ServerManager>();
-        ServerManager.Me.CipherPassword = GameRun.Password;
-        string file = Path.Combine(data, "PlayerPrefs.json");
-        var prefs = JObject.Parse(File.ReadAllText(file));
-        var client = JObject.Parse(Cipher.Decrypt((string)prefs["ClientData"]));
-        client[key] = value;
-        prefs["ClientData"] = Cipher.Encrypt(client.ToString());
-        File.WriteAllText(file, prefs.ToString());
-    }
-
     // The ad_finished reports the server has counted for a network.
     static int AdsFinished(string network)
     {
-        string folder = (string)typeof(GameRun).GetField("serverData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        return (int?)JObject.Parse(File.ReadAllText(Path.Combine(folder, "accounts.json")))["ads"]?[network] ?? 0;
+        return (int?)JObject.Parse(File.ReadAllText(Path.Combine(GameRun.ServerData, "accounts.json")))["ads"]?[network] ?? 0;
     }
 
     [Fact]
     public void EnergyRefillsByVideoAndForGold()
     {
         string data = GameRun.NewPlayer();
-        SetClient(data, "energy_time", Now - 900 * 5);
+        GameRun.SetClient(data, "energy_time", Now - 900 * 5);
         int ads = AdsFinished("None");
-        string video = Home(data, "tap GUITop/btnEnergy", "wait 1", "screen", "tap WidgetFillEnergy/btnTapsell", "wait 4", "screen",
+        string video = GameRun.Home(data, "tap GUITop/btnEnergy", "wait 1", "screen", "tap WidgetFillEnergy/btnTapsell", "wait 4", "screen",
             "tap GUITop/btnEnergy", "wait 1", "screen");
         var s = Screens(video);
         Assert.Contains("lblEnergyRemainingTime:", s[1]);
@@ -60,7 +40,7 @@ public class ShopTests
         Assert.True(AdsFinished("None") > ads);
         Assert.InRange((int)GameRun.Account(data)["energy_time"], Now - 7200 - 60, Now - 7200 + 5);
 
-        SetClient(data, "energy_time", Now - 900 * 5);
+        GameRun.SetClient(data, "energy_time", Now - 900 * 5);
         // The third start has only the gift code popup to close.
         var gold = Screens(GameRun.Play(data, "wait 8", "back", "wait 1", "tap GUITop/btnEnergy", "wait 1", "tap WidgetFillEnergy/btnChargeAll", "wait 2", "screen"));
         Assert.DoesNotContain("lblEnergyRemainingTime:", gold[1]);
@@ -74,9 +54,9 @@ public class ShopTests
     public void RefillWithTooLittleGoldSaysSoAndKeepsTheGold()
     {
         string data = GameRun.NewPlayer();
-        SetClient(data, "energy_time", Now - 900 * 5);
-        SetClient(data, "gold", 100);
-        string run = Home(data, "tap GUITop/btnEnergy", "wait 1", "tap WidgetFillEnergy/btnChargeAll", "wait 0.5", "screen");
+        GameRun.SetClient(data, "energy_time", Now - 900 * 5);
+        GameRun.SetClient(data, "gold", 100);
+        string run = GameRun.Home(data, "tap GUITop/btnEnergy", "wait 1", "tap WidgetFillEnergy/btnChargeAll", "wait 0.5", "screen");
         string s = Screens(run).Last();
         Assert.Contains("lblMainText: Not enough gold.", s);
         Assert.DoesNotContain("[WidgetFillEnergy]", s);
@@ -108,7 +88,7 @@ public class ShopTests
     public void WheelSpinsAfterAVideoPaysItsPrizeAndThenWaits()
     {
         string data = GameRun.NewPlayer();
-        string run = Home(data, "tap WidgetHome/btnSpecialPrize", "wait 1", "screen", "tap WidgetWheelOfFortune/BtnMain", "wait 1",
+        string run = GameRun.Home(data, "tap WidgetHome/btnSpecialPrize", "wait 1", "screen", "tap WidgetWheelOfFortune/BtnMain", "wait 1",
             "tap WidgetWheelOfFortune/BtnMain", "wait 12", "screen", "tap WidgetWheelOfFortune/BtnMain", "wait 1", "screen",
             "tap WidgetHome/btnSpecialPrize", "wait 1", "tap WidgetWheelOfFortune/BtnMain", "wait 1", "screen");
         var s = Screens(run);
@@ -128,7 +108,7 @@ public class ShopTests
     public void ShopListsPacksAndAnUnpaidPurchaseCreditsNothing()
     {
         string data = GameRun.NewPlayer();
-        string run = Home(data, "tap GUITop/btnPlus", "wait 1", "screen", "tap WidgetShop/btnBuyGoldSmall", "wait 0.5", "screen", "wait 1",
+        string run = GameRun.Home(data, "tap GUITop/btnPlus", "wait 1", "screen", "tap WidgetShop/btnBuyGoldSmall", "wait 0.5", "screen", "wait 1",
             "tap WidgetHome/btnSpecialSuggest", "wait 1", "tap WidgetShop/btnBuyFighter1", "wait 1", "screen");
         var s = Screens(run);
         Assert.Contains("lblGoldPrices0: $0.99", s[1]);
@@ -168,7 +148,7 @@ public class ShopTests
     public void OurGamesShowsTheGameAndPaysItsInstallPrizeOnce()
     {
         string data = GameRun.NewPlayer();
-        string run = Home(data, "tap WidgetHome/btnZenrilorGames", "wait 1", "screen", "tap WidgetOurGames/btnInstallPrize", "wait 1",
+        string run = GameRun.Home(data, "tap WidgetHome/btnZenrilorGames", "wait 1", "screen", "tap WidgetOurGames/btnInstallPrize", "wait 1",
             "screen", "tap WidgetOurGames/btnInstallPrize", "wait 1", "screen", "tap WidgetHome/btnZenrilorGames", "wait 1", "screen");
         var s = Screens(run);
         Assert.Contains("[WidgetOurGames]\n  lblPrize: +500\n  lblInstall: Install and get prize", s[1].Replace("\r", ""));

@@ -257,6 +257,8 @@ static class Scenes
                 w.btnInstallPrize.onClick.Add(new EventDelegate(w, "btnInstall_Clicked"));
                 w.lblInstall.transform.SetParent(w.btnInstallPrize.transform, false);
             }
+            // The new fighter's back button goes back as the back key does.
+            foreach (var w in all.OfType<WidgetBuyFighter>()) w.btnBack.onClick.Add(new EventDelegate(One<GUIManager>(), "GoBack"));
             // The ranking rows sit in their tab, a pool as large as the board the game asks for.
             foreach (var r in all.OfType<WidgetRanking>())
             {

@@ -39,8 +39,11 @@ public static class GameRun
         serverData = NewFolder();
         server = Mono($"stubs/GameServer/bin/Debug/GameServer.exe --data {serverData} --files src/Resources --cipher {Password}");
         server.OutputDataReceived += (s, e) => { };
+        server.ErrorDataReceived += (s, e) => { };
         server.BeginOutputReadLine();
-        AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch (InvalidOperationException) { } };
+        server.BeginErrorReadLine();
+        // The test runner unloads the tests' domain when it is done; the server goes with it.
+        AppDomain.CurrentDomain.DomainUnload += (s, e) => { try { server.Kill(); } catch (InvalidOperationException) { } };
         for (int i = 0; i < 100 && !Listening(80); i++) Thread.Sleep(100);
     }
 

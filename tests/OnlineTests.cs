@@ -67,10 +67,11 @@ public class OnlineTests
     public void LosingTheRealtimeServerEndsTheMatchAsLostConnection()
     {
         string data = GameRun.NewPlayer();
-        int gold = (int)GameRun.Account(data)["gold"];
         // Turning away from the enemy; shot down, the pilot pays to fly on (a respawn restarts the link's clock).
-        string output = PlayAndLoseServer(data, Online(2, new[] { "steer 1 0" }
-            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 70).SelectMany(x => x)).ToArray()));
+        string output = PlayAndLoseServer(data, new[] { "wait 12", "screen" }.Concat(Online(2, new[] { "steer 1 0" }
+            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 70).SelectMany(x => x)).ToArray()).Skip(1)).ToArray());
+        // The gold Home shows (with the day's reward) before the match.
+        int gold = int.Parse(Regex.Match(output, "lblGold: ([\\d,]+)").Groups[1].Value.Replace(",", ""));
 
         Assert.Contains("[WidgetStrikeEnded]", output);
         Assert.Contains("lblTitle: Connection lost", output);
@@ -80,6 +81,32 @@ public class OnlineTests
         int paid = Regex.Matches(output, "lblRespawnPrice: ([\\d,]+)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\s+>")
             .Cast<Match>().Sum(m => int.Parse(m.Groups[1].Value.Replace(",", "")));
         Assert.Equal(gold - paid, (int)account["gold"]);
+    }
+
+    [Fact]
+    public void TheFirstTeamToTenKillsEndsTheMatchAndItsResultReachesTheAccount()
+    {
+        string data = GameRun.NewPlayer();
+        // Firing gun and missiles from the time the battle shows, paying to fly on when shot down.
+        string output = GameRun.Play(data, new[] { "wait 12", "screen" }.Concat(Online(2, new[] { "wait 16", "press WidgetStrike/btnMissile", "press WidgetStrike/btnGun" }
+            .Concat(Enumerable.Repeat(new[] { "wait 5", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 36).SelectMany(x => x)).ToArray()).Skip(1)).ToArray());
+        int N(string s) => int.Parse(s.Replace(",", "").Replace("+", ""));
+        var end = Regex.Match(output, "\\[WidgetStrikeEnded\\]\\s+lblTitle: (\\w+)\\s+lblKills: \\d+\\s+lblDeaths: (\\d+)\\s+lblScore: ([\\d,]+)\\s+lblPrize: ([\\d,]+)(\\s+lblLeaguePrize: ([+\\d,]+))?");
+        // The kills table, our team (the player first) then theirs, as the last screen shows it.
+        int[] kills = Regex.Matches(output, "^lblName: .+\\s+lblScore: (\\d+)", RegexOptions.Multiline).Cast<Match>().Select(m => N(m.Groups[1].Value)).Reverse().Take(8).Reverse().ToArray();
+
+        // The team whose pilots together reached ten kills won, and the match ended with that result.
+        Assert.True(end.Success, output);
+        Assert.Contains(end.Groups[1].Value, new[] { "Victory", "Defeat" });
+        Assert.Equal(10, kills.Skip(end.Groups[1].Value == "Victory" ? 0 : 4).Take(4).Sum());
+        // The end reached the account: score, prize less the paid respawns, and the match-making score by deaths.
+        var account = GameRun.Account(data);
+        int deaths = N(end.Groups[2].Value), paid = Regex.Matches(output, "lblRespawnPrice: ([\\d,]+)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\s+>")
+            .Cast<Match>().Sum(m => N(m.Groups[1].Value));
+        int gold = N(Regex.Match(output, "lblGold: ([\\d,]+)").Groups[1].Value);
+        Assert.Equal(N(end.Groups[3].Value), (int)account["trophy"]);
+        Assert.Equal(gold - paid + N(end.Groups[4].Value) + (end.Groups[6].Success ? N(end.Groups[6].Value) : 0), (int)account["gold"]);
+        Assert.Equal(deaths == 0 ? 1 : 0, (int)account["mm_score"]);
     }
 
     // Plays on a realtime server of the test's own (the start's realtime setting points at it), which stops as soon as

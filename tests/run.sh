@@ -8,6 +8,7 @@ runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tool
 set +e
 MONO_IOMAP=all mono "$runner" tests/bin/Debug/Tests.dll -parallel none | tee /tmp/xunit-out.txt
 rc=${PIPESTATUS[0]}
+pkill -f "GameServer.exe --data /tmp/aircombat-test-" || true
 set -e
 sum=$(grep -E "Total: [0-9]+" /tmp/xunit-out.txt | tail -1)
 total=$(echo "$sum" | sed -E 's/.*Total: ([0-9]+).*/\1/')

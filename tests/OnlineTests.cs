@@ -52,7 +52,7 @@ public class OnlineTests
         string data = GameRun.NewPlayer();
         // Diving into the ground (or shot down), the pilot waits for the free respawn, then pays for the next ones.
         string output = GameRun.Play(data, Online(2, new[] { "steer 0 -5" }
-            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree" }, 45).SelectMany(x => x))
+            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree" }, 60).SelectMany(x => x))
             .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 40).SelectMany(x => x)).ToArray()));
 
         // The first death: 5 s for free, or 200 gold now; the free button is not there while counting.
@@ -78,7 +78,7 @@ public class OnlineTests
         // The match's end reached the game server, with the gold paid for respawns.
         var account = GameRun.Account(data);
         Assert.NotNull(account["trophy"]);
-        int paid = Regex.Matches(output, "lblRespawnPrice: ([\\d,]+)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\s+>")
+        int paid = Regex.Matches(output, "lblRespawnPrice: ([\\d,]+)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\r?\\n(?!!)")
             .Cast<Match>().Sum(m => int.Parse(m.Groups[1].Value.Replace(",", "")));
         Assert.Equal(gold - paid, (int)account["gold"]);
     }
@@ -101,7 +101,7 @@ public class OnlineTests
         Assert.Equal(10, kills.Skip(end.Groups[1].Value == "Victory" ? 0 : 4).Take(4).Sum());
         // The end reached the account: score, prize less the paid respawns, and the match-making score by deaths.
         var account = GameRun.Account(data);
-        int deaths = N(end.Groups[2].Value), paid = Regex.Matches(output, "lblRespawnPrice: ([\\d,]+)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\s+>")
+        int deaths = N(end.Groups[2].Value), paid = Regex.Matches(output, "lblRespawnPrice: ([\\d,]+)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\r?\\n(?!!)")
             .Cast<Match>().Sum(m => N(m.Groups[1].Value));
         int gold = N(Regex.Match(output, "lblGold: ([\\d,]+)").Groups[1].Value);
         Assert.Equal(N(end.Groups[3].Value), (int)account["trophy"]);

@@ -57,10 +57,7 @@ public class FightTests
     {
         string data = GameRun.NewPlayer();
         // The best wave so far, set by an operator as a later update the next start applies.
-        string id = ((JProperty)GameRun.Account(data).Parent).Name;
-        using (var web = new WebClient())
-            web.UploadString("http://127.0.0.1/api/aircombat/client_id/" + id + "?p=1", "PUT",
-                new JObject { ["later_set"] = new JObject { ["wave"] = "int$9" }.ToString() }.ToString());
+        GameRun.Operator(data, new JObject { ["later_set"] = new JObject { ["wave"] = "int$9" }.ToString() }.ToString());
         var s = Screens(GameRun.Play(data, Sortie("wait 3", "screen")));
         Assert.Contains("lblWaves: Wave 10", s[1]);
         Assert.Contains("lblName: Kestrel", s[1]);

@@ -116,4 +116,12 @@ public static class GameRun
         prefs["ClientData"] = Cipher.Encrypt(client.ToString());
         File.WriteAllText(file, prefs.ToString());
     }
+
+    // What an operator sets on a player's account through the server (the account update the server merges).
+    public static void Operator(string data, string json)
+    {
+        string id = ((JProperty)Account(data).Parent).Name;
+        using (var web = new System.Net.WebClient())
+            web.UploadString("http://127.0.0.1/api/aircombat/client_id/" + id + "?p=1", "PUT", json);
+    }
 }

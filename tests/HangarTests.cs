@@ -17,14 +17,6 @@ public class HangarTests
     // The printed screens, one per "screen" command.
     static string[] Screens(string output) => output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
 
-    // What an operator sets on a player's account through the server (the account update the server merges).
-    static void Operator(string data, string json)
-    {
-        string id = ((JProperty)GameRun.Account(data).Parent).Name;
-        using (var web = new WebClient())
-            web.UploadString("http://127.0.0.1/api/aircombat/client_id/" + id + "?p=1", "PUT", json);
-    }
-
     // Home, an endless sortie started, left from the pause menu, and the results screen's way back to the hangar.
     static readonly string[] RoundTrip = { "wait 8", "back", "wait 1", "back", "wait 1", "tap WidgetHome/btnStartMissionOrBuyFighter",
         "wait 1", "tap operationButtons1/BtnMain", "wait 1.5", "tap MissionButtons0", "wait 1", "tap WidgetEndlessInfo/btnStartMission",
@@ -86,12 +78,12 @@ public class HangarTests
     public void LaterGoldShowsInTopBarAndALockedAccountGetsTheLockedMessage()
     {
         string data = GameRun.NewPlayer();
-        Operator(data, "{\"later_add\":\"{\\\"gold\\\":\\\"int$777\\\"}\"}");
+        GameRun.Operator(data, "{\"later_add\":\"{\\\"gold\\\":\\\"int$777\\\"}\"}");
         string first = Screens(GameRun.Play(data, "wait 8", "screen"))[0];
         Assert.Contains("lblGold: 5,977", first);
         Assert.Equal(5977, (int)GameRun.Account(data)["gold"]);
 
-        Operator(data, "{\"locked\":true,\"later_add\":\"{\\\"gold\\\":\\\"int$1000\\\"}\"}");
+        GameRun.Operator(data, "{\"locked\":true,\"later_add\":\"{\\\"gold\\\":\\\"int$1000\\\"}\"}");
         string output = GameRun.Play(data, "wait 8", "screen");
         string id = ((JProperty)GameRun.Account(data).Parent).Name;
         Assert.Contains("showExitMessage(" + id + ", Your account is locked. Contact support., OK)", output);
@@ -114,7 +106,7 @@ public class HangarTests
     {
         // The server sets 300 trophies (Gold league) at the first arrival; the next arrival notices the change.
         string data = GameRun.NewPlayer();
-        Operator(data, "{\"later_set\":\"{\\\"score\\\":\\\"int$300\\\"}\"}");
+        GameRun.Operator(data, "{\"later_set\":\"{\\\"score\\\":\\\"int$300\\\"}\"}");
         var s = Screens(GameRun.Play(data, RoundTrip));
         Assert.Contains("[WidgetRankUp]\n  lblLeaguePrize: 700\n  lblLeagueName: Gold", s[2]);
     }

@@ -63,7 +63,8 @@ public abstract class AIForce : Instrument
     }
 
     /// <summary>
-    /// The nearest living unit of another team within range: the player or an AI aircraft.
+    /// The nearest living unit of another team within range: the player or an AI aircraft, and for
+    /// an aircraft also a unit on the ground or the sea (the fleets of a naval battle).
     /// </summary>
     protected Instrument NearestEnemy(float range)
     {
@@ -72,6 +73,9 @@ public abstract class AIForce : Instrument
         Consider(Player.Me, ref best, ref bestSqr);
         foreach (AIAirForce ai in MissionManager.Me.AIAirForces)
             Consider(ai, ref best, ref bestSqr);
+        if (Kind == FORCE_KIND.Air)
+            foreach (AIGroundForce ground in MissionManager.Me.AIGroundForces)
+                Consider(ground, ref best, ref bestSqr);
         return best;
     }
 

@@ -2,8 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // Online matches (J35, J39, J40): the realtime stand-in makes the match, players fly, shoot, die and respawn.
@@ -107,18 +110,90 @@ public class OnlineTests
         Assert.Equal(deaths == 0 ? 1 : 0, (int)account["mm_score"]);
     }
 
-    // Plays on a realtime server of the test's own (the start's realtime setting points at it), which stops once the
-    // battle is on.
-    static string PlayAndLoseServer(string data, params string[] commands)
+    [Fact]
+    public void InTheNavalStrikeTheFirstFleetSunkEndsTheMatch()
     {
-        int port = 20000 + new Random().Next(10000);
+        string data = GameRun.NewPlayer();
+        // The naval strike wants the Hawk: bought first. The pilot then flies on and respawns for free while the fleets
+        // fight; the game is closed after the screen that shows the match ended.
+        bool ended = false;
+        var screens = GameRun.PlayWith(data, "", (line, game) => { ended |= line == "[WidgetStrikeEnded]"; if (ended && line.StartsWith("> ")) { ended = false; game.Kill(); } },
+            new[] { "wait 8", "back", "wait 1", "back", "wait 1", "tap WidgetHome/btnNextFighter", "tap WidgetHome/btnStartMissionOrBuyFighter",
+                "wait 4", "back", "wait 1", "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 1", "tap operationButtons4/BtnMain", "wait 15" }
+            .Concat(Enumerable.Repeat(new[] { "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree", "wait 10" }, 60).SelectMany(x => x)).ToArray())
+            .Split(new[] { "> screen" }, StringSplitOptions.None);
+        // Both fleets whole at the start.
+        Assert.Contains("lblOurNavyPrc: 100%\n  lblOppNavyPrc: 100%", screens.First(x => x.Contains("lblOurNavyPrc")).Replace("\r", ""));
+        // The bots sank one fleet, ship by ship, and only that ends this match.
+        Assert.Matches("\\[WidgetStrikeEnded\\]\\s+lblTitle: (Victory|Defeat)", screens.Last());
+    }
+
+    [Fact]
+    public void ShotsReachTheOtherPlayerAndTheOtherPlayersShotsShootTheGameDown()
+    {
+        string data = GameRun.NewPlayer();
+        var server = RealtimeServer(out int port);
+        var shotsFromGame = new System.Collections.Generic.List<JObject>();
+        string output;
+        // The other player on the wire, as the other game speaks it: it asks for the same match once the game has asked,
+        // starts the match if it hosts, and answers each of the game's positions by flying just above it and firing
+        // its gun at it.
+        using (var peer = new TcpClient("127.0.0.1", port))
+        {
+            var writer = new StreamWriter(peer.GetStream()) { AutoFlush = true };
+            void Send(string ev, JObject d) { lock (writer) writer.WriteLine(new JObject { ["ev"] = ev, ["data"] = d }.ToString(Formatting.None)); }
+            var listen = Task.Run(() =>
+            {
+                var reader = new StreamReader(peer.GetStream());
+                for (string line; (line = reader.ReadLine()) != null;)
+                {
+                    var msg = JObject.Parse(line);
+                    var d = (JObject)msg["data"];
+                    if ((string)msg["ev"] == "requestMatch" && (string)d["host"] == "other")
+                        Send("startMatch", new JObject { ["match"] = d["matchId"], ["operation"] = "2", ["lvlNo"] = "0", ["playersData"] = d["playersData"] });
+                    else if ((string)msg["ev"] == "pos" && (string)d["id"] != "other")
+                    {
+                        var xyz = ((string)d["xyz"]).Split(',').Select(float.Parse).ToArray();
+                        Send("pos", new JObject { ["id"] = "other", ["match"] = d["match"], ["xyz"] = $"{xyz[0]},{xyz[1] + 30},{xyz[2]}" });
+                        Send("shot", new JObject { ["id"] = "other", ["match"] = d["match"], ["slot"] = "1", ["target"] = d["id"] });
+                    }
+                    else if ((string)msg["ev"] == "shot")
+                        lock (shotsFromGame) shotsFromGame.Add(d);
+                }
+            });
+            output = GameRun.PlayWith(data, $"--realtime ws://127.0.0.1:{port}/socket.io/", (line, game) =>
+            {
+                if (line == "> tap operationButtons2/BtnMain")
+                    Send("requestMatch", new JObject { ["game"] = "aircombat", ["operation"] = "2", ["id"] = "other", ["timeout"] = "5",
+                        ["playerData"] = "{'id':'other','name':'Other','league':0,'fighter':0,'slot1':0,'slot2':5,'slot3':10}" });
+            }, Online(2, Enumerable.Repeat(new[] { "wait 1", "press WidgetStrike/btnGun", "screen" }, 30).SelectMany(x => x).ToArray()));
+        }
+        server.Kill();
+
+        // The other player's gun, fired on the game's screen by its copy, shot the game's pilot down.
+        Assert.Matches("lblKiller: Other\\s+lblKilled: " + Name(output) + "\\s", output);
+        // The game's gun shots reached the other player.
+        lock (shotsFromGame) Assert.Contains(shotsFromGame, d => (string)d["slot"] == "1" && (string)d["id"] != "other");
+    }
+
+    // A realtime server of the test's own, which the start's realtime setting points at.
+    static Process RealtimeServer(out int port)
+    {
+        port = 20000 + new Random().Next(10000);
         var server = GameRun.Mono($"stubs/GameServer/bin/Debug/GameServer.exe --data {GameRun.NewFolder()} " +
             $"--files src/Resources --http-port {port + 10000} --rt-port {port} --cipher {GameRun.Password}");
         server.StandardOutput.ReadLine();
         server.StandardOutput.ReadLine();
+        return server;
+    }
+
+    // Plays on a realtime server of the test's own, which stops once the battle is on.
+    static string PlayAndLoseServer(string data, params string[] commands)
+    {
+        var server = RealtimeServer(out int port);
         // The game counts the link as lost only once the server has echoed its position: five prints into the battle.
         int battle = 0;
-        string output = GameRun.PlayWith(data, $"--realtime ws://127.0.0.1:{port}/socket.io/", line =>
+        string output = GameRun.PlayWith(data, $"--realtime ws://127.0.0.1:{port}/socket.io/", (line, game) =>
         {
             if (line == "[WidgetStrike]" && ++battle == 5 && !server.HasExited) server.Kill();
         }, commands);

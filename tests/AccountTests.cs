@@ -6,7 +6,6 @@ using Xunit;
 public class AccountTests
 {
     // The screen prints of one run, in order.
-    static string[] Screens(string output) => output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
 
     static int Gold(string screen) => int.Parse(Regex.Match(screen, @"\nlblGold: ([\d,]+)").Groups[1].Value.Replace(",", ""));
 
@@ -15,7 +14,7 @@ public class AccountTests
     {
         string data = GameRun.NewPlayer();
         string old = (string)GameRun.Account(data)["name"];
-        var s = Screens(GameRun.Play(data, "wait 8", "tap GUITop/btnProfile", "tap WidgetSetting/btnChangeName", "wait 1",
+        var s = GameRun.Screens(GameRun.Play(data, "wait 8", "tap GUITop/btnProfile", "tap WidgetSetting/btnChangeName", "wait 1",
             "type WidgetChangeName/txtInput", "tap WidgetChangeName/btnOK", "wait 1", "screen",
             "type WidgetChangeName/txtInput Ace:Pilot#7", "tap WidgetChangeName/btnOK", "wait 1",
             "tap WidgetSetting/btnAvatar", "tap SampleSmallAvatar(Clone)", "wait 2", "screen"));
@@ -36,7 +35,7 @@ public class AccountTests
         string first = GameRun.NewPlayer(), second = GameRun.NewPlayer();
         var account = GameRun.Account(first);
         string code = (string)account["client_un"];
-        var s = Screens(GameRun.Play(second, "wait 8", "tap GUITop/btnProfile", "tap WidgetSetting/btnSaveRestore",
+        var s = GameRun.Screens(GameRun.Play(second, "wait 8", "tap GUITop/btnProfile", "tap WidgetSetting/btnSaveRestore",
             "type WidgetSetting/lblUserIDRestore " + code.Split('-')[0] + "-1", "tap WidgetSetting/btnManualRecovery", "wait 0.5", "screen", "wait 2",
             "type WidgetSetting/lblUserIDRestore " + code.ToUpper(), "tap WidgetSetting/btnManualRecovery", "wait 1", "screen"));
         Assert.Contains("lblMainText: This backup ID or password is not correct.", s[0]);
@@ -52,7 +51,7 @@ public class AccountTests
     public void GiftCodeAddsGoldOnceWrongAndUsedCodesToast()
     {
         string data = GameRun.NewPlayer();
-        var s = Screens(GameRun.Play(data, "wait 8", "tap WidgetGiftCodePopup/btnRedeem", "wait 1",
+        var s = GameRun.Screens(GameRun.Play(data, "wait 8", "tap WidgetGiftCodePopup/btnRedeem", "wait 1",
             "type WidgetGiftCode/lblInput nogift", "tap WidgetGiftCode/btnRedeem", "wait 0.3", "screen", "wait 2",
             "type WidgetGiftCode/lblInput SkyGift ", "tap WidgetGiftCode/btnRedeem", "wait 0.3", "screen", "wait 2", "screen",
             "tap GUITop/btnProfile", "tap WidgetSetting/btnGiftCode", "wait 1",
@@ -75,7 +74,7 @@ public class AccountTests
         string mine = ((string)GameRun.Account(data)["client_un"]).Split('-')[0];
         string[] redeem(string code) => new[] { "tap WidgetSetting/btnInviteFriend", "wait 1", "type WidgetInviteCode/lblInput " + code,
             "tap WidgetInviteCode/btnRedeem", "wait 0.5", "screen", "wait 2" };
-        var s = Screens(GameRun.Play(data, new[] { "wait 8", "tap GUITop/btnProfile", "tap WidgetSetting/btnInviteFriend", "wait 1", "screen", "back", "wait 1" }
+        var s = GameRun.Screens(GameRun.Play(data, new[] { "wait 8", "tap GUITop/btnProfile", "tap WidgetSetting/btnInviteFriend", "wait 1", "screen", "back", "wait 1" }
             .Concat(redeem("zzzzzzz")).Concat(redeem(mine)).Concat(redeem(theirs.ToUpper())).Concat(redeem(theirs)).Concat(new[] { "screen" }).ToArray()));
         Assert.Contains("lblMyCode: " + mine.ToUpper(), s[0]);
         Assert.Contains("lblMainText: This invite code is not valid.", s[1]);
@@ -97,7 +96,7 @@ public class AccountTests
     public void RankingsListServerAccountsWithMyRank()
     {
         string data = GameRun.NewPlayer();
-        var s = Screens(GameRun.Play(data, "wait 8", "tap WidgetHome/btnLeaderBoard", "wait 2", "screen",
+        var s = GameRun.Screens(GameRun.Play(data, "wait 8", "tap WidgetHome/btnLeaderBoard", "wait 2", "screen",
             "tap WidgetRanking/btnTopWaves", "wait 2", "screen"));
         string me = (string)GameRun.Account(data)["name"];
         foreach (var (screen, label) in new[] { (s[0], "lblMyRankScore"), (s[1], "lblMyRankWave") })

@@ -15,17 +15,15 @@ public class FightTests
     static string[] Sortie(params string[] then) =>
         ToMap.Concat(new[] { "tap MissionButtons0", "wait 1", "tap WidgetEndlessInfo/btnStartMission", "wait 12" }).Concat(then).ToArray();
 
-    static string[] Screens(string output) => output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
 
     static int Number(string screen, string label) => int.Parse(Regex.Match(screen, label + @": ([\d,]+)").Groups[1].Value.Replace(",", ""));
 
-    static string[] Repeat(int n, params string[] commands) => Enumerable.Repeat(commands, n).SelectMany(c => c).ToArray();
 
     // An endless sortie with the gun held and wingmen called, then left from the pause menu (J38, J43).
     static readonly Lazy<(string data, string[] screens)> GunRun = new Lazy<(string, string[])>(() =>
     {
         string data = GameRun.NewPlayer();
-        return (data, Screens(GameRun.Play(data, Sortie(new[] { "press btnGun", "press btnSupport" }.Concat(Repeat(8, "wait 5", "screen"))
+        return (data, GameRun.Screens(GameRun.Play(data, Sortie(new[] { "press btnGun", "press btnSupport" }.Concat(GameRun.Repeat(8, "wait 5", "screen"))
             .Concat(new[] { "release btnGun", "release btnSupport", "back", "wait 1", "tap WidgetPause/btnExit", "wait 12", "screen" }).ToArray()))));
     });
 
@@ -37,7 +35,7 @@ public class FightTests
             "tap MissionButtons6", "wait 1", "tap WidgetEndlessInfo/btnStartMission", "tap WidgetEndlessInfo/btnUnlockSooner", "wait 0.5", "screen",
             "back", "wait 1", "tap MissionButtons1", "wait 1", "tap WidgetEndlessInfo/btnUnlockSooner", "wait 1", "screen",
             "tap WidgetEndlessInfo/btnStartMission", "wait 25", "screen" }).ToArray());
-        var s = Screens(output);
+        var s = GameRun.Screens(output);
         int gold = Number(s[0], "lblGold");
         // Open Sea (15,000 gold) is locked: no start, and the unlock is refused.
         Assert.Contains("! tap WidgetEndlessInfo/btnStartMission: not on screen", output);
@@ -58,7 +56,7 @@ public class FightTests
         string data = GameRun.NewPlayer();
         // The best wave so far, set by an operator as a later update the next start applies.
         GameRun.Operator(data, new JObject { ["later_set"] = new JObject { ["wave"] = "int$9" }.ToString() }.ToString());
-        var s = Screens(GameRun.Play(data, Sortie("wait 3", "screen")));
+        var s = GameRun.Screens(GameRun.Play(data, Sortie("wait 3", "screen")));
         Assert.Contains("lblWaves: Wave 10", s[1]);
         Assert.Contains("lblName: Kestrel", s[1]);
         Assert.Contains("lblName: Hawk", s[1]);
@@ -95,9 +93,9 @@ public class FightTests
     [Fact]
     public void SteeringFiringAndFlaresWorkAndTheMissileAlertShows()
     {
-        var s = Screens(GameRun.Play(GameRun.NewPlayer(), Sortie(new[] { "screen", "steer 0 3", "wait 3", "steer 0 0", "screen",
+        var s = GameRun.Screens(GameRun.Play(GameRun.NewPlayer(), Sortie(new[] { "screen", "steer 0 3", "wait 3", "steer 0 0", "screen",
             "press btnGun", "wait 2", "release btnGun", "press btnMissile", "wait 2", "release btnMissile", "screen", "press btnAntiMissile" }
-            .Concat(Repeat(76, "wait 0.5", "screen")).ToArray())));
+            .Concat(GameRun.Repeat(76, "wait 0.5", "screen")).ToArray())));
         Assert.Contains("lblSpeed: 180", s[1]);
         Assert.Contains("lblHealth: 1,000", s[1]);
         Assert.True(Number(s[2], "lblAltitude") > Number(s[1], "lblAltitude") + 20);
@@ -115,7 +113,7 @@ public class FightTests
     public void DivingIntoTheGroundWarnsOfLowAltitudeAndEndsInDefeat()
     {
         string data = GameRun.NewPlayer();
-        var s = Screens(GameRun.Play(data, Sortie(new[] { "steer 0 -10" }.Concat(Repeat(50, "wait 0.5", "screen")).ToArray())));
+        var s = GameRun.Screens(GameRun.Play(data, Sortie(new[] { "steer 0 -10" }.Concat(GameRun.Repeat(50, "wait 0.5", "screen")).ToArray())));
         Assert.Contains(s, x => x.Contains("lblAlert: Low altitude"));
         Assert.Contains("[WidgetStrikeEnded]\n  lblTitle: Defeat", s.Last());
         Assert.Equal(0, (int)GameRun.Account(data)["wave"]);

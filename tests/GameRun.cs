@@ -75,6 +75,12 @@ public static class GameRun
         return output.ToString();
     }
 
+    // The screen prints of a run's output, each from its "> screen" on.
+    public static string[] Screens(string output) => output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
+
+    // The commands n times over.
+    public static string[] Repeat(int n, params string[] commands) => Enumerable.Repeat(commands, n).SelectMany(c => c).ToArray();
+
     // A new player's first start (the tutorial) and second start, which ends on the hangar's Home screen.
     public static string NewPlayer()
     {

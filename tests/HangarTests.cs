@@ -15,7 +15,6 @@ public class HangarTests
     });
 
     // The printed screens, one per "screen" command.
-    static string[] Screens(string output) => output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
 
     // Home, an endless sortie started, left from the pause menu, and the results screen's way back to the hangar.
     static readonly string[] RoundTrip = { "wait 8", "back", "wait 1", "back", "wait 1", "tap WidgetHome/btnStartMissionOrBuyFighter",
@@ -27,7 +26,7 @@ public class HangarTests
     public void HomeShowsFighterStatsSlotsTimersAndTopBar()
     {
         var account = GameRun.Account(Home.Value.data);
-        string home = Screens(Home.Value.output)[0];
+        string home = GameRun.Screens(Home.Value.output)[0];
         Assert.Contains("lblPlayerName: " + (string)account["name"], home);
         Assert.Contains(string.Format("lblGold: {0:N0}", (int)account["gold"]), home);
         Assert.Contains("lblPlayerLevel: 0", home);
@@ -48,7 +47,7 @@ public class HangarTests
     [Fact]
     public void BrowsingFightersWrapsAndATapOpensTheFreeCamera()
     {
-        var s = Screens(GameRun.Play(Home.Value.data, "wait 8", "tap WidgetHome/btnNextFighter", "wait 1.2", "screen",
+        var s = GameRun.Screens(GameRun.Play(Home.Value.data, "wait 8", "tap WidgetHome/btnNextFighter", "wait 1.2", "screen",
             "tap WidgetHome/btnPrevFighter", "tap WidgetHome/btnPrevFighter", "wait 1.2", "screen",
             "press GUIFreeTouch", "release GUIFreeTouch", "wait 0.5", "screen", "press GUIFreeTouch", "release GUIFreeTouch", "wait 0.5", "screen"));
         Assert.Contains("lblFighterName: Hawk\n  lblSpeed: 195\n  lblHealth: 1,600", s[0]);
@@ -67,7 +66,7 @@ public class HangarTests
         // The first back closes the gift popup, the second is Back on Home.
         string output = GameRun.Play(Home.Value.data, "wait 8", "back", "wait 1", "back", "wait 1", "screen",
             "tap WidgetExit/btnExit", "wait 3", "screen");
-        var s = Screens(output);
+        var s = GameRun.Screens(output);
         Assert.Contains("[WidgetHome]", s[0]);
         Assert.Contains("[WidgetExit]", s[0]);
         Assert.Contains("Application.Quit", s[0]);
@@ -79,7 +78,7 @@ public class HangarTests
     {
         string data = GameRun.NewPlayer();
         GameRun.Operator(data, "{\"later_add\":\"{\\\"gold\\\":\\\"int$777\\\"}\"}");
-        string first = Screens(GameRun.Play(data, "wait 8", "screen"))[0];
+        string first = GameRun.Screens(GameRun.Play(data, "wait 8", "screen"))[0];
         Assert.Contains("lblGold: 5,977", first);
         Assert.Equal(5977, (int)GameRun.Account(data)["gold"]);
 
@@ -87,13 +86,13 @@ public class HangarTests
         string output = GameRun.Play(data, "wait 8", "screen");
         string id = ((JProperty)GameRun.Account(data).Parent).Name;
         Assert.Contains("showExitMessage(" + id + ", Your account is locked. Contact support., OK)", output);
-        Assert.Contains("lblGold: 5,977", Screens(output)[0]);
+        Assert.Contains("lblGold: 5,977", GameRun.Screens(output)[0]);
     }
 
     [Fact]
     public void LoadingScreenShowsOnTheWayToAMissionAndBack()
     {
-        var s = Screens(GameRun.Play(GameRun.NewPlayer(), RoundTrip));
+        var s = GameRun.Screens(GameRun.Play(GameRun.NewPlayer(), RoundTrip));
         Assert.Contains("[WidgetLoadScene]", s[0]);
         Assert.Contains("lblTipOfTheDay", s[0]);
         Assert.Contains("[WidgetLoadScene]", s[1]);
@@ -107,7 +106,7 @@ public class HangarTests
         // The server sets 300 trophies (Gold league) at the first arrival; the next arrival notices the change.
         string data = GameRun.NewPlayer();
         GameRun.Operator(data, "{\"later_set\":\"{\\\"score\\\":\\\"int$300\\\"}\"}");
-        var s = Screens(GameRun.Play(data, RoundTrip));
+        var s = GameRun.Screens(GameRun.Play(data, RoundTrip));
         Assert.Contains("[WidgetRankUp]\n  lblLeaguePrize: 700\n  lblLeagueName: Gold", s[2]);
     }
 }

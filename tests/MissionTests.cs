@@ -8,7 +8,6 @@ public class MissionTests
     const string Msg = "tap WidgetStrike/MissionIncomingMessage";
 
     // The screen prints of a run, one per "screen" command.
-    static string[] Screens(string output) => output.Split(new[] { "> screen" }, System.StringSplitOptions.None).Skip(1).ToArray();
 
     // A new player's second start: closes the first-arrival popups on Home, opens endless mission 0.
     static readonly string[] ToEndless = { "wait 8", "back", "wait 0.5", "back", "wait 0.5", "tap WidgetHome/btnStartMissionOrBuyFighter",
@@ -18,7 +17,7 @@ public class MissionTests
     public void TutorialShowsMessagesSpawnsEnemyAsksNameAndEndsInVictory()
     {
         string data = GameRun.NewFolder();
-        var s = Screens(GameRun.Play(data, "wait 10", "screen", "wait 16", "screen", Msg, "wait 0.5", Msg,
+        var s = GameRun.Screens(GameRun.Play(data, "wait 10", "screen", "wait 16", "screen", Msg, "wait 0.5", Msg,
             "steer 3 3", "wait 0.5", "steer 0 0", "wait 2", Msg, "wait 0.5", Msg, "wait 0.5", Msg, "wait 2", "screen",
             Msg, "wait 2", "press WidgetStrike/btnMissile", "wait 0.2", "release WidgetStrike/btnMissile",
             "press WidgetStrike/btnGun", "wait 4", "release WidgetStrike/btnGun", "wait 8", Msg, "wait 0.5", "screen",
@@ -41,7 +40,7 @@ public class MissionTests
     public void CareerSelectOpensEmptyAndBackReturnsHome()
     {
         string data = GameRun.NewPlayer();
-        var s = Screens(GameRun.Play(data, ToEndless.Take(7).Concat(new[] { "tap operationButtons0/BtnMain", "wait 1", "screen",
+        var s = GameRun.Screens(GameRun.Play(data, ToEndless.Take(7).Concat(new[] { "tap operationButtons0/BtnMain", "wait 1", "screen",
             "back", "wait 1", "screen" }).ToArray()));
         Assert.Matches(@"\[WidgetCareerSelectMission\]\r?\n(\S|$)", s[0]);
         Assert.DoesNotContain("[WidgetHome]", s[0]);
@@ -52,7 +51,7 @@ public class MissionTests
     public void MissionIntroTypesOperationThenStrikeScreen()
     {
         string data = GameRun.NewPlayer();
-        var s = Screens(GameRun.Play(data, ToEndless.Concat(new[] { "wait 7", "screen", "wait 8", "screen" }).ToArray()));
+        var s = GameRun.Screens(GameRun.Play(data, ToEndless.Concat(new[] { "wait 7", "screen", "wait 8", "screen" }).ToArray()));
         Assert.Contains("[WidgetStrikeBegin]", s[0]);
         Assert.Contains("lblMainText: Endless War", s[0]);
         Assert.DoesNotContain("[WidgetStrike]", s[0]);
@@ -65,7 +64,7 @@ public class MissionTests
     public void PauseStopsTimeResumeGoesOnAndExitReachesHangar()
     {
         string data = GameRun.NewFolder();
-        var s = Screens(GameRun.Play(data, "wait 26", Msg, "wait 0.5", Msg, "steer 0 30", "wait 1", "steer 0 0",
+        var s = GameRun.Screens(GameRun.Play(data, "wait 26", Msg, "wait 0.5", Msg, "steer 0 30", "wait 1", "steer 0 0",
             "back", "wait 0.5", "screen", "wait 2", "screen", "tap WidgetPause/btnResume", "wait 1", "screen",
             "back", "wait 0.5", "tap WidgetPause/btnExit", "wait 10", "screen", "tap WidgetStrikeEnded/btnToHangar", "wait 8", "screen"));
         string Alt(string screen) => Regex.Match(screen, @"lblAltitude: (\S+)").Groups[1].Value;
@@ -83,7 +82,7 @@ public class MissionTests
     {
         string data = GameRun.NewPlayer();
         string[] all = { "sldTurret", "sldMissile1", "sldMissile2", "sldSupport", "sldAntiMissile" };
-        var s = Screens(GameRun.Play(data, ToEndless.Concat(new[] { "wait 14", "tap WidgetStrike/btnPaused", "wait 0.5",
+        var s = GameRun.Screens(GameRun.Play(data, ToEndless.Concat(new[] { "wait 14", "tap WidgetStrike/btnPaused", "wait 0.5",
             "tap WidgetPause/btnBuyAmmo", "wait 0.5" }).Concat(all.Select(n => $"slide WidgetPauseAmmo/{n} 1"))
             .Concat(new[] { "screen", "tap WidgetPauseAmmo/btnBuyAmmo", "wait 1", "screen", "back", "wait 1" })
             .Concat(all.Skip(2).Select(n => $"slide WidgetPauseAmmo/{n} 0"))

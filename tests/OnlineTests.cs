@@ -19,7 +19,7 @@ public class OnlineTests
     static string Name(string output) => Regex.Match(output, "lblMyName: (.+)").Groups[1].Value.Trim();
 
     // A screen print every second for the given seconds.
-    static string[] Screens(int seconds) => Enumerable.Repeat(new[] { "screen", "wait 1" }, seconds).SelectMany(x => x).ToArray();
+    static string[] Screens(int seconds) => GameRun.Repeat(seconds, "screen", "wait 1");
 
     // The distances the fighting HUD shows to the named pilot, one for each screen print in the battle.
     static int[] Distances(string output, string name) => output.Split(new[] { "> screen" }, StringSplitOptions.None)
@@ -33,7 +33,7 @@ public class OnlineTests
         // A fires gun and missiles from the time the two fly at each other (and pays to fly on when shot down); B only flies.
         var a = Task.Run(() => GameRun.Play(players[0], Online(2, new[] { "wait 10" }.Concat(Screens(6))
             .Concat(new[] { "press WidgetStrike/btnMissile", "press WidgetStrike/btnGun" })
-            .Concat(Enumerable.Repeat(new[] { "wait 1", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 34).SelectMany(x => x)).ToArray())));
+            .Concat(GameRun.Repeat(34, "wait 1", "tap WidgetWaiting4Spawn/btnSpawnedPaid")).ToArray())));
         var b = Task.Run(() => GameRun.Play(players[1], Online(2, new[] { "wait 10" }.Concat(Screens(40)).ToArray())));
         string outA = a.Result, outB = b.Result, nameA = Name(outA), nameB = Name(outB);
 
@@ -53,8 +53,8 @@ public class OnlineTests
         string data = GameRun.NewPlayer();
         // Diving into the ground (or shot down), the pilot waits for the free respawn, then pays for the next ones.
         string output = GameRun.Play(data, Online(2, new[] { "steer 0 -5" }
-            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree" }, 60).SelectMany(x => x))
-            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 40).SelectMany(x => x)).ToArray()));
+            .Concat(GameRun.Repeat(60, "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree"))
+            .Concat(GameRun.Repeat(40, "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid")).ToArray()));
 
         // The first death: 5 s for free, or 200 gold now; the free button is not there while counting.
         Assert.Matches("\\[WidgetWaiting4Spawn\\]\\s+lblRespawnPrice: 200\\s+lblRespawnTimer: 5", output);
@@ -70,7 +70,7 @@ public class OnlineTests
         string data = GameRun.NewPlayer();
         // Turning away from the enemy; shot down, the pilot pays to fly on (a respawn restarts the link's clock).
         string output = PlayAndLoseServer(data, new[] { "wait 12", "screen" }.Concat(Online(2, new[] { "steer 1 0" }
-            .Concat(Enumerable.Repeat(new[] { "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 70).SelectMany(x => x)).ToArray()).Skip(1)).ToArray());
+            .Concat(GameRun.Repeat(70, "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid")).ToArray()).Skip(1)).ToArray());
         // The gold Home shows (with the day's reward) before the match.
         int gold = int.Parse(Regex.Match(output, "lblGold: ([\\d,]+)").Groups[1].Value.Replace(",", ""));
 
@@ -90,7 +90,7 @@ public class OnlineTests
         string data = GameRun.NewPlayer();
         // Firing gun and missiles from the time the battle shows, paying to fly on when shot down.
         string output = GameRun.Play(data, new[] { "wait 12", "screen" }.Concat(Online(2, new[] { "wait 16", "press WidgetStrike/btnMissile", "press WidgetStrike/btnGun" }
-            .Concat(Enumerable.Repeat(new[] { "wait 5", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid" }, 36).SelectMany(x => x)).ToArray()).Skip(1)).ToArray());
+            .Concat(GameRun.Repeat(36, "wait 5", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid")).ToArray()).Skip(1)).ToArray());
         int N(string s) => int.Parse(s.Replace(",", "").Replace("+", ""));
         var end = Regex.Match(output, "\\[WidgetStrikeEnded\\]\\s+lblTitle: (\\w+)\\s+lblKills: \\d+\\s+lblDeaths: (\\d+)\\s+lblScore: ([\\d,]+)\\s+lblPrize: ([\\d,]+)(\\s+lblLeaguePrize: ([+\\d,]+))?");
         // The kills table, our team (the player first) then theirs, as the last screen shows it.
@@ -117,11 +117,10 @@ public class OnlineTests
         // The naval strike wants the Hawk: bought first. The pilot then flies on and respawns for free while the fleets
         // fight; the game is closed after the screen that shows the match ended.
         bool ended = false;
-        var screens = GameRun.PlayWith(data, "", (line, game) => { ended |= line == "[WidgetStrikeEnded]"; if (ended && line.StartsWith("> ")) { ended = false; game.Kill(); } },
+        var screens = GameRun.Screens(GameRun.PlayWith(data, "", (line, game) => { ended |= line == "[WidgetStrikeEnded]"; if (ended && line.StartsWith("> ")) { ended = false; game.Kill(); } },
             new[] { "wait 8", "back", "wait 1", "back", "wait 1", "tap WidgetHome/btnNextFighter", "tap WidgetHome/btnStartMissionOrBuyFighter",
                 "wait 4", "back", "wait 1", "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 1", "tap operationButtons4/BtnMain", "wait 15" }
-            .Concat(Enumerable.Repeat(new[] { "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree", "wait 10" }, 60).SelectMany(x => x)).ToArray())
-            .Split(new[] { "> screen" }, StringSplitOptions.None);
+            .Concat(GameRun.Repeat(60, "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree", "wait 10")).ToArray()));
         // Both fleets whole at the start.
         Assert.Contains("lblOurNavyPrc: 100%\n  lblOppNavyPrc: 100%", screens.First(x => x.Contains("lblOurNavyPrc")).Replace("\r", ""));
         // The bots sank one fleet, ship by ship, and only that ends this match.
@@ -166,7 +165,7 @@ public class OnlineTests
                 if (line == "> tap operationButtons2/BtnMain")
                     Send("requestMatch", new JObject { ["game"] = "aircombat", ["operation"] = "2", ["id"] = "other", ["timeout"] = "5",
                         ["playerData"] = "{'id':'other','name':'Other','league':0,'fighter':0,'slot1':0,'slot2':5,'slot3':10}" });
-            }, Online(2, Enumerable.Repeat(new[] { "wait 1", "press WidgetStrike/btnGun", "screen" }, 30).SelectMany(x => x).ToArray()));
+            }, Online(2, GameRun.Repeat(30, "wait 1", "press WidgetStrike/btnGun", "screen")));
         }
         server.Kill();
 

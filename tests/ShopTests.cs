@@ -10,7 +10,6 @@ using Xunit;
 // video and interstitial ads (J18, J19), our games (J26) and rate us (J27).
 public class ShopTests
 {
-    static string[] Screens(string output) => output.Split(new[] { "> screen" }, StringSplitOptions.None);
 
     static string After(string output, string command) => output.Substring(output.IndexOf("> " + command));
 
@@ -30,21 +29,21 @@ public class ShopTests
         int ads = AdsFinished("None");
         string video = GameRun.Home(data, "tap GUITop/btnEnergy", "wait 1", "screen", "tap WidgetFillEnergy/btnTapsell", "wait 4", "screen",
             "tap GUITop/btnEnergy", "wait 1", "screen");
-        var s = Screens(video);
-        Assert.Contains("lblEnergyRemainingTime:", s[1]);
-        Assert.Contains("[WidgetFillEnergy]\n  lblSpendAmount: 500", s[1].Replace("\r", ""));
+        var s = GameRun.Screens(video);
+        Assert.Contains("lblEnergyRemainingTime:", s[0]);
+        Assert.Contains("[WidgetFillEnergy]\n  lblSpendAmount: 500", s[0].Replace("\r", ""));
         Assert.Contains("UnityAds: show rewardedVideo: Finished", video);
-        Assert.DoesNotContain("lblEnergyRemainingTime:", s[2]);
-        Assert.Contains("lblGold: 5,200", s[2]);
-        Assert.DoesNotContain("[WidgetFillEnergy]", s[3]);
+        Assert.DoesNotContain("lblEnergyRemainingTime:", s[1]);
+        Assert.Contains("lblGold: 5,200", s[1]);
+        Assert.DoesNotContain("[WidgetFillEnergy]", s[2]);
         Assert.True(AdsFinished("None") > ads);
         Assert.InRange((int)GameRun.Account(data)["energy_time"], Now - 7200 - 60, Now - 7200 + 5);
 
         GameRun.SetClient(data, "energy_time", Now - 900 * 5);
         // The third start has only the gift code popup to close.
-        var gold = Screens(GameRun.Play(data, "wait 8", "back", "wait 1", "tap GUITop/btnEnergy", "wait 1", "tap WidgetFillEnergy/btnChargeAll", "wait 2", "screen"));
-        Assert.DoesNotContain("lblEnergyRemainingTime:", gold[1]);
-        Assert.Contains("lblGold: 4,700", gold[1]);
+        var gold = GameRun.Screens(GameRun.Play(data, "wait 8", "back", "wait 1", "tap GUITop/btnEnergy", "wait 1", "tap WidgetFillEnergy/btnChargeAll", "wait 2", "screen"));
+        Assert.DoesNotContain("lblEnergyRemainingTime:", gold[0]);
+        Assert.Contains("lblGold: 4,700", gold[0]);
         var account = GameRun.Account(data);
         Assert.Equal(4700, (int)account["gold"]);
         Assert.InRange((int)account["energy_time"], Now - 7200 - 60, Now - 7200 + 5);
@@ -57,7 +56,7 @@ public class ShopTests
         GameRun.SetClient(data, "energy_time", Now - 900 * 5);
         GameRun.SetClient(data, "gold", 100);
         string run = GameRun.Home(data, "tap GUITop/btnEnergy", "wait 1", "tap WidgetFillEnergy/btnChargeAll", "wait 0.5", "screen");
-        string s = Screens(run).Last();
+        string s = GameRun.Screens(run).Last();
         Assert.Contains("lblMainText: Not enough gold.", s);
         Assert.DoesNotContain("[WidgetFillEnergy]", s);
         Assert.Contains("lblEnergyRemainingTime:", s);
@@ -91,16 +90,16 @@ public class ShopTests
         string run = GameRun.Home(data, "tap WidgetHome/btnSpecialPrize", "wait 1", "screen", "tap WidgetWheelOfFortune/BtnMain", "wait 1",
             "tap WidgetWheelOfFortune/BtnMain", "wait 12", "screen", "tap WidgetWheelOfFortune/BtnMain", "wait 1", "screen",
             "tap WidgetHome/btnSpecialPrize", "wait 1", "tap WidgetWheelOfFortune/BtnMain", "wait 1", "screen");
-        var s = Screens(run);
-        Assert.Contains("lblValue0: 100\n  lblValue1: 200\n  lblValue2: 250\n  lblValue3: 4", s[1].Replace("\r", ""));
+        var s = GameRun.Screens(run);
+        Assert.Contains("lblValue0: 100\n  lblValue1: 200\n  lblValue2: 250\n  lblValue3: 4", s[0].Replace("\r", ""));
         Assert.Contains("Firebase event vid_finish_SpinWheel", run);
         // The first spin stops on segment 3: four rounds of missile 5, the second slot's weapon.
-        Assert.Contains("lblAmount: 1,000\n  lblAmount: 24", s[2].Replace("\r", ""));
-        Assert.Contains("[WidgetWheelOfFortune]", s[2]);
-        Assert.DoesNotContain("[WidgetWheelOfFortune]", s[3]);
+        Assert.Contains("lblAmount: 1,000\n  lblAmount: 24", s[1].Replace("\r", ""));
+        Assert.Contains("[WidgetWheelOfFortune]", s[1]);
+        Assert.DoesNotContain("[WidgetWheelOfFortune]", s[2]);
         // Within the interval the wheel only says to come back: no video, no prize.
         Assert.Single(run.Split(new[] { "vid_req_SpinWheel=" }, StringSplitOptions.None).Skip(1));
-        Assert.DoesNotContain("[WidgetWheelOfFortune]", s[4]);
+        Assert.DoesNotContain("[WidgetWheelOfFortune]", s[3]);
         Assert.StartsWith("A1000,U1;;;;;A24,U1;", (string)GameRun.Account(data)["missiles_data"]);
     }
 
@@ -110,16 +109,16 @@ public class ShopTests
         string data = GameRun.NewPlayer();
         string run = GameRun.Home(data, "tap GUITop/btnPlus", "wait 1", "screen", "tap WidgetShop/btnBuyGoldSmall", "wait 0.5", "screen", "wait 1",
             "tap WidgetHome/btnSpecialSuggest", "wait 1", "tap WidgetShop/btnBuyFighter1", "wait 1", "screen");
-        var s = Screens(run);
-        Assert.Contains("lblGoldPrices0: $0.99", s[1]);
-        Assert.Contains("lblGoldAmounts6: 160,000", s[1]);
-        Assert.Contains("lblPackPrices0: $1.99", s[1]);
-        Assert.Contains("lblPackPrices5: $99.99", s[1]);
+        var s = GameRun.Screens(run);
+        Assert.Contains("lblGoldPrices0: $0.99", s[0]);
+        Assert.Contains("lblGoldAmounts6: 160,000", s[0]);
+        Assert.Contains("lblPackPrices0: $1.99", s[0]);
+        Assert.Contains("lblPackPrices5: $99.99", s[0]);
         Assert.Contains("Call launchPurchaseFlow(ac_g1_small, Gold,0)", run);
-        Assert.Contains("lblMainText: Something went wrong. Try again.", s[2]);
-        Assert.DoesNotContain("[WidgetShop]", s[2]);
+        Assert.Contains("lblMainText: Something went wrong. Try again.", s[1]);
+        Assert.DoesNotContain("[WidgetShop]", s[1]);
         Assert.Contains("Call launchPurchaseFlow(ac_p1_fight, Pack,3)", run);
-        Assert.Contains("lblGold: 5,200", s[3]);
+        Assert.Contains("lblGold: 5,200", s[2]);
         var account = GameRun.Account(data);
         Assert.Equal(5200, (int)account["gold"]);
         Assert.Null(account["iap"]);
@@ -150,16 +149,16 @@ public class ShopTests
         string data = GameRun.NewPlayer();
         string run = GameRun.Home(data, "tap WidgetHome/btnZenrilorGames", "wait 1", "screen", "tap WidgetOurGames/btnInstallPrize", "wait 1",
             "screen", "tap WidgetOurGames/btnInstallPrize", "wait 1", "screen", "tap WidgetHome/btnZenrilorGames", "wait 1", "screen");
-        var s = Screens(run);
-        Assert.Contains("[WidgetOurGames]\n  lblPrize: +500\n  lblInstall: Install and get prize", s[1].Replace("\r", ""));
+        var s = GameRun.Screens(run);
+        Assert.Contains("[WidgetOurGames]\n  lblPrize: +500\n  lblInstall: Install and get prize", s[0].Replace("\r", ""));
         Assert.True(File.Exists(Path.Combine(data, "skycourier.dat")));
         // Not installed yet: the store page opens and nothing is paid.
         Assert.Contains("Call showApp(com.example.skycourier, GooglePlay)", run);
-        Assert.Contains("lblGold: 5,200", s[2]);
-        Assert.Contains("lblGold: 5,700", s[3]);
-        Assert.DoesNotContain("[WidgetOurGames]", s[3]);
-        Assert.Contains("[WidgetOurGames]", s[4]);
-        Assert.DoesNotContain("lblInstall", s[4]);
+        Assert.Contains("lblGold: 5,200", s[1]);
+        Assert.Contains("lblGold: 5,700", s[2]);
+        Assert.DoesNotContain("[WidgetOurGames]", s[2]);
+        Assert.Contains("[WidgetOurGames]", s[3]);
+        Assert.DoesNotContain("lblInstall", s[3]);
         Assert.Equal(5700, (int)GameRun.Account(data)["gold"]);
     }
 
@@ -176,10 +175,10 @@ public class ShopTests
             .Concat(new[] { "tap WidgetStrikeEnded/btnPlayAgain", "wait 10" }).Concat(exit)
             .Concat(new[] { "tap WidgetStrikeEnded/btnPlayAgain", "wait 10" }).Concat(exit)
             .Concat(new[] { "tap WidgetStrikeEnded/btnToHangar", "wait 8", "screen", "tap WidgetRateUs/btnRate", "wait 1", "screen" }).ToArray());
-        var s = Screens(run);
+        var s = GameRun.Screens(run);
         Assert.Contains("AdMob: interstitial shown and closed", After(run, "tap WidgetStrikeEnded/btnToHangar"));
-        Assert.Contains("[WidgetRateUs]\n  lblLikegame: Do you like Air Combat? Please rate us.", s[1].Replace("\r", ""));
+        Assert.Contains("[WidgetRateUs]\n  lblLikegame: Do you like Air Combat? Please rate us.", s[0].Replace("\r", ""));
         Assert.Contains("Call rateUsOnStore(com.example.aircombat, GooglePlay)", run);
-        Assert.DoesNotContain("[WidgetRateUs]", s[2]);
+        Assert.DoesNotContain("[WidgetRateUs]", s[1]);
     }
 }

@@ -16,6 +16,7 @@ public static class GameRun
     static string serverData = Environment.GetEnvironmentVariable("GAME_SERVER_DATA");
     public static string ServerData => serverData;
     static Process server;
+    static readonly object serverGate = new object();
 
     static string FindRoot()
     {
@@ -35,16 +36,20 @@ public static class GameRun
 
     static void EnsureServer()
     {
-        if (server != null || (Listening(80) && serverData != null)) return;
-        serverData = NewFolder();
-        server = Mono($"stubs/GameServer/bin/Debug/GameServer.exe --data {serverData} --files src/Resources --cipher {Password}");
-        server.OutputDataReceived += (s, e) => { };
-        server.ErrorDataReceived += (s, e) => { };
-        server.BeginOutputReadLine();
-        server.BeginErrorReadLine();
-        // The test runner unloads the tests' domain when it is done; the server goes with it.
-        AppDomain.CurrentDomain.DomainUnload += (s, e) => { try { server.Kill(); } catch (InvalidOperationException) { } };
-        for (int i = 0; i < 100 && !Listening(80); i++) Thread.Sleep(100);
+        // Two games started at once ask together; one server starts.
+        lock (serverGate)
+        {
+            if (server != null || (Listening(80) && serverData != null)) return;
+            serverData = NewFolder();
+            server = Mono($"stubs/GameServer/bin/Debug/GameServer.exe --data {serverData} --files src/Resources --cipher {Password}");
+            server.OutputDataReceived += (s, e) => { };
+            server.ErrorDataReceived += (s, e) => { };
+            server.BeginOutputReadLine();
+            server.BeginErrorReadLine();
+            // The test runner unloads the tests' domain when it is done; the server goes with it.
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => { try { server.Kill(); } catch (InvalidOperationException) { } };
+            for (int i = 0; i < 100 && !Listening(80); i++) Thread.Sleep(100);
+        }
     }
 
     public static string NewFolder()

@@ -22,7 +22,7 @@ public class OnlineTests
     static string[] Screens(int seconds) => GameRun.Repeat(seconds, "screen", "wait 1");
 
     // The distances the fighting HUD shows to the named pilot, one for each screen print in the battle.
-    static int[] Distances(string output, string name) => output.Split(new[] { "> screen" }, StringSplitOptions.None)
+    static int[] Distances(string output, string name) => GameRun.Screens(output)
         .Select(s => Regex.Match(s, "lblDistant: (\\d+)\\s+lblName: " + name + "\\s")).Where(m => m.Success)
         .Select(m => int.Parse(m.Groups[1].Value)).ToArray();
 

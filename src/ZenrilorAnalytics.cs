@@ -201,12 +201,12 @@ public class ZenrilorAnalytics : MonoBehaviour
             if (addValue.GetType() == typeof(int) || addValue.GetType() == typeof(SafeInt))
             {
                 int tagIntValue = int.Parse(GetTag(tag, 0).ToString());
-                SetTag(tag, tagIntValue + (int)addValue);
+                SetTag(tag, tagIntValue + int.Parse(addValue.ToString()));
             }
             else if (addValue.GetType() == typeof(float) || addValue.GetType() == typeof(SafeFloat))
             {
                 float tagfloatValue = float.Parse(GetTag(tag, 0).ToString());
-                SetTag(tag, tagfloatValue + (float)addValue);
+                SetTag(tag, tagfloatValue + float.Parse(addValue.ToString()));
             }
             else
                 throw new Exception("Can not Add Tag Type : " + addValue.GetType().ToString());

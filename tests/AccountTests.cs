@@ -51,14 +51,16 @@ public class AccountTests
     public void GiftCodeAddsGoldOnceWrongAndUsedCodesToast()
     {
         string data = GameRun.NewPlayer();
-        var s = GameRun.Screens(GameRun.Play(data, "wait 8", "tap WidgetGiftCodePopup/btnRedeem", "wait 1",
+        string output = GameRun.Play(data, "wait 8", "tap WidgetGiftCodePopup/btnRedeem", "wait 1",
             "type WidgetGiftCode/lblInput nogift", "tap WidgetGiftCode/btnRedeem", "wait 0.3", "screen", "wait 2",
             "type WidgetGiftCode/lblInput SkyGift ", "tap WidgetGiftCode/btnRedeem", "wait 0.3", "screen", "wait 2", "screen",
             "tap GUITop/btnProfile", "tap WidgetSetting/btnGiftCode", "wait 1",
-            "type WidgetGiftCode/lblInput skygift", "tap WidgetGiftCode/btnRedeem", "wait 0.3", "screen", "wait 2", "screen"));
+            "type WidgetGiftCode/lblInput skygift", "tap WidgetGiftCode/btnRedeem", "wait 0.3", "screen", "wait 2", "screen");
+        var s = GameRun.Screens(output);
         Assert.Contains("lblMainText: This gift code is not valid.", s[0]);
         Assert.Contains("lblMainText: You got 1000 gold!", s[1]);
         Assert.Equal(Gold(s[0]) + 1000, Gold(s[2]));
+        Assert.Contains("Firebase event shop_gift_gold: shop_gift_gold=1000", output);
         Assert.Contains("lblMainText: You have already used this gift code.", s[3]);
         Assert.Equal(Gold(s[2]), Gold(s[4]));
         var account = GameRun.Account(data);

@@ -19,12 +19,14 @@ public class FightTests
     static int Number(string screen, string label) => int.Parse(Regex.Match(screen, label + @": ([\d,]+)").Groups[1].Value.Replace(",", ""));
 
 
-    // An endless sortie with the gun held and wingmen called, then left from the pause menu (J38, J43).
+    // An endless sortie with the gun held and wingmen called until a kill and a later wave show, then
+    // left from the pause menu (J38, J43).
     static readonly Lazy<(string data, string[] screens)> GunRun = new Lazy<(string, string[])>(() =>
     {
         string data = GameRun.NewPlayer();
-        return (data, GameRun.Screens(GameRun.Play(data, Sortie(new[] { "press btnGun", "press btnSupport" }.Concat(GameRun.Repeat(8, "wait 5", "screen"))
-            .Concat(new[] { "release btnGun", "release btnSupport", "back", "wait 1", "tap WidgetPause/btnExit", "wait 12", "screen" }).ToArray()))));
+        return (data, GameRun.Screens(GameRun.PlayUntil(data, Sortie("press btnGun", "press btnSupport"), new[] { "wait 5", "screen" },
+            o => o.Contains("lblKilled: Falcon") && Regex.IsMatch(GameRun.Screens(o).Last(), "lblWaves: Wave [2-9]"), 30,
+            "release btnGun", "release btnSupport", "back", "wait 1", "tap WidgetPause/btnExit", "wait 12", "screen")));
     });
 
     [Fact]
@@ -66,10 +68,11 @@ public class FightTests
     [Fact]
     public void KillsCountInScoreAndKillFeedAndTheWaveRises()
     {
-        var fight = GunRun.Value.screens.Skip(1).Take(8).ToArray();
+        var s = GunRun.Value.screens;
+        var fight = s.Skip(1).Take(s.Length - 2).ToArray();
         Assert.Contains(fight, f => f.Contains("lblKilled: Falcon"));
-        Assert.True(Number(fight[7], "lblScores0") > Number(fight[0], "lblScores0"));
-        Assert.Matches(@"lblWaves: Wave [2-9]", fight[7]);
+        Assert.True(Number(fight.Last(), "lblScores0") > Number(fight[0], "lblScores0"));
+        Assert.Matches(@"lblWaves: Wave [2-9]", fight.Last());
         Assert.Contains("lblWaves: Wave 1", fight[0]);
     }
 
@@ -77,17 +80,18 @@ public class FightTests
     public void LeavingTheMissionShowsAndSavesScoreGoldAmmoAndWave()
     {
         var (data, s) = GunRun.Value;
-        int score = Number(s[8], "lblScores0");
-        int wave = int.Parse(Regex.Match(s[8], @"lblWaves: Wave (\d+)").Groups[1].Value);
-        Assert.Contains("[WidgetStrikeEnded]", s[9]);
-        Assert.Contains("lblTitle: Back to hangar", s[9]);
-        Assert.Contains("lblScore: " + score.ToString("N0"), s[9]);
+        string fight = s[s.Length - 2], end = s.Last();
+        int score = Number(fight, "lblScores0");
+        int wave = int.Parse(Regex.Match(fight, @"lblWaves: Wave (\d+)").Groups[1].Value);
+        Assert.Contains("[WidgetStrikeEnded]", end);
+        Assert.Contains("lblTitle: Back to hangar", end);
+        Assert.Contains("lblScore: " + score.ToString("N0"), end);
         var account = GameRun.Account(data);
         Assert.Equal(score, (int)account["score"]);
         Assert.Equal(wave - 1, (int)account["wave"]);
-        Assert.Equal(Number(s[0], "lblGold") + Number(s[9], "lblPrize"), (int)account["gold"]);
+        Assert.Equal(Number(s[0], "lblGold") + Number(end, "lblPrize"), (int)account["gold"]);
         // Gun rounds fired are saved with the salvage added to what is left.
-        Assert.Contains("lblMissile1: +", s[9]);
+        Assert.Contains("lblMissile1: +", end);
     }
 
     [Fact]

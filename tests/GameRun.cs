@@ -32,7 +32,7 @@ public static class GameRun
     }
 
     public static Process Mono(string args) => Process.Start(new ProcessStartInfo("mono", args)
-    { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+    { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
 
     static void EnsureServer()
     {
@@ -65,10 +65,32 @@ public static class GameRun
     // The same with more start options, and a look at each printed line as it comes (with the game's process).
     public static string PlayWith(string data, string options, Action<string, Process> onLine, params string[] commands)
     {
-        EnsureServer();
         string script = Path.Combine(data, "script.txt");
         File.WriteAllLines(script, commands);
-        var p = Mono($"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe")} --data {data} --password {Password} {options} --script {script}");
+        return Run(data, options + " --script " + script, onLine);
+    }
+
+    // Typed on the game's input instead: the commands, then `then` again until the output so far
+    // passes `done` (at most `most` times), then `after`; a run that waits on the game, not the clock.
+    public static string PlayUntil(string data, string[] commands, string[] then, Func<string, bool> done, int most, params string[] after)
+    {
+        var sofar = new System.Text.StringBuilder();
+        string[] round = then.Concat(new[] { "wait 0" }).ToArray();
+        return Run(data, "", (line, p) =>
+        {
+            sofar.AppendLine(line);
+            if (line != "> wait 0") return;
+            bool stop = --most == 0 || done(sofar.ToString());
+            foreach (var c in stop ? after : round) p.StandardInput.WriteLine(c);
+            if (stop) p.StandardInput.Close();
+        }, commands.Concat(round).ToArray());
+    }
+
+    static string Run(string data, string options, Action<string, Process> onLine, params string[] typed)
+    {
+        EnsureServer();
+        var p = Mono($"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe")} --data {data} --password {Password} {options}");
+        foreach (var c in typed) p.StandardInput.WriteLine(c);
         var errors = new System.Text.StringBuilder();
         p.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
         p.BeginErrorReadLine();

@@ -149,7 +149,8 @@ static class Program
         for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), shown ? depth + 1 : depth);
     }
 
-    // An object by name or by the end of its path ("WidgetHome/btnStart"); active ones first.
+    // An object by name or by the end of its path ("WidgetHome/btnStart"); active ones first. "name#N" is
+    // the Nth (from 0) of the copies of that name under one parent, in the order they were made.
     static GameObject Find(string path)
     {
         var names = path.Split('/');
@@ -162,7 +163,11 @@ static class Program
     static bool Matches(Transform t, string[] names)
     {
         for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
-            if (t == null || t.name != names[i]) return false;
+        {
+            var n = names[i].Split('#');
+            if (t == null || t.name != n[0]) return false;
+            if (n.Length > 1 && Resources.FindObjectsOfTypeAll<Transform>().Where(x => x.name == t.name && x.parent == t.parent).ToList().IndexOf(t) != int.Parse(n[1])) return false;
+        }
         return true;
     }
 }

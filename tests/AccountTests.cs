@@ -17,7 +17,7 @@ public class AccountTests
         var s = GameRun.Screens(GameRun.Play(data, "wait 8", "tap GUITop/btnProfile", "tap WidgetSetting/btnChangeName", "wait 1",
             "type WidgetChangeName/txtInput", "tap WidgetChangeName/btnOK", "wait 1", "screen",
             "type WidgetChangeName/txtInput Ace:Pilot#7", "tap WidgetChangeName/btnOK", "wait 1",
-            "tap WidgetSetting/btnAvatar", "tap SampleSmallAvatar(Clone)", "wait 2", "screen"));
+            "tap WidgetSetting/btnAvatar", "tap SampleSmallAvatar(Clone)#3", "wait 2", "screen"));
         // An empty name leaves OK off: the popup stays and the old name too.
         Assert.Contains("[WidgetChangeName]", s[0]);
         Assert.Contains("\nlblPlayerName: " + old, s[0]);
@@ -26,7 +26,7 @@ public class AccountTests
         Assert.Contains("lblUserName: AcePilot7", s[1]);
         var account = GameRun.Account(data);
         Assert.Equal("AcePilot7", (string)account["name"]);
-        Assert.Equal(0, (int)account["avatar_no"]);
+        Assert.Equal(3, (int)account["avatar_no"]);
     }
 
     [Fact]

@@ -58,19 +58,19 @@ public class EconomyTests
     public void EquippingAWeaponInEachSlotUnlocksItEarlyAndSavesIt()
     {
         string data = GameRun.NewPlayer();
-        var steps = new[] { "1", "2", "3" }.SelectMany(n => new[] { "tap WidgetHome/btnMissileSlot" + n, "wait 1", "tap btnEquipt", "wait 0.5",
-            n == "1" ? "screen" : "", "tap WidgetUnlockSooner/btnUnlock", "wait 0.5", "tap btnEquipt", "wait 0.5", "back", "wait 1" });
+        var steps = new[] { "1", "2", "3" }.SelectMany(n => new[] { "tap WidgetHome/btnMissileSlot" + n, "wait 1", "tap SampleScrollItem(Clone)#" + n + "/btnEquipt", "wait 0.5",
+            n == "1" ? "screen" : "", "tap WidgetUnlockSooner/btnUnlock", "wait 0.5", "tap SampleScrollItem(Clone)#" + n + "/btnEquipt", "wait 0.5", "back", "wait 1" });
         var s = GameRun.Screens(GameRun.Home(data, steps.Concat(new[] { "screen" }).ToArray()));
         Assert.Contains("[WidgetUnlockSooner]", s[0]);
         Assert.Contains("lblSpendAmount: 500", s[0]);
         Assert.Contains("lblMain: Reach 50 trophies (Bronze league) to unlock.", s[0]);
-        Assert.Contains("lblGold: 3,700", s[1]);
+        Assert.Contains("lblGold: 200", s[1]);
         Assert.Equal(3, s[1].Split('\n').Count(l => l.Trim() == "lblAmount: 0"));
         var account = GameRun.Account(data);
-        Assert.Equal(new[] { 1, 6, 11 }, new[] { "missile_slot_1", "missile_slot_2", "missile_slot_3" }.Select(k => (int)account[k]));
+        Assert.Equal(new[] { 1, 7, 13 }, new[] { "missile_slot_1", "missile_slot_2", "missile_slot_3" }.Select(k => (int)account[k]));
         var missiles = ((string)account["missiles_data"]).Split(';');
-        Assert.All(new[] { 1, 6, 11 }, id => Assert.Equal("A0,U1", missiles[id]));
-        Assert.Equal(3700, (int)account["gold"]);
+        Assert.All(new[] { 1, 7, 13 }, id => Assert.Equal("A0,U1", missiles[id]));
+        Assert.Equal(200, (int)account["gold"]);
     }
 
     [Fact]

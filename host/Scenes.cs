@@ -351,10 +351,11 @@ static class Scenes
             var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
             b.onClick.Add(new EventDelegate(c, m.Name));
         }
-        // Each *_Changed method runs when the slider of that name moves.
+        // Each *_Changed method runs when the slider of that name moves; else a SliderChanged method.
         foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-            if (f.GetValue(c) is UIProgressBar bar && c.GetType().GetMethod(f.Name + "_Changed", System.Type.EmptyTypes) != null)
-                bar.onChange.Add(new EventDelegate(c, f.Name + "_Changed"));
+            foreach (var n in new[] { f.Name + "_Changed", "SliderChanged" })
+                if (f.GetValue(c) is UIProgressBar bar && c.GetType().GetMethod(n, System.Type.EmptyTypes) != null)
+                { bar.onChange.Add(new EventDelegate(c, n)); break; }
     }
 
     static GameObject Root(string name, params string[] comps)

@@ -79,18 +79,21 @@ public class EconomyTests
         string data = GameRun.NewPlayer();
         var s = GameRun.Screens(GameRun.Home(data,
             "tap WidgetHome/btnSupport", "wait 0.5", "screen", "tap WidgetBuyAmmo/btnBuyAmmo", "wait 1",
-            "tap WidgetHome/btnAntiMissile", "wait 0.5", "tap WidgetBuyAmmo/btnBuyAmmo", "wait 1",
+            "tap WidgetHome/btnAntiMissile", "wait 0.5", "slide WidgetBuyAmmo/sldrMain 0.5", "screen", "tap WidgetBuyAmmo/btnBuyAmmo", "wait 1",
             "tap WidgetHome/btnMissileSlot1", "wait 1", "tap SampleScrollItem(Clone)/btnBuyAmmo", "wait 0.5", "tap WidgetBuyAmmo/btnBuyAmmo", "wait 1", "back", "wait 1",
             "tap WidgetHome/btnMissileSlot2", "wait 1", "tap SampleScrollItem(Clone)/btnBuyAmmo", "wait 0.5", "tap WidgetBuyAmmo/btnBuyAmmo", "wait 1", "back", "wait 1",
             "screen"));
         Assert.Contains("lblTitle: Ammo for Wingman", s[0]);
         Assert.Contains("lblGoldAmount: 200", s[0]);
-        Assert.Contains("lblGold: 4,890", s[1]);
-        foreach (var label in new[] { "lblAmount: 1,100", "lblAmount: 24", "lblAntiMissile: 15", "lblSupport: 4" })
-            Assert.Contains(label, s[1]);
+        // The slider at 0.5: 20 flare packs of 5 rounds for 20 x 50 gold.
+        Assert.Contains("lblAmmo: 100", s[1]);
+        Assert.Contains("lblGoldAmount: 1,000", s[1]);
+        Assert.Contains("lblGold: 3,940", s[2]);
+        foreach (var label in new[] { "lblAmount: 1,100", "lblAmount: 24", "lblAntiMissile: 110", "lblSupport: 4" })
+            Assert.Contains(label, s[2]);
         var account = GameRun.Account(data);
         var missiles = ((string)account["missiles_data"]).Split(';');
-        Assert.Equal(new[] { "A1100,U1", "A24,U1", "A15,U1", "A4,U1" }, new[] { missiles[0], missiles[5], missiles[15], missiles[16] });
-        Assert.Equal(4890, (int)account["gold"]);
+        Assert.Equal(new[] { "A1100,U1", "A24,U1", "A110,U1", "A4,U1" }, new[] { missiles[0], missiles[5], missiles[15], missiles[16] });
+        Assert.Equal(3940, (int)account["gold"]);
     }
 }

@@ -27,7 +27,7 @@ static class Scenes
         "WidgetShop.lblPackSalePrcnts=6 WidgetShop.icnPackSoldOuts=6 WidgetSetting.btnControls=4 GUIDailyRewardBig.lblRewards=5 " +
         "WidgetWheelOfFortune.WheelSections=10 WidgetStrikeBegin.Players=8 WidgetStrikeBegin.adjOnlinePlayerRows=4 " +
         "WidgetOperations.operationButtons=5 WidgetOperations.GreenIcons=5 PlayerFighter.CamDFCPoses=2 " +
-        "WidgetEndlessSelectMission.MissionIcons=16 WidgetEndlessSelectMission.MissionButtons=16 WidgetOnlineSearch.Planes=8 " +
+        "WidgetEndlessSelectMission.MissionIcons=7 WidgetEndlessSelectMission.MissionButtons=7 WidgetOnlineSearch.Planes=8 " +
         "WidgetStrikeEnded.btnLeftRight=2 GUIHitmanager.HitEffects=4 WidgetStrike.lblScores=8 WidgetStrike.sprHealthes=4 " +
         "WidgetStrike.iconSupports=3 LastKillManager.CameraFOVAnimations=1 LastKillManager.CameraXAngleAnimations=1 " +
         "LastKillManager.CameraYAngleAnimations=1 AIFighter.Skins=3 " +

@@ -42,6 +42,9 @@ public class FightTests
         // Open Sea (15,000 gold) is locked: no start, and the unlock is refused.
         Assert.Contains("! tap WidgetEndlessInfo/btnStartMission: not on screen", output);
         Assert.Contains("Not enough gold.", s[1]);
+        // The map lists the seven endless regions only, no career sortie.
+        Assert.Contains("lblName: Open Sea", s[1]);
+        Assert.DoesNotContain("lblName: Sortie", s[1]);
         Assert.Contains("lblOperationName: Green Valley", s[2]);
         Assert.Contains("lblUnlockGoldAmount: 500", s[2]);
         Assert.Contains("[WidgetStrike]", s[3]);

@@ -27,7 +27,7 @@ public class ShopTests
         string data = GameRun.NewPlayer();
         GameRun.SetClient(data, "energy_time", Now - 900 * 5);
         int ads = AdsFinished("None");
-        string video = GameRun.Home(data, "tap GUITop/btnEnergy", "wait 1", "screen", "tap WidgetFillEnergy/btnTapsell", "wait 4", "screen",
+        string video = GameRun.Home(data, "tap GUITop/btnEnergy", "wait 1", "screen", "tap WidgetFillEnergy/btnTapsell", "wait 7", "screen",
             "tap GUITop/btnEnergy", "wait 1", "screen");
         var s = GameRun.Screens(video);
         Assert.Contains("lblEnergyRemainingTime:", s[0]);
@@ -47,6 +47,15 @@ public class ShopTests
         var account = GameRun.Account(data);
         Assert.Equal(4700, (int)account["gold"]);
         Assert.InRange((int)account["energy_time"], Now - 7200 - 60, Now - 7200 + 5);
+
+        // On an Iran store the video comes from the region's network, whose name the server records.
+        GameRun.SetClient(data, "energy_time", Now - 900 * 5);
+        int tapsell = AdsFinished("Tapsell");
+        string iran = GameRun.PlayWith(data, "--store CafeBazaar", null, "wait 8", "back", "wait 1", "tap GUITop/btnEnergy", "wait 1",
+            "tap WidgetFillEnergy/btnTapsell", "wait 4", "screen");
+        Assert.Contains("Tapsell: video shown to the end", iran);
+        Assert.DoesNotContain("lblEnergyRemainingTime:", GameRun.Screens(iran)[0]);
+        Assert.True(AdsFinished("Tapsell") > tapsell);
     }
 
     [Fact]

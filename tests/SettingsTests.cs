@@ -123,7 +123,9 @@ public class SettingsTests
     [Fact]
     public void SavedArabicLanguageShapesTextOnlyWhereTheStoreRegionAllowsIt()
     {
-        string data = GameRun.NewPlayer();
+        // The tutorial in Arabic types its first message in joined forms, from the right.
+        string data = GameRun.NewFolder();
+        Assert.Matches("lblMain: [^\n]*ﺎﻬﻳﺃ ﺎﺒﺣﺮﻣ\r?\n", GameRun.PlayWith(data, "--lang ar", null, "wait 26", "screen"));
         var prefs = Prefs(data);
         prefs["override_lang"] = "ar";
         File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), prefs.ToString());
@@ -133,7 +135,7 @@ public class SettingsTests
             "tap contSetting/btnResolution", "wait 0.5", "screen");
         string screen = From(run, "screen");
         Assert.Contains("lblPlayerName: ﻢﻜﻴﻠﻋ ﻡﻼﺳ", screen);
-        Assert.Contains("lblMainText: أعد تشغيل اللعبة لتطبيق هذا التغيير.", screen);
+        Assert.Contains("lblMainText: .ﺮﻴﻴﻐﺘﻟﺍ ﺍﺬﻫ ﻖﻴﺒﻄﺘﻟ ﺔﺒﻌﻠﻟﺍ ﻞﻴﻐﺸﺗ ﺪﻋﺃ", screen);
         Assert.Equal("سلام عليكم", (string)GameRun.Account(data)["name"]);
 
         // An Iran-region store keeps its own language whatever was saved.

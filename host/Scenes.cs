@@ -30,7 +30,7 @@ static class Scenes
         "WidgetEndlessSelectMission.MissionIcons=7 WidgetEndlessSelectMission.MissionButtons=7 WidgetOnlineSearch.Planes=8 " +
         "WidgetStrikeEnded.btnLeftRight=2 GUIHitmanager.HitEffects=4 WidgetStrike.lblScores=8 WidgetStrike.sprHealthes=4 " +
         "WidgetStrike.iconSupports=3 LastKillManager.CameraFOVAnimations=1 LastKillManager.CameraXAngleAnimations=1 " +
-        "LastKillManager.CameraYAngleAnimations=1 AIFighter.Skins=3 " +
+        "LastKillManager.CameraYAngleAnimations=1 AIFighter.Skins=3 LevelManager.MainTerrains=4 " +
         "AIAirForce.SparkPositions=2 PlayerFighter.PrimMissilePos=2 PlayerFighter.SecMissilePos=2 Player.SupportPositions=3");
 
     // Components a scene object carries beside the one a field names (by type or Type.Field).
@@ -199,6 +199,8 @@ static class Scenes
         foreach (var w in all.OfType<GUIStrikeEndWings>())
             w.GetComponent<Animator>().events.AddRange(new[] { new KeyValuePair<float, string>(1, "ShowEffect"), new KeyValuePair<float, string>(2, "AnimationFinished") });
         foreach (var l in all.OfType<LevelManager>()) { l.TerrainSize = 3000; l.MinAltitude = 300; l.MaxAltitude = 1500; }
+        // A level's four terrains take the downloaded textures (Lv{n}-{p}): flat ground at 0, one layer each.
+        foreach (var t in all.OfType<LevelManager>().SelectMany(l => l.MainTerrains)) t.terrainData = new TerrainData { terrainLayers = new[] { new TerrainLayer() } };
         var server = One<ServerManager>();
         if (server != null)
         {

@@ -40,8 +40,21 @@ public class HangarTests
     [Fact]
     public void HangarArrivalStoresATerrainTexture()
     {
-        byte[] tex = File.ReadAllBytes(Path.Combine(Home.Value.data, "Lv2-0.dat"));
-        Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, tex.Take(4));
+        // Each arrival fetches the next missing part only (Lv2-0, then Lv2-1) and keeps the earlier; a level 2 sortie loads them.
+        string data = GameRun.NewPlayer(), lv0 = Path.Combine(data, "Lv2-0.dat");
+        GameRun.Play(data, "wait 8");
+        byte[] tex = File.ReadAllBytes(lv0);
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, tex.Take(2));
+        Assert.True(tex.Length > 512000 && !File.Exists(Path.Combine(data, "Lv2-1.dat")));
+        DateTime kept = File.GetLastWriteTimeUtc(lv0);
+        GameRun.SetClient(data, "score", 60);
+        string run = GameRun.PlayWith(data, "--debug DefaultDebug", null, "wait 8", "back", "wait 1", "tap WidgetHome/btnStartMissionOrBuyFighter",
+            "wait 1", "tap operationButtons1/BtnMain", "wait 1.5", "tap MissionButtons2", "wait 1", "tap WidgetEndlessInfo/btnStartMission", "wait 10");
+        Assert.Contains("files/Lv2-1.jpg", run);
+        Assert.DoesNotContain("files/Lv2-0.jpg", run);
+        Assert.Equal(kept, File.GetLastWriteTimeUtc(lv0));
+        // Only the level logs Lv2-0 in this run; it loads the parts in order.
+        Assert.Matches("(?s)Texture Downloaded: Lv2-0.dat.*Texture Downloaded: Lv2-1.dat", run);
     }
 
     [Fact]

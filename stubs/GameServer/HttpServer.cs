@@ -14,6 +14,11 @@ class HttpServer
 {
     // A blank 1x1 white PNG, handed out for images that are not in the files folder.
     static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
+    // A blank 8x8 gray JPEG padded by eight empty comment segments past 512,000 bytes, handed out for terrain
+    // textures (Lv{n}-{p}.jpg): the game keeps fetching smaller ones and its levels load only larger ones.
+    static readonly byte[] BlankTerrain = new byte[] { 0xFF, 0xD8 }
+        .Concat(Enumerable.Repeat(new byte[] { 0xFF, 0xFE, 0xFF, 0xFF }.Concat(new byte[65533]), 8).SelectMany(c => c))
+        .Concat(Convert.FromBase64String("/9sAQwABAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEB/8AACwgACAAIAQERAP/EABQAAQAAAAAAAAAAAAAAAAAAAAD/xAAUEAEAAAAAAAAAAAAAAAAAAAAA/9oACAEBAAAAPwA//9k=")).ToArray();
 
     readonly string dataFile, filesDir, host;
     readonly JObject db;
@@ -86,6 +91,8 @@ class HttpServer
                 string path = Path.Combine(filesDir, Path.GetFileName(a[0]));
                 if (File.Exists(path))
                     return File.ReadAllBytes(path);
+                if (System.Text.RegularExpressions.Regex.IsMatch(a[0], @"^Lv\d+-\d+\.jpg$"))
+                    return BlankTerrain;
                 return a[0].EndsWith(".jpg") || a[0].EndsWith(".png") ? BlankPng : null;
 
             case "PUT client":

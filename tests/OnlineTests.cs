@@ -115,12 +115,11 @@ public class OnlineTests
     {
         string data = GameRun.NewPlayer();
         // The naval strike wants the Hawk: bought first. The pilot then flies on and respawns for free while the fleets
-        // fight; the game is closed after the screen that shows the match ended.
-        bool ended = false;
-        var screens = GameRun.Screens(GameRun.PlayWith(data, "", (line, game) => { ended |= line == "[WidgetStrikeEnded]"; if (ended && line.StartsWith("> ")) { ended = false; game.Kill(); } },
+        // fight until a screen shows the match ended (at most 120 rounds of 10 s).
+        var screens = GameRun.Screens(GameRun.PlayUntil(data,
             new[] { "wait 8", "back", "wait 1", "back", "wait 1", "tap WidgetHome/btnNextFighter", "tap WidgetHome/btnStartMissionOrBuyFighter",
-                "wait 4", "back", "wait 1", "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 1", "tap operationButtons4/BtnMain", "wait 15" }
-            .Concat(GameRun.Repeat(60, "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree", "wait 10")).ToArray()));
+                "wait 4", "back", "wait 1", "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 1", "tap operationButtons4/BtnMain", "wait 15" },
+            new[] { "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree", "wait 10" }, o => o.Contains("[WidgetStrikeEnded]"), 120));
         // Both fleets whole at the start.
         Assert.Contains("lblOurNavyPrc: 100%\n  lblOppNavyPrc: 100%", screens.First(x => x.Contains("lblOurNavyPrc")).Replace("\r", ""));
         // The bots sank one fleet, ship by ship, and only that ends this match.

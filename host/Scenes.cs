@@ -355,9 +355,10 @@ static class Scenes
         }
         // Each *_Changed method runs when the slider of that name moves; else a SliderChanged method.
         foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-            foreach (var n in new[] { f.Name + "_Changed", "SliderChanged" })
-                if (f.GetValue(c) is UIProgressBar bar && c.GetType().GetMethod(n, System.Type.EmptyTypes) != null)
-                { bar.onChange.Add(new EventDelegate(c, n)); break; }
+        {
+            var n = new[] { f.Name + "_Changed", "SliderChanged" }.FirstOrDefault(m => c.GetType().GetMethod(m, System.Type.EmptyTypes) != null);
+            if (f.GetValue(c) is UIProgressBar bar && n != null) bar.onChange.Add(new EventDelegate(c, n));
+        }
     }
 
     static GameObject Root(string name, params string[] comps)

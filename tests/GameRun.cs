@@ -62,12 +62,12 @@ public static class GameRun
     // Starts the game on a data folder, types the commands and returns what it printed.
     public static string Play(string data, params string[] commands) => PlayWith(data, "", null, commands);
 
-    // The same with more start options, and a look at each printed line as it comes (with the game's process).
-    public static string PlayWith(string data, string options, Action<string, Process> onLine, params string[] commands)
+    // The same with more start options, and a look at each printed line as it comes.
+    public static string PlayWith(string data, string options, Action<string> onLine, params string[] commands)
     {
         string script = Path.Combine(data, "script.txt");
         File.WriteAllLines(script, commands);
-        return Run(data, options + " --script " + script, onLine);
+        return Run(data, options + " --script " + script, (line, p) => onLine?.Invoke(line));
     }
 
     // Typed on the game's input instead: the commands, then `then` again until the output so far
@@ -95,7 +95,7 @@ public static class GameRun
         p.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
         p.BeginErrorReadLine();
         var output = new System.Text.StringBuilder();
-        for (string line; (line = p.StandardOutput.ReadLine()) != null; output.AppendLine(line)) onLine?.Invoke(line, p);
+        for (string line; (line = p.StandardOutput.ReadLine()) != null; output.AppendLine(line)) onLine(line, p);
         p.WaitForExit();
         File.WriteAllText(Path.Combine(data, "output.txt"), output.ToString());
         lock (errors) File.WriteAllText(Path.Combine(data, "errors.txt"), errors.ToString());

@@ -159,7 +159,7 @@ public class OnlineTests
                         lock (shotsFromGame) shotsFromGame.Add(d);
                 }
             });
-            output = GameRun.PlayWith(data, $"--realtime ws://127.0.0.1:{port}/socket.io/", (line, game) =>
+            output = GameRun.PlayWith(data, $"--realtime ws://127.0.0.1:{port}/socket.io/", line =>
             {
                 if (line == "> tap operationButtons2/BtnMain")
                     Send("requestMatch", new JObject { ["game"] = "aircombat", ["operation"] = "2", ["id"] = "other", ["timeout"] = "5",
@@ -191,7 +191,7 @@ public class OnlineTests
         var server = RealtimeServer(out int port);
         // The game counts the link as lost only once the server has echoed its position: five prints into the battle.
         int battle = 0;
-        string output = GameRun.PlayWith(data, $"--realtime ws://127.0.0.1:{port}/socket.io/", (line, game) =>
+        string output = GameRun.PlayWith(data, $"--realtime ws://127.0.0.1:{port}/socket.io/", line =>
         {
             if (line == "[WidgetStrike]" && ++battle == 5 && !server.HasExited) server.Kill();
         }, commands);

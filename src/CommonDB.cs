@@ -494,12 +494,12 @@ public static class CommonDB
 
     /// <summary>
     /// This is the inverse of LevelToXP: solving 25·L·(L-1) = xp gives L = 0.5 + sqrt(625 + 100·xp)
-    /// / 50. For example, xp 0 gives level 1, xp 50 gives 0.5 + 75·0.02 = 2, and xp 100 gives 2.56,
+    /// / 50. For example, xp 0 gives level 1, xp 50 gives 0.5 + 75 / 50 = 2, and xp 100 gives 2.56,
     /// truncated to 2.
     /// </summary>
     public static int XPtoLevel(int xp)
     {
-        return (int)(0.5 + 0.02f * Math.Sqrt(625f + 100f * xp));
+        return (int)(0.5 + Math.Sqrt(625f + 100f * xp) / 50);
     }
 
     public static int LevelToXP(int lvl)

@@ -29,7 +29,7 @@ public class HangarTests
         string home = GameRun.Screens(Home.Value.output)[0];
         Assert.Contains("lblPlayerName: " + (string)account["name"], home);
         Assert.Contains(string.Format("lblGold: {0:N0}", (int)account["gold"]), home);
-        Assert.Contains("lblPlayerLevel: 0", home);
+        Assert.Contains("lblPlayerLevel: 1", home);
         Assert.Contains("lblTrophy: 0", home);
         Assert.Contains("[WidgetHome]", home);
         Assert.Matches(@"lblDailyReward: \d\d:\d\d:\d\d", home);

@@ -251,7 +251,7 @@ public class GameLang : MonoBehaviour
         {
             foreach (LangFont _lf in Fonts)
             {
-                if (_label.bitmapFont.name == _lf.SrcFont.name)
+                if (_label.bitmapFont != null && _label.bitmapFont.name == _lf.SrcFont.name)
                 {
                     _label.bitmapFont = _lf.DesFont;
                     break;

@@ -123,6 +123,18 @@ public class SettingsTests
     [Fact]
     public void SavedArabicLanguageShapesTextOnlyWhereTheStoreRegionAllowsIt()
     {
+        // A label in a dynamic font (no bitmap font) is translated while a language swaps its fonts.
+        var go = new UnityEngine.GameObject("Lang");
+        go.SetActive(false);
+        GameManager.Me = go.AddComponent<GameManager>();
+        var lang = go.AddComponent<GameLang>();
+        lang.Fonts.Add(new GameLang.LangFont { SrcFont = go.AddComponent<UIFont>(), DesFont = go.AddComponent<UIFont>() });
+        lang.StTexts.Add(new GameLang.LangText("%OK%") { Value = "OK" });
+        var label = go.AddComponent<UILabel>();
+        label.text = "%OK%";
+        lang.Init();
+        Assert.Equal("OK", label.text);
+
         // The tutorial in Arabic types its first message in joined forms, from the right.
         string data = GameRun.NewFolder();
         Assert.Matches("lblMain: [^\n]*ﺎﻬﻳﺃ ﺎﺒﺣﺮﻣ\r?\n", GameRun.PlayWith(data, "--lang ar", null, "wait 26", "screen"));

@@ -186,7 +186,7 @@ public class ZenrilorAnalytics : MonoBehaviour
         if (typeof(T) == typeof(float))
             return (T)(object)float.Parse(value.ToString());
         if (typeof(T) == typeof(bool))
-            return (T)(object)bool.Parse(value.ToString());
+            return (T)(object)Convert.ToBoolean(value);
         if (typeof(T) == typeof(string))
             return (T)(object)value.ToString();
 

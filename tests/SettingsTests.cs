@@ -118,6 +118,12 @@ public class SettingsTests
         Assert.Contains("Firebase event sessions: sessions=2", run);
         Assert.Contains("[WidgetHome]", run);
         Assert.Equal(2, (int)JObject.Parse((string)Prefs(data)["ZenrilorAnalytics-Decipher"])["sessions"]);
+
+        // A tag set as a bool reads back as one.
+        UnityEngine.Application.persistentDataPath = GameRun.NewFolder();
+        GameRun.UseCipher(GameRun.Password);
+        ZenrilorAnalytics.SetTag("rate_us", true);
+        Assert.True(ZenrilorAnalytics.GetTag<bool>("rate_us", false));
     }
 
     [Fact]

@@ -441,8 +441,8 @@ public static class CommonDB
 
         bot.name = RandomClientName();
         // mmScore appears to be on a 0 to 100 scale. For example, mmScore 50 with 10 leagues gives
-        // 5, plus a random offset between -2 and 2, floored at 0.
-        bot.league = Mathf.Max(0, (int)(mmScore * Leagues.Length / 100f + UnityEngine.Random.Range(-2f, 2f)));
+        // 5, plus a random offset between -2 and 2, kept within the leagues.
+        bot.league = Mathf.Clamp((int)(mmScore * Leagues.Length / 100f + UnityEngine.Random.Range(-2f, 2f)), 0, Leagues.Length - 1);
         bot.fighter = Mathf.Clamp((int)(mmScore * Fighters.Length / 100f) + UnityEngine.Random.Range(-3, 3), (int)op.MinFighterNo, Fighters.Length - 1);
         // Random.Range(-1, 0) on ints always returns -1. So mmScore 60 gives 3 - 1 = 2, clamped
         // into the 0 to 4 band.

@@ -29,6 +29,19 @@ public class OnlineTests
     [Fact]
     public void TwoPlayersAreMatchedAndSeeEachOthersFlight()
     {
+        // A bot filled in at the top match-making score gets a league that exists.
+        string db = File.ReadAllText(Path.Combine(GameRun.Root, "src/Resources/CommonDB.info"));
+        CommonDB.Leagues = CommonDB.DBFindSection(db, "Leagues").Rows.Select(r => new CommonDB.LeagueData(r)).ToArray();
+        CommonDB.Operations = CommonDB.DBFindSection(db, "Operations").Rows.Select(r => new CommonDB.OperationData(r)).ToArray();
+        CommonDB.Fighters = CommonDB.DBFindSection(db, "Fighters").Rows.Select(r => new CommonDB.FighterData(r)).ToArray();
+        CommonDB.DefaultUserRow = CommonDB.DBFindSection(db, "Default Client").Rows[0];
+        var bot = new SharedPlayerData(false);
+        for (int i = 0; i < 20; i++)
+        {
+            CommonDB.FillOnlineBot(2, null, bot, 100);
+            Assert.InRange(bot.league, 0, CommonDB.Leagues.Length - 1);
+        }
+
         var players = new[] { Task.Run(() => GameRun.NewPlayer()), Task.Run(() => GameRun.NewPlayer()) }.Select(t => t.Result).ToArray();
         // A fires gun and missiles from the time the two fly at each other (and pays to fly on when shot down); B only flies.
         var a = Task.Run(() => GameRun.Play(players[0], Online(2, new[] { "wait 10" }.Concat(Screens(6))

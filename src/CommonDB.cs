@@ -416,7 +416,7 @@ public static class CommonDB
         {
             try
             {
-                bot.name = oppDetail["name"];
+                bot.name = GUIManager.Unmark(oppDetail["name"]);
                 bot.league = CommonDB.TrophyToLeague(int.Parse(oppDetail["score"]));
                 bot.fighter = int.Parse(oppDetail["fighter_id"]);
                 bot.slot1 = int.Parse(oppDetail["missile_slot_1"]);

@@ -443,7 +443,7 @@ public class GUIManager : MonoBehaviour
 
     public static string Unmark(string str)
     {
-        return str.Replace("\n", "").Replace(":", "").Replace(",", "").Replace(";", "").Replace("\"", "").Replace("'", "").Replace("#", "");
+        return str.Replace("\n", "").Replace(":", "").Replace(",", "").Replace(";", "").Replace("\"", "").Replace("'", "").Replace("#", "").Replace("\\", "");
     }
     public static string ReplaceAt(string input, int index, char newChar)
     {

@@ -16,7 +16,7 @@ public class AccountTests
         string old = (string)GameRun.Account(data)["name"];
         var s = GameRun.Screens(GameRun.Play(data, "wait 8", "tap GUITop/btnProfile", "tap WidgetSetting/btnChangeName", "wait 1",
             "type WidgetChangeName/txtInput", "tap WidgetChangeName/btnOK", "wait 1", "screen",
-            "type WidgetChangeName/txtInput Ace:Pilot#7", "tap WidgetChangeName/btnOK", "wait 1",
+            "type WidgetChangeName/txtInput Ace:Pilot#\\7", "tap WidgetChangeName/btnOK", "wait 1",
             "tap WidgetSetting/btnAvatar", "tap SampleSmallAvatar(Clone)#3", "wait 2", "screen"));
         // An empty name leaves OK off: the popup stays and the old name too.
         Assert.Contains("[WidgetChangeName]", s[0]);

@@ -214,8 +214,9 @@ public class AndroidPlugin : MonoBehaviour
     {
         if (AdPermissionCallBack != null)
         {
-            AdPermissionCallBack(bool.Parse(approved));
+            Action<bool> callBack = AdPermissionCallBack;
             AdPermissionCallBack = null;
+            callBack(bool.Parse(approved));
         }
     }
     private void onAppCheckedInstall(string approved)

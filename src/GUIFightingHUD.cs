@@ -145,7 +145,7 @@ public class GUIFightingHUD : MonoBehaviour
 			AudDirectBeep.Play();
 			AudNoDirectBeep.Stop();
 		}
-		else if (NoDirectBeep && !AudNoDirectBeep.isPlaying)
+		else if (NoDirectBeep && !DirectBeep && !AudNoDirectBeep.isPlaying)
 		{
 			AudDirectBeep.Stop();
 			AudNoDirectBeep.Play();
@@ -181,10 +181,10 @@ public class GUIFightingHUD : MonoBehaviour
 			Vector3 vector3 = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.CandidatedEnemyTrans.position);
 			float num2 = 0f;
 			float num3 = 0f;
-			// For points behind the camera (z < 0) the coordinates are mirrored, so the arrow
+			// For points behind the camera (z < 0) the offset from centre is mirrored, so the arrow
 			// points toward the side the target is on.
-			num2 = Mathf.Sign(vector3.z) * (vector3.x / (float)Screen.width) - 0.5f;
-			num3 = Mathf.Sign(vector3.z) * (vector3.y / (float)Screen.height) - 0.5f;
+			num2 = Mathf.Sign(vector3.z) * (vector3.x / (float)Screen.width - 0.5f);
+			num3 = Mathf.Sign(vector3.z) * (vector3.y / (float)Screen.height - 0.5f);
 			float num4 = Mathf.Sqrt(num2 * num2 + num3 * num3);
 			// The offset is clamped to length 0.25 around centre. An offset of (0.4, 0.3) has
 			// length 0.5 and becomes (0.2, 0.15), placing the indicator at (0.7, 0.65).
@@ -233,13 +233,12 @@ public class GUIFightingHUD : MonoBehaviour
 		// central 90% of the screen.
 		aiForce.IsInsight = false;
 		bool flag = aiForce.MyPilot.Team == Player.Me.MyPilot.Team;
-		// Allied units have their lock effect hidden, but an allied unit whose effect is already
-		// inactive falls into the else branch, which shows it and updates lock progress.
+		// Allied units have their lock effect hidden; only enemies show it and their lock progress.
 		if (flag && iconTarget.effLock.gameObject.activeInHierarchy)
 		{
 			iconTarget.effLock.gameObject.SetActive(value: false);
 		}
-		else
+		else if (!flag)
 		{
 			if (!iconTarget.effLock.gameObject.activeInHierarchy)
 			{

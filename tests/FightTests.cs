@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 public class FightTests
@@ -71,6 +72,40 @@ public class FightTests
     [Fact]
     public void KillsCountInScoreAndKillFeedAndTheWaveRises()
     {
+        // In-process HUD: a goal behind the camera on the right is pointed to on the right, and an ally's marker keeps its lock effect hidden.
+        lock (GameRun.Engine)
+        {
+            GameManager.GameMode = GameMODE.Strike;
+            EngineLoop.Frame();
+            var hud = GameRun.Part<GUIFightingHUD>();
+            hud.icnReticle1 = GameRun.Part<UISprite>(); hud.icnReticle2 = GameRun.Part<UISprite>(); hud.lblSecondaryReady = GameRun.Part<UILabel>();
+            hud.guiDFC = GameRun.Part<GUIDFC>(); hud.texGoalIndic = GameRun.Part<UITexture>();
+            hud.AudDirectBeep = GameRun.Part<AudioSource>(); hud.AudNoDirectBeep = GameRun.Part<AudioSource>();
+            Player.Me = GameRun.Part<Player>();
+            Player.Me.PlayerCamera = GameRun.Part<Camera>();
+            GameRun.Set(Player.Me, "MyWeapons", PlayerWeapons.Me = GameRun.Part<PlayerWeapons>());
+            PlayerWeapons.Me.Turret = PlayerWeapons.Me.transform;
+            MissionManager.Me = GameRun.Part<MissionManager>();
+            GameRun.Set(MissionManager.Me, "AIAirForces", new AIAirForce[0]);
+            GameRun.Set(MissionManager.Me, "AIGroundForces", new AIGroundForce[0]);
+            CommonDB.Operations = new[] { (CommonDB.OperationData)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CommonDB.OperationData)) };
+            typeof(MissionManager).GetField("EnemySpawned", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 1);
+            var goal = new GameObject("goal").transform;
+            goal.position = new Vector3(100, 0, -100);
+            GameRun.Set(Player.Me, "CandidatedEnemyTrans", goal);
+            for (int i = 0; i < 60; i++) GameRun.Call(hud, "Update");
+            Assert.True(hud.texGoalIndic.leftAnchor.relative > 0.6f);
+            var ally = GameRun.Part<AIGroundForce>();
+            ally.transform.position = goal.position;
+            var marker = GameRun.Part<GUITarget>();
+            marker.effLock = GameRun.Part<GUIIconLock>();
+            marker.effLock.gameObject.AddComponent<UISprite>();
+            marker.effLock.curvScale = AnimationCurve.Linear(0, 0, 1, 1);
+            GameRun.Set(marker, "wdgMe", GameRun.Part<UIWidget>());
+            GameRun.Call(hud, "ShowGUITargetOnAI", marker, ally, false);
+            Assert.False(marker.effLock.gameObject.activeSelf);
+            GameManager.GameMode = GameMODE.Hangar;
+        }
         var s = GunRun.Value.screens;
         var fight = s.Skip(1).Take(s.Length - 2).ToArray();
         Assert.Contains(fight, f => f.Contains("lblKilled: Falcon"));

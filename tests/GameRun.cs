@@ -157,4 +157,13 @@ public static class GameRun
         using (var web = new System.Net.WebClient())
             web.UploadString("http://127.0.0.1/api/aircombat/client_id/" + id + "?p=1", "PUT", json);
     }
+
+    // In-process game parts, one test at a time: a component on an inactive object (no engine messages),
+    // a method or field of it reached by name.
+    public static readonly object Engine = new object();
+    const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+    public static T Part<T>() where T : Component { var go = new GameObject(typeof(T).Name); go.SetActive(false); return go.AddComponent<T>(); }
+    public static void Call(object o, string method, params object[] args) => o.GetType().GetMethod(method, Any).Invoke(o, args);
+    public static object Get(object o, string field) => o.GetType().GetField(field, Any).GetValue(o);
+    public static void Set(object o, string field, object value) => o.GetType().GetField(field, Any).SetValue(o, value);
 }

@@ -61,10 +61,10 @@ public class GUILookTouchPad : MonoBehaviour
 				new Vector2(SettingSensitivity * Sensitivity,
 				            SettingSensitivity * Sensitivity));
 
-			// With Smoothing at 0.1 the factor is 10, so LerpUnclamped overshoots past the target
-			// instead of easing; a Smoothing of 1 or more gives real smoothing.
-			AxisX = Mathf.LerpUnclamped(AxisX, SensitivityFunction(AxisDelta.x), 1 / Smoothing);
-			AxisY = Mathf.LerpUnclamped(AxisY, SensitivityFunction(AxisDelta.y), 1 / Smoothing);
+			// The factor is clamped to 1, so a Smoothing below 1 follows the drag directly; a
+			// Smoothing above 1 gives real smoothing.
+			AxisX = Mathf.Lerp(AxisX, SensitivityFunction(AxisDelta.x), 1 / Smoothing);
+			AxisY = Mathf.Lerp(AxisY, SensitivityFunction(AxisDelta.y), 1 / Smoothing);
 			
 			PrevTouchPos = CurTouchPos;
 		}

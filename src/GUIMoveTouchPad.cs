@@ -81,10 +81,9 @@ public class GUIMoveTouchPad : MonoBehaviour
 		}
 
 		if (GameManager.GameMode == GameMODE.Strike) {
-			// Scaling by XScale after the lerp feeds the scaled value back into the next lerp, so
-			// any scale other than 1 grows or shrinks the axis over frames.
-			AxisX = Mathf.Lerp(AxisX, NewAxisX, Sharpness * Time.deltaTime) * XScale;
-			AxisY = Mathf.Lerp(AxisY, NewAxisY, Sharpness * Time.deltaTime) * YScale;
+			// The axis eases toward the scaled target, so it settles at XScale times the stick.
+			AxisX = Mathf.Lerp(AxisX, NewAxisX * XScale, Sharpness * Time.deltaTime);
+			AxisY = Mathf.Lerp(AxisY, NewAxisY * YScale, Sharpness * Time.deltaTime);
 		} else {
 			AxisX = 0;
 			AxisY = 0;

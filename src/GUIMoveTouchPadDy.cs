@@ -102,8 +102,8 @@ public class GUIMoveTouchPadDy : MonoBehaviour
 		}
 
 		if (GameManager.GameMode == GameMODE.Strike) {
-			AxisX = Mathf.Lerp(AxisX, NewAxisX, Sharpness * Time.deltaTime) * XScale;
-			AxisY = Mathf.Lerp(AxisY, NewAxisY, Sharpness * Time.deltaTime) * YScale;
+			AxisX = Mathf.Lerp(AxisX, NewAxisX * XScale, Sharpness * Time.deltaTime);
+			AxisY = Mathf.Lerp(AxisY, NewAxisY * YScale, Sharpness * Time.deltaTime);
 		} else {
 			AxisX = 0;
 			AxisY = 0;

@@ -135,6 +135,27 @@ public class FightTests
     [Fact]
     public void SteeringFiringAndFlaresWorkAndTheMissileAlertShows()
     {
+        // In-process: a look pad drag at the default smoothing, and a stick held at 0.5 with a scale of 2, settle.
+        lock (GameRun.Engine)
+        {
+            GameManager.GameMode = GameMODE.Strike;
+            EngineLoop.Frame();
+            var look = GameRun.Part<GUILookTouchPad>();
+            look.curve = AnimationCurve.Linear(0, 0, 100, 100);
+            EngineLoop.Touches.Add(new Touch { fingerId = 0, position = new Vector2(480, 270), phase = TouchPhase.Began });
+            GameRun.Call(look, "OnPress", true);
+            for (int i = 1; i <= 10; i++) { EngineLoop.Touches[0] = new Touch { position = new Vector2(480 + i, 270) }; GameRun.Call(look, "Update"); }
+            EngineLoop.Touches.Clear();
+            Assert.Equal(2f, (float)GameRun.Get(look, "AxisX"), 3);
+            foreach (var pad in new MonoBehaviour[] { GameRun.Part<GUIMoveTouchPad>(), GameRun.Part<GUIMoveTouchPadDy>() })
+            {
+                if (pad is GUIMoveTouchPadDy dy) dy.Background = GameRun.Part<UISprite>();
+                GameRun.Set(pad, "XScale", 2f); GameRun.Set(pad, "Sharpness", 10f); GameRun.Set(pad, "NewAxisX", 0.5f);
+                for (int i = 0; i < 100; i++) GameRun.Call(pad, "Update");
+                Assert.Equal(1f, (float)GameRun.Get(pad, "AxisX"), 2);
+            }
+            GameManager.GameMode = GameMODE.Hangar;
+        }
         var s = GameRun.Screens(GameRun.Play(GameRun.NewPlayer(), Sortie(new[] { "screen", "steer 0 3", "wait 3", "steer 0 0", "screen",
             "press btnGun", "wait 2", "release btnGun", "press btnMissile", "wait 2", "release btnMissile", "screen", "press btnAntiMissile" }
             .Concat(GameRun.Repeat(76, "wait 0.5", "screen")).ToArray())));

@@ -75,19 +75,18 @@ public class GUIFreeTouch : MonoBehaviour
         if (IsMoving == true)
         {
             // touchCount is captured on press; with two or more fingers the distance change drives
-            // zoom.
+            // zoom while both are still down.
             if (touchCount < 2)
             {
                 GUIManager.Me.FreeTouch_Move(AxisSmooth, ExactDelta, Input.mousePosition);
             }
-            else
+            else if (Input.touches.Length > 1)
             {
                 float sqrDist = (Input.touches[0].position - Input.touches[1].position).sqrMagnitude;
 
                 GUIManager.Me.FreeTouch_Zoom(sqrDist - initTouchSqrDist);
 
-                // Updated each frame so the zoom gets per-frame deltas, not totals. Input.touches
-                // must still hold two touches or indexing fails.
+                // Updated each frame so the zoom gets per-frame deltas, not totals.
                 initTouchSqrDist = sqrDist;
                 
             }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 public class HangarTests
@@ -60,6 +61,21 @@ public class HangarTests
     [Fact]
     public void BrowsingFightersWrapsAndATapOpensTheFreeCamera()
     {
+        // In-process: a pinch lifted while the view still eases out neither zooms on nor throws.
+        lock (GameRun.Engine)
+        {
+            GUIManager.Me = GameRun.Part<GUIManager>();
+            var touch = GameRun.Part<GUIFreeTouch>();
+            touch.Sensitivity = 1; touch.Smoothing = 60; touch.TapDuration = 0;
+            EngineLoop.Touches.AddRange(new[] { new Touch { fingerId = 0, position = new Vector2(100, 100), phase = TouchPhase.Began },
+                new Touch { fingerId = 1, position = new Vector2(300, 300), phase = TouchPhase.Began } });
+            touch.DoPressEvent(true);
+            EngineLoop.Touches[1] = new Touch { fingerId = 1, position = new Vector2(350, 300) };
+            GameRun.Call(touch, "Update");
+            touch.DoPressEvent(false);
+            EngineLoop.Touches.Clear();
+            GameRun.Call(touch, "Update");
+        }
         var s = GameRun.Screens(GameRun.Play(Home.Value.data, "wait 8", "tap WidgetHome/btnNextFighter", "wait 1.2", "screen",
             "tap WidgetHome/btnPrevFighter", "tap WidgetHome/btnPrevFighter", "wait 1.2", "screen",
             "press GUIFreeTouch", "release GUIFreeTouch", "wait 0.5", "screen", "press GUIFreeTouch", "release GUIFreeTouch", "wait 0.5", "screen"));

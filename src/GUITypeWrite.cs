@@ -37,6 +37,7 @@ public class GUITypeWrite: MonoBehaviour
 			}
 		}
 
+		StopAllCoroutines();
 		lblMain.text = "";
 		DesText = text;
 		charNo = 0;
@@ -62,6 +63,8 @@ public class GUITypeWrite: MonoBehaviour
 			while(true)
 			{
 				yield return new WaitForSecondsRealtime(Delay);
+				if (lineNo >= lines.Length)
+					break;
 
 				if (lineNo < lines.Length)
 				{

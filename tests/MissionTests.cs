@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 // Offline missions: the tutorial, the career screen, the mission intro, pause and in-mission ammo.
@@ -50,6 +51,19 @@ public class MissionTests
     [Fact]
     public void MissionIntroTypesOperationThenStrikeScreen()
     {
+        // In-process: a text set again while the last one still types goes on one character a tick, not two.
+        lock (GameRun.Engine)
+        {
+            GameDic.Lang = GameRun.Part<GameLang>();
+            var label = new GameObject("lblDescription").AddComponent<UILabel>();
+            var typing = label.gameObject.AddComponent<GUITypeWrite>();
+            typing.Delay = 0;
+            typing.SetText("Endless War");
+            EngineLoop.Frame();
+            typing.SetText("Endless War");
+            EngineLoop.Frame();
+            Assert.Equal("E", label.text);
+        }
         string data = GameRun.NewPlayer();
         var s = GameRun.Screens(GameRun.Play(data, ToEndless.Concat(new[] { "wait 7", "screen", "wait 8", "screen" }).ToArray()));
         Assert.Contains("[WidgetStrikeBegin]", s[0]);

@@ -331,7 +331,7 @@ public class GUIManager : MonoBehaviour
     {
         // The gold effect plays only once the counter has a real value, since it starts at -1, and
         // only when gold has risen.
-        if (Me.GoldAmount > 0 && GameManager.Client.gold > Me.GoldAmount)
+        if (Me.GoldAmount >= 0 && GameManager.Client.gold > Me.GoldAmount)
         {
             Me.TopWidget.GoldIncreaseEffect.SetActive(true);
         }

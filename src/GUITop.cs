@@ -22,7 +22,7 @@ public class GUITop : MonoBehaviour
     public GameObject EnergyEffect;
 
     /// <summary>
-    /// The first fill change after enabling is the jump to the current value, so it plays no
+    /// The first fill update after enabling is the jump to the current value, so it plays no
     /// effect.
     /// </summary>
     private bool JustEnabled = true;
@@ -69,6 +69,7 @@ public class GUITop : MonoBehaviour
                 EnergyEffect.SetActive(true);
             }
         }
+        JustEnabled = false;
 
         if (iCurPip == iMaxPip)
         {

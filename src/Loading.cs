@@ -45,7 +45,7 @@ public class Loading : MonoBehaviour
         }
 
         if (op != null)
-            LoadingRing.alpha = Mathf.Min(MainPanel.alpha + FadeSpeed * Time.deltaTime, 1);
+            LoadingRing.alpha = Mathf.Min(LoadingRing.alpha + FadeSpeed * Time.deltaTime, 1);
 
         // op being non-null ensures the GUI scene load starts only once after LoadDelay.
         if (Time.time > LoadDelay && op == null) {

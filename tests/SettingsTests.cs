@@ -15,6 +15,18 @@ public class SettingsTests
     [Fact]
     public void SettingsAreSavedAndAppliedInTheHangarAndThePauseMenu()
     {
+        // Back keeps the invert tick while its settings panel is hidden (the profile panel showing).
+        GameRun.UseCipher(GameRun.Password);
+        UnityEngine.Application.persistentDataPath = GameRun.NewFolder();
+        var w = new UnityEngine.GameObject("WidgetSetting").AddComponent<WidgetSetting>();
+        w.contSetting = new UnityEngine.GameObject("contSetting").AddComponent<UIWidget>();
+        w.chkInvertAxis = new UnityEngine.GameObject("chkInvertAxis").AddComponent<UISprite>();
+        w.chkInvertAxis.transform.SetParent(w.contSetting.transform);
+        w.prgSensitivity = w.gameObject.AddComponent<UIProgressBar>();
+        w.contSetting.gameObject.SetActive(false);
+        w.Back();
+        Assert.Equal(1, ZenrilorAnalytics.GetTag<int>("InvertAxis", 0));
+
         string data = GameRun.NewPlayer();
         string run = GameRun.Play(data, "wait 12", "back", "wait 1", "back", "wait 1", "tap GUITop/btnProfile", "wait 1",
             "tap WidgetSetting/btnSettings", "tap btnControlJoystick", "tap chkInvert", "tap contSetting/chkAudio", "tap contSetting/chkMusic",

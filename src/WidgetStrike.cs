@@ -197,15 +197,19 @@ public class WidgetStrike : MenuWidget
 				SlotSupport.gameObject.SetActive(true);
 				btnPause.gameObject.SetActive(true);
                 objEndless.SetActive(true);
+                btnAnimissileEndless.SetActive(true);
                 break;
             case 2:
                 objTeamOnline.SetActive(true);
+                btnAnimissileOnline.SetActive(true);
                 break;
             case 3:
                 objDeathMatch.SetActive(true);
+                btnAnimissileOnline.SetActive(true);
                 break;
             case 4:
                 objNavyOnline.SetActive(true);
+                btnAnimissileOnline.SetActive(true);
                 break;
         }
 	}

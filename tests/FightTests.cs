@@ -101,7 +101,7 @@ public class FightTests
     public void SteeringFiringAndFlaresWorkAndTheMissileAlertShows()
     {
         var s = GameRun.Screens(GameRun.Play(GameRun.NewPlayer(), Sortie(new[] { "screen", "steer 0 3", "wait 3", "steer 0 0", "screen",
-            "press btnGun", "wait 2", "release btnGun", "press btnMissile", "wait 2", "release btnMissile", "screen", "press btnAntiMissile" }
+            "press btnGun", "wait 2", "release btnGun", "press btnMissile", "wait 2", "release btnMissile", "screen", "tap WidgetStrike/btnAnimissileEndless", "press btnAntiMissile" }
             .Concat(GameRun.Repeat(76, "wait 0.5", "screen")).ToArray())));
         Assert.Contains("lblSpeed: 180", s[1]);
         Assert.Contains("lblHealth: 1,000", s[1]);
@@ -109,6 +109,7 @@ public class FightTests
         Assert.Contains("lblName: Falcon", s[2]);
         var ammo = Regex.Matches(s[3], @"lblAmount: ([\d,]+)").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value.Replace(",", ""))).ToArray();
         Assert.True(ammo[0] < 1000 && ammo[1] < 20);
+        Assert.DoesNotContain("not on screen", s[3]);
         Assert.Contains(s.Skip(4), x => x.Contains("lblAlert: Missile alert"));
         // The enemies shoot back.
         Assert.Contains(s.Skip(4), x => x.Contains("lblHealth: ") && Number(x, "lblHealth") < 1000);

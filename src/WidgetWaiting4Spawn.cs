@@ -52,6 +52,11 @@ public class WidgetWaiting4Spawn : MenuWidget
 
     public void btnSpawnedPaid_Clicked()
     {
+        if (GameManager.Client.gold < RespawnCost)
+        {
+            GUIManager.ShowToast(GameDic.tr(Dic.not_enough_gold), 1);
+            return;
+        }
         GameManager.Client.gold -= RespawnCost;
 
         MissionManager.Me.SpawnPlayer(Player.Me.MyOnlinePlayer, true);

@@ -50,6 +50,20 @@ public class OnlineTests
     [Fact]
     public void DeathOffersAPaidRespawnAtOnceAndAFreeOneAfterTheCountdown()
     {
+        // With less gold than the price the paid respawn is refused and the gold kept.
+        var ui = new UnityEngine.GameObject("UI Root");
+        ui.SetActive(false);
+        GUIManager.Me = ui.AddComponent<GUIManager>();
+        var toast = new UnityEngine.GameObject("Toast");
+        toast.transform.SetParent(ui.transform);
+        GUIManager.Me.ToastScreen = toast.AddComponent<WidgetToast>();
+        GUIManager.Me.ToastScreen.lblMainText = toast.AddComponent<UILabel>();
+        GameManager.Client = new GameClient(true);
+        var w = new UnityEngine.GameObject("WidgetWaiting4Spawn").AddComponent<WidgetWaiting4Spawn>();
+        typeof(WidgetWaiting4Spawn).GetField("RespawnCost", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(w, 200);
+        w.btnSpawnedPaid_Clicked();
+        Assert.Equal(0, (int)GameManager.Client.gold);
+
         string data = GameRun.NewPlayer();
         // Diving into the ground (or shot down), the pilot waits for the free respawn, then pays for the next ones.
         string output = GameRun.Play(data, Online(2, new[] { "steer 0 -5" }

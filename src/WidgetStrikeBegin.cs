@@ -266,6 +266,10 @@ public class WidgetStrikeBegin : MenuWidget {
 					yield return new WaitForSeconds(3f);
 					Player.Me.MyPilot.IsReady = true;
 					break;
+				default:
+					Player.Me.AudJet.Play();
+					Player.Me.MyPilot.IsReady = true;
+					break;
 			}
 		}
     }

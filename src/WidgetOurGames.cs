@@ -17,6 +17,8 @@ public class WidgetOurGames : MenuWidget
     public Texture2D texBlack;
 
     int ItemIndex = 0;
+    Coroutine loadCoroutine;
+    Texture2D texLoaded;
     void Start()
     {
         CenterContainer = transform.Find("Center Container").GetComponent<UIWidget>();
@@ -33,7 +35,8 @@ public class WidgetOurGames : MenuWidget
         CommonDB.OurGameData dbOurGame = CommonDB.OurGames[ItemIndex];
         lblPrize.text = string.Format("+{0:N0}", (int)dbOurGame.Prize);
         
-        StartCoroutine(LoadTexture(dbOurGame.ImagePath));
+        if (loadCoroutine != null) StopCoroutine(loadCoroutine);
+        loadCoroutine = StartCoroutine(LoadTexture(dbOurGame.ImagePath));
         btnInstall.gameObject.SetActive(false);
         btnInstallPrize.gameObject.SetActive(false);
         objInstalled.gameObject.SetActive(false);
@@ -144,7 +147,8 @@ public class WidgetOurGames : MenuWidget
         texMain.mainTexture = texBlack;
         waiting.gameObject.SetActive(true);
         // The starting size does not matter; LoadImage resizes the texture to the decoded image.
-        Texture2D tex = new Texture2D(1280, 720);
+        if (texLoaded != null) Destroy(texLoaded);
+        Texture2D tex = texLoaded = new Texture2D(1280, 720);
         // Downloaded images are cached under the persistent data path with .jpg replaced by .dat,
         // and a cached copy is read instead of downloading again.
         if (File.Exists(Application.persistentDataPath + "/" + image_path.Replace(".jpg",".dat")))
@@ -183,6 +187,7 @@ public class WidgetOurGames : MenuWidget
             {
                 ZenrilorDebug.LogError(exc.Message);
             }
+            wwwTex.Dispose();
 
         }
 

@@ -42,6 +42,7 @@ public class WidgetBuyFighter : MenuWidget
 
 	IEnumerator Start_co()
 	{
+		btnBack.isEnabled = false;
 		
 		var fd = CommonDB.Fighters[int.Parse(widgetData[0])];
 

@@ -112,7 +112,7 @@ public class WidgetHome : MenuWidget
         VideoADManager.CheckRewardVideoAvailable();
 
         // Seconds until the daily reward, split into h:m:s. For example, 3725 becomes 01:02:05.
-        int second_left = GameManager.Client.reward_finish - GameManager.CurrentTimeRough;
+        int second_left = Mathf.Max(0, GameManager.Client.reward_finish - GameManager.CurrentTimeRough);
         int h = second_left / 3600;
         int m = (second_left - h * 3600) / 60;
         int s = (second_left - h * 3600 - m * 60);

@@ -38,7 +38,7 @@ public class WidgetMissilesShowcase : MenuWidget
         InitValueRight = RightContainer.leftAnchor.absolute;
         InitValueBottom = BottomContainer.topAnchor.absolute;
 
-        int tempX = (int)SampleScrollItem.transform.localPosition.x;
+        int tempX = 0;
         for (int i = 0; i < ScrollItems.Length; i++)
         {
             GameObject obj = Instantiate(SampleScrollItem.gameObject, SampleScrollItem.transform.position, SampleScrollItem.transform.rotation) as GameObject;
@@ -46,8 +46,8 @@ public class WidgetMissilesShowcase : MenuWidget
             item.gameObject.SetActive(true);
             item.transform.SetParent(SampleScrollItem.transform.parent);
             item.transform.localScale = SampleScrollItem.transform.localScale;
-            // Each clone is offset from the sample by ItemDistant more than the last, starting
-            // from the sample's own x. With sample x 10 and ItemDistant 200, the offsets are 10,
+            // Each clone is offset from the sample by ItemDistant more than the last, the first at
+            // the sample's own place. With sample x 10 and ItemDistant 200, the clones sit at x 10,
             // 210, 410 and so on.
             item.transform.localPosition = SampleScrollItem.transform.localPosition + new Vector3(tempX, 0, 0);
             tempX += ItemDistant;

@@ -176,9 +176,8 @@ public class WidgetShop : MenuWidget
                 if (isSale)
                 {
                     icnSale.gameObject.SetActive(true);
-                    // The struck-through old price is formatted from InitPrice as stored, without
-                    // the 0.01 taken off.
-                    lblPreSale.text = string.Format(GameDic.tr(Dic.price), CommonDB.BuyGoldItems[i].InitPrice);
+                    // The struck-through old price takes the same 0.01 off as the price.
+                    lblPreSale.text = string.Format(GameDic.tr(Dic.price), PrevPrice - 0.01f);
                     lblSaleNum.text = string.Format("{0:N0}", SalePercent);
                 }
                 else

@@ -59,6 +59,9 @@ public class LastKillManager : MonoBehaviour
 			if (LastKillCamera.gameObject.activeInHierarchy)
 			{
 				LastKillCamera.gameObject.SetActive(false);
+				// The replay is over: normal game speed and physics step come back.
+				Time.timeScale = 1f;
+				Time.fixedDeltaTime = InitFixedDeltaTime;
 			}
 			return;
 		}
@@ -94,7 +97,7 @@ public class LastKillManager : MonoBehaviour
 
 	public static void StartEffect(Instrument goalBody)
 	{
-		Me.MyEffect = (Effect)UnityEngine.Random.Range(0, 2);
+		Me.MyEffect = (Effect)UnityEngine.Random.Range(0, 3);
 
 		ZenrilorDebug.Log(Me.MyEffect.ToString());
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 // Offline missions: the tutorial, the career screen, the mission intro, pause and in-mission ammo.
@@ -34,6 +35,24 @@ public class MissionTests
         var account = GameRun.Account(data);
         Assert.Equal("Maverick", (string)account["name"]);
         Assert.True((int)account["score"] > 0);
+        // The last kill's slow-motion replay, run to its end, gives back normal speed and physics step.
+        var cam = new GameObject("LastKillCamera").AddComponent<Camera>();
+        var replay = new GameObject("LastKillManager");
+        replay.SetActive(false);
+        var lk = replay.AddComponent<LastKillManager>();
+        lk.LastKillCamera = cam;
+        lk.AnimationDuration = 0.3f;
+        lk.TimeScaleAnimation = AnimationCurve.Linear(0, 0.25f, 1, 0.25f);
+        lk.CameraFOVAnimations = lk.CameraXAngleAnimations = lk.CameraYAngleAnimations = new[] { AnimationCurve.Linear(0, 1, 1, 1) };
+        replay.SetActive(true);
+        var enemy = new GameObject("Enemy").AddComponent<Player>();
+        enemy.transform.position = new Vector3(0, 0, 100);
+        Player.Me = new GameObject("Player").AddComponent<Player>();
+        Player.Me.PlayerCamera = Player.Me.FighterCamera = cam;
+        LastKillManager.StartEffect(enemy);
+        EngineLoop.Run(1);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0.02f, Time.fixedDeltaTime);
     }
 
     [Fact]

@@ -53,12 +53,12 @@ public class SoundManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Playback restarts only when the clip changes, so repeated calls don't restart the hangar
-    /// track.
+    /// Playback restarts only when the clip changes or nothing plays, so repeated calls don't
+    /// restart the hangar track.
     /// </summary>
     public static void PlayHangarMusic()
     {
-        if (Me.BackgroundMusic.clip != Me.HangarMusicClip)
+        if (Me.BackgroundMusic.clip != Me.HangarMusicClip || !Me.BackgroundMusic.isPlaying)
         {
             Me.BackgroundMusic.clip = Me.HangarMusicClip;
             Me.BackgroundMusic.volume = Me.BackgroundMusicMaxVolume;

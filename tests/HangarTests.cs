@@ -35,6 +35,13 @@ public class HangarTests
         Assert.Matches(@"lblDailyReward: \d\d:\d\d:\d\d", home);
         Assert.Contains("lblAmount: 1,000\n  lblAmount: 20\n  lblAmount: 12\n  lblAntiMissile: 10\n  lblSupport: 3", home);
         Assert.Contains("lblFighterName: Falcon\n  lblSpeed: 180\n  lblHealth: 1,000\n  lblRadar: 4", home);
+        // The hangar music plays from the first arrival on.
+        var sound = new UnityEngine.GameObject("SoundManager");
+        sound.SetActive(false);
+        sound.AddComponent<SoundManager>().HangarMusicClip = new UnityEngine.AudioClip();
+        sound.SetActive(true);
+        SoundManager.PlayHangarMusic();
+        Assert.True(sound.GetComponents<UnityEngine.AudioSource>()[0].isPlaying);
     }
 
     [Fact]

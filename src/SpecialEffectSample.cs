@@ -26,6 +26,7 @@ public class SpecialEffectSample : MonoBehaviour
       }
       // The source plays even when no new clip was picked, using whatever clip it already had.
       aSource.pitch = Random.Range(0.9f, 1.1f);
+      aSource.volume = Volume;
       aSource.Play();
     }
   }

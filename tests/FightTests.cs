@@ -114,6 +114,17 @@ public class FightTests
         Assert.Contains(s.Skip(4), x => x.Contains("lblHealth: ") && Number(x, "lblHealth") < 1000);
         // Flares held: one every 3 s, each turning away the missiles homing on the player.
         Assert.Contains(s.Skip(4), x => x.Contains("lblAntiMissileCnt: ") && Number(x, "lblAntiMissileCnt") < 9);
+        // A gun hit's spark sounds at its own low volume (most are silent), not at full volume.
+        var fx = new UnityEngine.GameObject("SpecialEffects");
+        fx.SetActive(false);
+        var effects = fx.AddComponent<SpecialEffects>();
+        foreach (var f in typeof(SpecialEffects).GetFields().Where(f => f.FieldType == typeof(SpecialEffectSample)))
+            f.SetValue(effects, new UnityEngine.GameObject(f.Name).AddComponent<UnityEngine.AudioSource>().gameObject.AddComponent<SpecialEffectSample>());
+        fx.SetActive(true);
+        var enemy = new UnityEngine.GameObject("Enemy");
+        enemy.SetActive(false);
+        enemy.AddComponent<AIAirForce>().SparkPositions = new[] { enemy.transform };
+        Assert.True(effects.ShowFXOn(SpecialEffects.EffectName.TurretSpark, enemy.transform).GetComponent<UnityEngine.AudioSource>().volume <= 0.5f);
     }
 
     [Fact]

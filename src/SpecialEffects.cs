@@ -96,7 +96,7 @@ public class SpecialEffects : MonoBehaviour
         break;
       case EffectName.Flare:
         sample = Flare;
-        quat = Quaternion.Euler(Vector3.down);
+        quat = Quaternion.LookRotation(Vector3.down);
         volumn = 2f;
         lifetime = 5;
         break;

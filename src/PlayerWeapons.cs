@@ -211,7 +211,7 @@ public class PlayerWeapons : MonoBehaviour
     // 如果联网，多人对战
     if (MissionManager.IsOnlineOperation)
     {
-      AIForce target = Player.Me.LockedEnemy;
+      AIForce target = lockedEnemy;
       RealtimeManager.SendShot(Player.Me.MyPilot.id, 2, target == null ? "null" : target.MyPilot.id);
     }
     // 导弹数量改了

@@ -286,7 +286,7 @@ public class MissionManager : MonoBehaviour
     {
       AIAirForce aiAirForce = Me.SpawnAIAirForce(
           killedInst.MyPilot,
-          TeamPos(killedInst.MyPilot.Team, 0),
+          TeamPos(killedInst.MyPilot.Team, player.pos),
           killedInst.MyProps);
       aiAirForce.MyOnlinePlayer = player;
     }
@@ -298,7 +298,7 @@ public class MissionManager : MonoBehaviour
     int maxAIScore = (int)GameManager.Client.mm_score;
     CommonDB.GroundUnitData fighterData = CommonDB.GroundUnits[uid];
     AIGroundForce aiAirForce = SpawnAIGroundForce(
-        new Pilot(fighterData.Name, "AIG-{0}", team, PILOT.AI, AI_MODE.None),
+        new Pilot(fighterData.Name, string.Format("AIG-{0}-{1}-{2}", team, uid, angle), team, PILOT.AI, AI_MODE.None),
         TeamPos(team, 0) + new Vector3(Mathf.Cos(angle), 0, Mathf.Sin(angle)) * dist,
         new InstrumentProps(
             uid, health, 0, 5, -1,

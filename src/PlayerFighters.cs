@@ -63,6 +63,11 @@ public class PlayerFighters : MonoBehaviour
 
   public void SetFighterIndex(int index)
   {
+    // A roll still running stops here, and the last jet's model is set level again.
+    StopAllCoroutines();
+    var lastEuler = Fighters[MyFighetrIndex].FighterModel.localEulerAngles;
+    lastEuler.z = 0;
+    Fighters[MyFighetrIndex].FighterModel.localEulerAngles = lastEuler;
     MyFighetrIndex = index;
     // All jets are deactivated first, so only the selected one stays visible even if the index is
     // unchanged.
@@ -70,7 +75,7 @@ public class PlayerFighters : MonoBehaviour
       fighter.gameObject.SetActive(false);
     var theFighter = Fighters[index];
     theFighter.gameObject.SetActive(true);
-    // Evading is cleared because a roll coroutine can still be running from the last jet.
+    // Evading is cleared with the roll stopped above.
     Evading = 0;
     var euler = theFighter.transform.localEulerAngles;
     euler.z = 0; // Remove residual Roll rotation

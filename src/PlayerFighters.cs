@@ -12,7 +12,7 @@ public class PlayerFighters : MonoBehaviour
   public PlayerFighter[] Fighters;
   /// <summary>
   /// Index into Fighters; it starts at 1, so Fighters needs at least two entries until
-  /// SetFighterIndex is called.
+  /// SetFighterIndex is called, and that first call levels jet 1's model.
   /// </summary>
   protected int MyFighetrIndex = 1;
 

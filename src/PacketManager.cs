@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using UnityEngine;
 
 public class PacketManager : MonoBehaviour
@@ -68,6 +69,10 @@ public class PacketManager : MonoBehaviour
 
                 ServerManager.SendRequest(packet.Kind, packet.Url, packet.ExtraInfo, packet.JsonDic, delegate (int code, string body)
                 {
+                    // A packet sent again after the time-out is answered once; a later reply is dropped.
+                    if (PacketQueue.Count == 0 || PacketQueue.Peek() != packet)
+                        return;
+
                     if (code == 200)
                     {
                         ZenrilorDebug.Log("code[" + code + "] ReqUrl :" + packet.Url + "\n" + body + "\n", DebugMODE.ExtendedDebug);
@@ -187,9 +192,9 @@ public class PacketManager : MonoBehaviour
 
                     case "float":
                         if (relative)
-                            GameManager.Client.MongoClient[key] = float.Parse(val) + float.Parse(GameManager.Client.MongoClient[key].ToString());
+                            GameManager.Client.MongoClient[key] = float.Parse(val, CultureInfo.InvariantCulture) + float.Parse(GameManager.Client.MongoClient[key].ToString());
                         else
-                            GameManager.Client.MongoClient[key] = float.Parse(val);
+                            GameManager.Client.MongoClient[key] = float.Parse(val, CultureInfo.InvariantCulture);
 
                         break;
                 }
@@ -236,7 +241,7 @@ public class PacketManager : MonoBehaviour
             catch (Exception)
             {
                 if (func != null)
-                    func(body);
+                    func(null);
             }
 
         }, false));
@@ -293,6 +298,9 @@ public class PacketManager : MonoBehaviour
         Dictionary<string, object> dic = new Dictionary<string, object>();
         AddPacket(new Packet("PUT", PacketType.Online, string.Format("client_restore/{0}/{1}", client_no, inv_id), null, dic, delegate (string body)
         {
+            if (body == null)
+                return;
+
             if (body == "none")
             {
                 GUIManager.ShowToast(GameDic.tr(Dic.restore_incorrect_id), 1);
@@ -385,8 +393,9 @@ public class PacketManager : MonoBehaviour
                 if (callBack != null)
                     callBack(body);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                ZenrilorDebug.LogError("Client Update Callback Error: " + e.Message + "\n" + e.StackTrace);
             }
 
         }));
@@ -907,6 +916,9 @@ public class PacketManager : MonoBehaviour
         Dictionary<string, object> dic = new Dictionary<string, object>();
         AddPacket(new Packet("PUT", PacketType.Online, string.Format("client_inv/{0}/{1}", inviteID, CommonDB.InviteRedeemGold), null, dic, delegate (string body)
         {
+            if (body == null)
+                return;
+
             if (body == "none")
             {
                 GUIManager.ShowToast(GameDic.tr(Dic.inv_incorrect_id), 1);

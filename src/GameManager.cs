@@ -152,8 +152,7 @@ public class GameManager : MonoBehaviour
 		}
 		else
 		{
-			// The callback may arrive after the fixed one-second Invoke below, so
-			// MainClientLoadFinished can run before the new id and name are filled in.
+			// MainClientLoadFinished waits for the callback, so the new id and name are filled in first.
 			PacketManager.ClientNew(delegate (string body)
 			{
 				try
@@ -169,9 +168,9 @@ public class GameManager : MonoBehaviour
 				{
 					ZenrilorDebug.Log("Can not Create New Client: " + e.Message);
 				}
-			});
 
-			Invoke("MainClientLoadFinished", 1f);
+				Invoke("MainClientLoadFinished", 1f);
+			});
 		}
 
 		NGUITools.soundVolume = GUIVolume;
@@ -459,10 +458,11 @@ public class GameManager : MonoBehaviour
 					{
 						ZenrilorDebug.LogError(e.Message);
 					}
+					wwwTex.Dispose();
 
 					// The coroutine stops after the first missing file, whether or not that
-					// download worked, so coLoadTex stays set and no later hangar visit starts the
-					// check again.
+					// download worked, and clears coLoadTex so the next hangar visit fetches the next.
+					coLoadTex = null;
 					yield break;
 				}
 			}

@@ -68,7 +68,7 @@ public class ServerManager : MonoBehaviour {
             }
 
         }
-
+        www.Dispose();
     }
 
     IEnumerator PUT(string strCorrectRequest, string body, Action<int, string> pmCallback) {
@@ -93,7 +93,7 @@ public class ServerManager : MonoBehaviour {
             }
 
         }
-
+        www.Dispose();
     }
 
     void Awake()
@@ -169,9 +169,10 @@ public class ServerManager : MonoBehaviour {
         {
             if (!wwwIP.isNetworkError && !wwwIP.isHttpError)
             {
+                // Decrypted before it is stored: text that is not cipher text throws here and is not kept.
+                ZenrilorDebug.Log("IP Adress Changed: " + Cipher.Decrypt(wwwIP.downloadHandler.text));
                 PlayerPrefs.SetString("IPAdress", wwwIP.downloadHandler.text);
                 PlayerPrefs.Save();
-                ZenrilorDebug.Log("IP Adress Changed: " + Cipher.Decrypt(wwwIP.downloadHandler.text));
             }
         }
         catch (Exception err)
@@ -179,6 +180,7 @@ public class ServerManager : MonoBehaviour {
             ZenrilorDebug.LogError(err.Message);
 
         }
+        wwwIP.Dispose();
 
         yield return null;
 
@@ -212,6 +214,7 @@ public class ServerManager : MonoBehaviour {
         {
             ZenrilorDebug.LogError(err.Message);
         }
+        wwwDic.Dispose();
 
         Lang.Init();
         yield return null;
@@ -238,6 +241,7 @@ public class ServerManager : MonoBehaviour {
         {
             ZenrilorDebug.LogError("Unable to Get Country Code : " + err.Message);
         }
+        wwwCC.Dispose();
         yield return null;
 
         if (!File.Exists(CommonDB.LocalPath))

@@ -42,9 +42,9 @@ public class OneSignalManager : MonoBehaviour
                 { "include_player_ids", new List<string>() { userId } }
             };
 
-            // The send time is delaySecs from now, in UTC. For example, 3600 schedules the notice
-            // one hour ahead.
-            notification["send_after"] = DateTime.Now.ToUniversalTime().AddSeconds(delaySecs).ToString("U");
+            // The send time is delaySecs from now, in UTC, as RFC 1123 text (the same in every
+            // culture, with its GMT marker). For example, 3600 schedules the notice one hour ahead.
+            notification["send_after"] = DateTime.Now.ToUniversalTime().AddSeconds(delaySecs).ToString("R");
 
             // The response is not used on either path.
             OneSignal.PostNotification(notification,

@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -91,6 +95,14 @@ public class SettingsTests
     [Fact]
     public void PushPlayerIdReachesTheAccountAndOnlyListedTagsAreSent()
     {
+        // A notice scheduled an hour ahead on a phone set to German still carries a send time the push service reads.
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        typeof(OneSignalManager).GetMethod("PostDelayedMessage", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "p", "t", "c", 3600 });
+        Thread.CurrentThread.CurrentCulture = culture;
+        var at = DateTime.Parse((string)OneSignal.PostedNotifications.Last()["send_after"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+        Assert.InRange((at - DateTime.UtcNow).TotalSeconds, 3500, 3700);
+
         string data = GameRun.NewPlayer();
         string first = File.ReadAllText(Path.Combine(data, "output.txt"));
         string id = (string)Prefs(data)["onesignal_player_id"];

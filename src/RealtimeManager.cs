@@ -1,3 +1,4 @@
+using System.Globalization;
 using Newtonsoft.Json.Linq;
 using SocketIO;
 using UnityEngine;
@@ -173,7 +174,8 @@ public class RealtimeManager : MonoBehaviour
 		{
 			MatchInfo.PlayersData = ToString(e.data["playersData"]); 
 
-            LastDataRecievedTime = Time.unscaledDeltaTime + 5000;
+            // The silence clock gives the level's loading and briefing 20 s before it counts.
+            LastDataRecievedTime = Time.unscaledTime + 20;
             GUIManager.GoBacK();
 
 			PacketManager.MissionStart();
@@ -202,7 +204,7 @@ public class RealtimeManager : MonoBehaviour
 				{
 					string[] xyz = ToString(e.data["xyz"]).Split(',');
 
-					item.GoalPos = new Vector3(float.Parse(xyz[0]), float.Parse(xyz[1]), float.Parse(xyz[2]));
+					item.GoalPos = new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
 				}
 		});
 
@@ -251,7 +253,7 @@ public class RealtimeManager : MonoBehaviour
 		dic["id"] = GameClient.MainId;
 		dic["mmscore"] = GameManager.Client.mm_score.ToString();
 		// Random 2–5 second wait, sent as text.
-		dic["timeout"] = Random.Range(2f, 5f).ToString();
+		dic["timeout"] = Random.Range(2f, 5f).ToString(CultureInfo.InvariantCulture);
 		dic["playersCnt"] = "1";
 
         int rankNo = CommonDB.TrophyToLeague((int)GameManager.Client.score);
@@ -273,7 +275,7 @@ public class RealtimeManager : MonoBehaviour
 		var dic = new System.Collections.Generic.Dictionary<string, string>();
 		dic["id"] = id;
 		dic["match"] = MatchInfo.MatchId;
-		dic["xyz"] = string.Format("{0},{1},{2}", pos.x, pos.y, pos.z);
+		dic["xyz"] = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", pos.x, pos.y, pos.z);
 
 		socketIO.Emit("pos", new JSONObject(dic));
 	}

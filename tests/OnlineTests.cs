@@ -29,6 +29,30 @@ public class OnlineTests
     [Fact]
     public void TwoPlayersAreMatchedAndSeeEachOthersFlight()
     {
+        // A position sent from a phone set to German reaches the wire as three numbers with decimal points.
+        var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var go = new UnityEngine.GameObject("Realtime");
+        go.AddComponent<SocketIO.SocketIOComponent>().url = "ws://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/";
+        go.AddComponent<RealtimeManager>();
+        RealtimeManager.Connect();
+        var peer = listener.AcceptTcpClient();
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        for (int i = 0; i < 50 && peer.Available == 0; i++, System.Threading.Thread.Sleep(50))
+            RealtimeManager.SendPos("me", new UnityEngine.Vector3(1.5f, -2.25f, 300.5f));
+        System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        Assert.Equal("1.5,-2.25,300.5", (string)JObject.Parse(new StreamReader(peer.GetStream()).ReadLine())["data"]["xyz"]);
+        // A match's start sets the silence clock to count from now, not thousands of seconds ahead.
+        var silence = typeof(RealtimeManager).GetField("LastDataRecievedTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        silence.SetValue(null, -1f);
+        new StreamWriter(peer.GetStream()) { AutoFlush = true }.WriteLine("{\"ev\":\"startMatch\",\"data\":{\"playersData\":\"\",\"operation\":\"2\",\"lvlNo\":\"0\"}}");
+        for (int i = 0; i < 100 && (float)silence.GetValue(null) == -1f; i++, System.Threading.Thread.Sleep(20))
+            UnityEngine.EngineLoop.Frame();
+        Assert.InRange((float)silence.GetValue(null) - UnityEngine.Time.unscaledTime, 0, 60);
+        RealtimeManager.Disconnect();
+        listener.Stop();
+
         var players = new[] { Task.Run(() => GameRun.NewPlayer()), Task.Run(() => GameRun.NewPlayer()) }.Select(t => t.Result).ToArray();
         // A fires gun and missiles from the time the two fly at each other (and pays to fly on when shot down); B only flies.
         var a = Task.Run(() => GameRun.Play(players[0], Online(2, new[] { "wait 10" }.Concat(Screens(6))
@@ -189,7 +213,7 @@ public class OnlineTests
     static string PlayAndLoseServer(string data, params string[] commands)
     {
         var server = RealtimeServer(out int port);
-        // The game counts the link as lost only once the server has echoed its position: five prints into the battle.
+        // The server stops five prints into the battle.
         int battle = 0;
         string output = GameRun.PlayWith(data, $"--realtime ws://127.0.0.1:{port}/socket.io/", line =>
         {

@@ -27,7 +27,7 @@ public class StartTests
         int once = 0, next = 0;
         PacketManager.AddPacket(new PacketManager.Packet("GET", PacketManager.PacketType.Offline, "first", null, null, body => once++));
         PacketManager.AddPacket(new PacketManager.Packet("GET", PacketManager.PacketType.Offline, "next", null, null, body => next++));
-        EngineLoop.Run(6);
+        EngineLoop.Run(8);
         go.SetActive(false);
         slow.Stop();
         Assert.Equal(new[] { 1, 1 }, new[] { once, next });

@@ -96,7 +96,7 @@ public class OnlineTests
         GUIManager.Me.ToastScreen.lblMainText = toast.AddComponent<UILabel>();
         GameManager.Client = new GameClient(true);
         var w = new UnityEngine.GameObject("WidgetWaiting4Spawn").AddComponent<WidgetWaiting4Spawn>();
-        typeof(WidgetWaiting4Spawn).GetField("RespawnCost", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(w, 200);
+        GameRun.Set(w, "RespawnCost", 200);
         w.btnSpawnedPaid_Clicked();
         Assert.Equal(0, (int)GameManager.Client.gold);
 

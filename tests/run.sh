@@ -13,5 +13,6 @@ set -e
 sum=$(grep -E "Total: [0-9]+" /tmp/xunit-out.txt | tail -1)
 total=$(echo "$sum" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 bad=$(( $(echo "$sum" | sed -E 's/.*Errors: ([0-9]+).*/\1/') + $(echo "$sum" | sed -E 's/.*Failed: ([0-9]+).*/\1/') ))
+grep -A 25 "\[FAIL\]" /tmp/xunit-out.txt || true
 echo "tests: $(( total - bad )) passed, $bad failed"
 exit $rc

@@ -95,7 +95,7 @@ public class OnlineTests
         GUIManager.Me.ToastScreen = toast.AddComponent<WidgetToast>();
         GUIManager.Me.ToastScreen.lblMainText = toast.AddComponent<UILabel>();
         GameManager.Client = new GameClient(true);
-        var w = new UnityEngine.GameObject("WidgetWaiting4Spawn").AddComponent<WidgetWaiting4Spawn>();
+        var w = GameRun.Part<WidgetWaiting4Spawn>();
         GameRun.Set(w, "RespawnCost", 200);
         w.btnSpawnedPaid_Clicked();
         Assert.Equal(0, (int)GameManager.Client.gold);
@@ -106,8 +106,8 @@ public class OnlineTests
             .Concat(GameRun.Repeat(60, "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree"))
             .Concat(GameRun.Repeat(40, "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid")).ToArray()));
 
-        // The first death: 5 s for free, or 200 gold now; the free button is not there while counting.
-        Assert.Matches("\\[WidgetWaiting4Spawn\\]\\s+lblRespawnPrice: 200\\s+lblRespawnTimer: 5", output);
+        // The first death: 5 s for free (the print comes up to a second after it), or 200 gold now; the free button is not there while counting.
+        Assert.Matches("\\[WidgetWaiting4Spawn\\]\\s+lblRespawnPrice: 200\\s+lblRespawnTimer: [45]", output);
         Assert.Matches("lblRespawnTimer: \\d[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedFree\\s+! tap WidgetWaiting4Spawn/btnSpawnedFree: not on screen", output);
         // After the countdown the free respawn, later a paid one at a doubled price: each puts the pilot back in the battle.
         Assert.Matches("> tap WidgetWaiting4Spawn/btnSpawnedFree\\s+> wait 1\\s+> screen\\s+\\[WidgetStrike\\]\\s+lblSpeed: \\d+\\s+lblAltitude: \\d+\\s+lblHealth: 1,000", output);

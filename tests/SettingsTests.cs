@@ -22,7 +22,7 @@ public class SettingsTests
         // Back keeps the invert tick while its settings panel is hidden (the profile panel showing).
         GameRun.UseCipher(GameRun.Password);
         UnityEngine.Application.persistentDataPath = GameRun.NewFolder();
-        var w = new UnityEngine.GameObject("WidgetSetting").AddComponent<WidgetSetting>();
+        var w = GameRun.Part<WidgetSetting>();
         w.contSetting = new UnityEngine.GameObject("contSetting").AddComponent<UIWidget>();
         w.chkInvertAxis = new UnityEngine.GameObject("chkInvertAxis").AddComponent<UISprite>();
         w.chkInvertAxis.transform.SetParent(w.contSetting.transform);

@@ -48,7 +48,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation { webRequest = this };
-            ThreadPool.QueueUserWorkItem(_ => { Perform(); op.progress = 1f; op.done = true; });
+            new Thread(() => { Perform(); op.progress = 1f; op.done = true; }) { IsBackground = true }.Start();
             return op;
         }
 

@@ -104,14 +104,15 @@ public class OnlineTests
         // Diving into the ground (or shot down), the pilot waits for the free respawn, then pays for the next ones.
         string output = GameRun.Play(data, Online(2, new[] { "steer 0 -5" }
             .Concat(GameRun.Repeat(60, "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree"))
-            .Concat(GameRun.Repeat(40, "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid")).ToArray()));
+            .Concat(GameRun.Repeat(50, "wait 1", "screen", "tap WidgetWaiting4Spawn/btnSpawnedPaid", "tap WidgetWaiting4Spawn/btnSpawnedFree")).ToArray()));
 
         // The first death: 5 s for free (the print comes up to a second after it), or 200 gold now; the free button is not there while counting.
         Assert.Matches("\\[WidgetWaiting4Spawn\\]\\s+lblRespawnPrice: 200\\s+lblRespawnTimer: [45]", output);
         Assert.Matches("lblRespawnTimer: \\d[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedFree\\s+! tap WidgetWaiting4Spawn/btnSpawnedFree: not on screen", output);
-        // After the countdown the free respawn, later a paid one at a doubled price: each puts the pilot back in the battle.
+        // After the countdown the free respawn, later a paid one at a doubled price (a countdown that runs out first is
+        // respawned free, to pay at the next death): each puts the pilot back in the battle.
         Assert.Matches("> tap WidgetWaiting4Spawn/btnSpawnedFree\\s+> wait 1\\s+> screen\\s+\\[WidgetStrike\\]\\s+lblSpeed: \\d+\\s+lblAltitude: \\d+\\s+lblHealth: 1,000", output);
-        Assert.Matches("lblRespawnPrice: (400|800|1,600)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\s+> wait 1\\s+> screen\\s+\\[WidgetStrike\\]", output);
+        Assert.Matches("lblRespawnPrice: (400|800|1,600)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\s+> tap WidgetWaiting4Spawn/btnSpawnedFree\\s+![^\\n]*\\s+> wait 1\\s+> screen\\s+\\[WidgetStrike\\]", output);
     }
 
     [Fact]

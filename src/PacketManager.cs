@@ -548,8 +548,8 @@ public class PacketManager : MonoBehaviour
         TotMissileAmount(Player.Slot1UID, out missile1Ammo);
         TotMissileAmount(Player.Slot2UID, out missile2Ammo);
         TotMissileAmount(Player.Slot3UID, out missile3Ammo);
-        TotMissileAmount(16, out supportAmmo);
-        TotMissileAmount(15, out antiMissileAmmo);
+        TotMissileAmount(GameManager.SupportID, out supportAmmo);
+        TotMissileAmount(GameManager.AntiMissileID, out antiMissileAmmo);
 
         //Client Add Score, Gold, Missiles
         client.score += score;
@@ -557,8 +557,8 @@ public class PacketManager : MonoBehaviour
         client.missiles_data[Player.Slot1UID].Ammo += missile1Ammo;
         client.missiles_data[Player.Slot2UID].Ammo += missile2Ammo;
         client.missiles_data[Player.Slot3UID].Ammo += missile3Ammo;
-        client.missiles_data[16].Ammo += supportAmmo;
-        client.missiles_data[15].Ammo += antiMissileAmmo;
+        client.missiles_data[GameManager.SupportID].Ammo += supportAmmo;
+        client.missiles_data[GameManager.AntiMissileID].Ammo += antiMissileAmmo;
         if (MissionManager.OperationUID == (int)OPERATION_TYPE.Endless)
         {
             client.wave = (MissionManager.WaveNo - 1);

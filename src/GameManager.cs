@@ -202,12 +202,12 @@ public class GameManager : MonoBehaviour
 		int level = CommonDB.TrophyToLeague((int)Client.score);
 		prevLeague = level;
 
-		// Players who never finished the tutorial and have under 1000 score go straight into a
-		// mission instead of the hangar; the parameter is "operation#mission".
+		// Players who never finished the tutorial and have under 1000 score go straight into the
+		// tutorial (mission 15) instead of the hangar; the parameter is "operation#mission".
 		if (ZenrilorAnalytics.GetTag<int>("tut_finished", 0) == 0 && Client.score < 1000)
 		{
 			int operUID = 0;
-			int missionNo = AntiMissileID;
+			int missionNo = 15;
 
 			GUIManager.GoToSection(SECTION.LoadScene, string.Format("{0}#{1}", operUID, missionNo));
 			GUIManager.Me.SplashScreen.SetPercent(1f);

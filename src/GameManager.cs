@@ -199,7 +199,7 @@ public class GameManager : MonoBehaviour
 		ZenrilorAnalytics.SetTag("version", Me.Version);
 		ZenrilorAnalytics.SetTag("store", GameDic.Store.EnumStore.ToString());
 
-		int level = CommonDB.TrophyToLeague((int)Client.score);
+		int level = CommonDB.TrophyToLeague(Client.score);
 		prevLeague = level;
 
 		// Players who never finished the tutorial and have under 1000 score go straight into the
@@ -367,7 +367,7 @@ public class GameManager : MonoBehaviour
 		else
 		{
 			// On later hangar returns, a league change, up or down, shows the rank-up popup.
-			int league = CommonDB.TrophyToLeague((int)Client.score);
+			int league = CommonDB.TrophyToLeague(Client.score);
 			if (prevLeague != league)
 			{
 				GUIManager.ShowPopupMessage(POPUP.RankUp, "");

@@ -447,7 +447,7 @@ public class PacketManager : MonoBehaviour
 
     public static void FighterUpgrade(int fighterID)
     {
-        int gold = (int)CommonDB.Fighters[fighterID].UpgradeCost;
+        int gold = CommonDB.Fighters[fighterID].UpgradeCost;
         GameClient.ClientFighter fighter = GameManager.Client.fighters_data[fighterID];
         fighter.Level++;
 
@@ -543,7 +543,7 @@ public class PacketManager : MonoBehaviour
         //league prize
         leaguePrize = 0;
         if (endReason == END_REASON.Victory)
-            leaguePrize = (int)CommonDB.Leagues[leagueNo].PrizeMoney;
+            leaguePrize = CommonDB.Leagues[leagueNo].PrizeMoney;
         //Calculate Missiles Ammo
         TotMissileAmount(Player.Slot1UID, out missile1Ammo);
         TotMissileAmount(Player.Slot2UID, out missile2Ammo);

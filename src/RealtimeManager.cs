@@ -120,7 +120,7 @@ public class RealtimeManager : MonoBehaviour
 				// Entries are '#'-terminated. The empty entry after the last '#' is skipped below.
 				string[] playersData = ToString(e.data["playersData"]).Split('#');
 
-				PacketManager.FindOpponents((int)GameManager.Client.mm_score,8, (JArray oppIds) =>
+				PacketManager.FindOpponents(GameManager.Client.mm_score,8, (JArray oppIds) =>
 				{
 					PacketManager.ClientMultiLoad(oppIds, "name score fighter_id missile_slot_1 missile_slot_2 missile_slot_3", "score", -1, (JArray oppDetails) =>
 					{
@@ -141,13 +141,13 @@ public class RealtimeManager : MonoBehaviour
 								j++;
 
 								if (spd.id.StartsWith("bot-"))
-									CommonDB.FillOnlineBot(MatchInfo.OperationUID, jsonObject, spd,(int)GameManager.Client.mm_score);
+									CommonDB.FillOnlineBot(MatchInfo.OperationUID, jsonObject, spd,GameManager.Client.mm_score);
 
 								newPlayersData += spd.Serialize() + "#";
 							}
 						}
 
-                        int rankNo = CommonDB.TrophyToLeague((int)GameManager.Client.score);
+                        int rankNo = CommonDB.TrophyToLeague(GameManager.Client.score);
 
                         var dic = new System.Collections.Generic.Dictionary<string, string>();
                         dic["match"] = MatchInfo.MatchId;
@@ -256,15 +256,15 @@ public class RealtimeManager : MonoBehaviour
 		dic["timeout"] = Random.Range(2f, 5f).ToString(CultureInfo.InvariantCulture);
 		dic["playersCnt"] = "1";
 
-        int rankNo = CommonDB.TrophyToLeague((int)GameManager.Client.score);
+        int rankNo = CommonDB.TrophyToLeague(GameManager.Client.score);
 
         dic["playerData"] = new SharedPlayerData(GameClient.MainId,
 			GUIManager.Unmark(GameManager.Client.name),
 			rankNo,
-			(int)GameManager.Client.fighter_id,
-			(int)GameManager.Client.missile_slot_1,
-			(int)GameManager.Client.missile_slot_2,
-			(int)GameManager.Client.missile_slot_3)
+			GameManager.Client.fighter_id,
+			GameManager.Client.missile_slot_1,
+			GameManager.Client.missile_slot_2,
+			GameManager.Client.missile_slot_3)
 			.Serialize();
 
 		socketIO.Emit("requestMatch", new JSONObject(dic));

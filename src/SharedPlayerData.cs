@@ -34,12 +34,12 @@ public class SharedPlayerData
             GameClient client = GameManager.Client;
             this.id = GameClient.MainId;
             this.name = client.name;
-            this.league = CommonDB.TrophyToLeague((int)client.score);
-            this.fighter = (int)client.fighter_id;
+            this.league = CommonDB.TrophyToLeague(client.score);
+            this.fighter = client.fighter_id;
 
-            this.slot1 = (int)client.missile_slot_1;
-            this.slot2 = (int)client.missile_slot_2;
-            this.slot3 = (int)client.missile_slot_3;
+            this.slot1 = client.missile_slot_1;
+            this.slot2 = client.missile_slot_2;
+            this.slot3 = client.missile_slot_3;
         }
     }
 

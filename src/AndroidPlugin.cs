@@ -138,8 +138,7 @@ public class AndroidPlugin : MonoBehaviour
 
     public static string GetKeyValue(string key)
     {
-        string value = StaticClass.CallStatic<string>("getKeyValue", key);
-        return value;
+        return StaticClass.CallStatic<string>("getKeyValue", key);
     }
 
     public static bool IsPermitted(AndroidPermission permission)

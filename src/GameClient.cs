@@ -214,14 +214,12 @@ public class GameClient
     {
 		if(value.GetType() == typeof(SafeInt))
 		{
-			int valAsSafeInt = (value as SafeInt).Val;
-			MongoClient[key] = valAsSafeInt;
+			MongoClient[key] = (value as SafeInt).Val;
 			return;
 		}
 		if(value.GetType() == typeof(SafeFloat))
 		{
-			float valAsSafeFloat = (value as SafeFloat).Val;
-			MongoClient[key] = valAsSafeFloat;
+			MongoClient[key] = (value as SafeFloat).Val;
 			return;
 		}
         MongoClient[key] = value;

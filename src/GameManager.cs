@@ -199,8 +199,7 @@ public class GameManager : MonoBehaviour
 		ZenrilorAnalytics.SetTag("version", Me.Version);
 		ZenrilorAnalytics.SetTag("store", GameDic.Store.EnumStore.ToString());
 
-		int level = CommonDB.TrophyToLeague(Client.score);
-		prevLeague = level;
+		prevLeague = CommonDB.TrophyToLeague(Client.score);
 
 		// Players who never finished the tutorial and have under 1000 score go straight into the
 		// tutorial (mission 15) instead of the hangar; the parameter is "operation#mission".

@@ -131,7 +131,7 @@ public class ZenrilorAnalytics : MonoBehaviour
                 try
                 {
                     if (IsOneSignalTag(tag))
-                        OneSignal.SendTag(tag, strValue.ToString());
+                        OneSignal.SendTag(tag, strValue);
                 }
                 catch (Exception)
                 {

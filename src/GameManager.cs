@@ -205,7 +205,7 @@ public class GameManager : MonoBehaviour
 		// tutorial (mission 15) instead of the hangar; the parameter is "operation#mission".
 		if (ZenrilorAnalytics.GetTag<int>("tut_finished", 0) == 0 && Client.score < 1000)
 		{
-			int operUID = 0;
+			int operUID = (int)OPERATION_TYPE.Career;
 			int missionNo = 15;
 
 			GUIManager.GoToSection(SECTION.LoadScene, string.Format("{0}#{1}", operUID, missionNo));

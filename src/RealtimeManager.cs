@@ -152,10 +152,10 @@ public class RealtimeManager : MonoBehaviour
                         var dic = new System.Collections.Generic.Dictionary<string, string>();
                         dic["match"] = MatchInfo.MatchId;
 						dic["operation"] = MatchInfo.OperationUID.ToString();
-                        // Operation 4 always uses level 6. Otherwise, with rankNo 3 the level is
+                        // IronMountain always uses level 6. Otherwise, with rankNo 3 the level is
                         // 0–2 (the max is exclusive). Rank 0 or 1 gives 0, and ranks above 6 clamp
                         // to 5.
-                        if (MatchInfo.OperationUID == 4)
+                        if (MatchInfo.OperationUID == (int)OPERATION_TYPE.IronMountain)
                         {
                             dic["lvlNo"] = "6";
                         } else

@@ -163,12 +163,12 @@ public class PacketManager : MonoBehaviour
     private static void LaterCalc(string set, bool relative)
     {
 
-        Dictionary<string, string> dic2 = JsonConvert.DeserializeObject<Dictionary<string, string>>(set);
-        if (dic2 == null)
+        Dictionary<string, string> changes = JsonConvert.DeserializeObject<Dictionary<string, string>>(set);
+        if (changes == null)
             return;
 
 
-        foreach (KeyValuePair<string, string> pair in dic2)
+        foreach (KeyValuePair<string, string> pair in changes)
         {
             string key = pair.Key;
 

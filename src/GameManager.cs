@@ -199,15 +199,14 @@ public class GameManager : MonoBehaviour
 		ZenrilorAnalytics.SetTag("version", Me.Version);
 		ZenrilorAnalytics.SetTag("store", GameDic.Store.EnumStore.ToString());
 
-		int level = CommonDB.TrophyToLeague((int)Client.score);
-		prevLeague = level;
+		prevLeague = CommonDB.TrophyToLeague(Client.score);
 
-		// Players who never finished the tutorial and have under 1000 score go straight into a
-		// mission instead of the hangar; the parameter is "operation#mission".
+		// Players who never finished the tutorial and have under 1000 score go straight into the
+		// tutorial (mission 15) instead of the hangar; the parameter is "operation#mission".
 		if (ZenrilorAnalytics.GetTag<int>("tut_finished", 0) == 0 && Client.score < 1000)
 		{
-			int operUID = 0;
-			int missionNo = AntiMissileID;
+			int operUID = (int)OPERATION_TYPE.Career;
+			int missionNo = 15;
 
 			GUIManager.GoToSection(SECTION.LoadScene, string.Format("{0}#{1}", operUID, missionNo));
 			GUIManager.Me.SplashScreen.SetPercent(1f);
@@ -367,7 +366,7 @@ public class GameManager : MonoBehaviour
 		else
 		{
 			// On later hangar returns, a league change, up or down, shows the rank-up popup.
-			int league = CommonDB.TrophyToLeague((int)Client.score);
+			int league = CommonDB.TrophyToLeague(Client.score);
 			if (prevLeague != league)
 			{
 				GUIManager.ShowPopupMessage(POPUP.RankUp, "");

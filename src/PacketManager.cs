@@ -163,12 +163,12 @@ public class PacketManager : MonoBehaviour
     private static void LaterCalc(string set, bool relative)
     {
 
-        Dictionary<string, string> dic2 = JsonConvert.DeserializeObject<Dictionary<string, string>>(set);
-        if (dic2 == null)
+        Dictionary<string, string> changes = JsonConvert.DeserializeObject<Dictionary<string, string>>(set);
+        if (changes == null)
             return;
 
 
-        foreach (KeyValuePair<string, string> pair in dic2)
+        foreach (KeyValuePair<string, string> pair in changes)
         {
             string key = pair.Key;
 
@@ -447,7 +447,7 @@ public class PacketManager : MonoBehaviour
 
     public static void FighterUpgrade(int fighterID)
     {
-        int gold = (int)CommonDB.Fighters[fighterID].UpgradeCost;
+        int gold = CommonDB.Fighters[fighterID].UpgradeCost;
         GameClient.ClientFighter fighter = GameManager.Client.fighters_data[fighterID];
         fighter.Level++;
 
@@ -543,13 +543,13 @@ public class PacketManager : MonoBehaviour
         //league prize
         leaguePrize = 0;
         if (endReason == END_REASON.Victory)
-            leaguePrize = (int)CommonDB.Leagues[leagueNo].PrizeMoney;
+            leaguePrize = CommonDB.Leagues[leagueNo].PrizeMoney;
         //Calculate Missiles Ammo
         TotMissileAmount(Player.Slot1UID, out missile1Ammo);
         TotMissileAmount(Player.Slot2UID, out missile2Ammo);
         TotMissileAmount(Player.Slot3UID, out missile3Ammo);
-        TotMissileAmount(16, out supportAmmo);
-        TotMissileAmount(15, out antiMissileAmmo);
+        TotMissileAmount(GameManager.SupportID, out supportAmmo);
+        TotMissileAmount(GameManager.AntiMissileID, out antiMissileAmmo);
 
         //Client Add Score, Gold, Missiles
         client.score += score;
@@ -557,8 +557,8 @@ public class PacketManager : MonoBehaviour
         client.missiles_data[Player.Slot1UID].Ammo += missile1Ammo;
         client.missiles_data[Player.Slot2UID].Ammo += missile2Ammo;
         client.missiles_data[Player.Slot3UID].Ammo += missile3Ammo;
-        client.missiles_data[16].Ammo += supportAmmo;
-        client.missiles_data[15].Ammo += antiMissileAmmo;
+        client.missiles_data[GameManager.SupportID].Ammo += supportAmmo;
+        client.missiles_data[GameManager.AntiMissileID].Ammo += antiMissileAmmo;
         if (MissionManager.OperationUID == (int)OPERATION_TYPE.Endless)
         {
             client.wave = (MissionManager.WaveNo - 1);

@@ -15,8 +15,8 @@ public class SafeFloat{
 	/// Weighted sum of the four bytes mod 255, so the result is 0..254. Different floats can share
 	/// a checksum.
 	/// </summary>
-	private byte MakeCRC(float myInt){
-		byte[] bytes=System.BitConverter.GetBytes(myInt);
+	private byte MakeCRC(float value){
+		byte[] bytes=System.BitConverter.GetBytes(value);
 		return (byte)((2*bytes[0]+2*bytes[1]+bytes[2]+bytes[3])%255);
 	}
 	

@@ -21,23 +21,16 @@ public class SafeUint
 	{
 		get
 		{
-			bool flag = this.MyCRC != this.MakeCRC(this._MyValue);
-			uint myValue;
-			if (flag)
+			if (this.MyCRC != this.MakeCRC(this._MyValue))
 			{
 				Application.Quit();
-				myValue = 0U;
+				return 0U;
 			}
-			else
-			{
-				myValue = this._MyValue;
-			}
-			return myValue;
+			return this._MyValue;
 		}
 		set
 		{
-			bool flag = this.MyCRC != this.MakeCRC(this._MyValue);
-			if (flag)
+			if (this.MyCRC != this.MakeCRC(this._MyValue))
 			{
 				Application.Quit();
 			}
@@ -50,10 +43,10 @@ public class SafeUint
 	}
 
 	
-	private byte MakeCRC(uint myInt)
+	private byte MakeCRC(uint value)
 	{
-		byte[] array = BitConverter.GetBytes(myInt);
-		long key = (long)((ulong)array[0] + 2 * (ulong)array[1] + (ulong)array[2] + (ulong)array[3]);
+		byte[] array = BitConverter.GetBytes(value);
+		long key = array[0] + 2 * array[1] + array[2] + array[3];
 		return (byte)(key % 255);
 	}
 

@@ -223,43 +223,43 @@ public static class CommonDB
     public static void LoadGameInfo(string strData)
     {
         int index = 0;
-        string[] size1 = strData.Split(',');
-        GameName = GameDic.db(size1[index++].Trim());
-        BundleID = size1[index++].Trim();
-        MinVersion = int.Parse(size1[index++].Trim());
-        RecomandedVersion = int.Parse(size1[index++].Trim());
-        ReleaseVersion = int.Parse(size1[index++].Trim());
-        bool isRelease = bool.Parse(size1[index++].Trim());
+        string[] fields = strData.Split(',');
+        GameName = GameDic.db(fields[index++].Trim());
+        BundleID = fields[index++].Trim();
+        MinVersion = int.Parse(fields[index++].Trim());
+        RecomandedVersion = int.Parse(fields[index++].Trim());
+        ReleaseVersion = int.Parse(fields[index++].Trim());
+        bool isRelease = bool.Parse(fields[index++].Trim());
         // Debug mode and test ad units are turned on if the force-debug flag is set, or if the
         // release flag is set and this build is newer than ReleaseVersion.
-        if (bool.Parse(size1[index++].Trim()) ||
+        if (bool.Parse(fields[index++].Trim()) ||
             (isRelease && GameManager.Me.Version > CommonDB.ReleaseVersion))
         {
             GameManager.Me.DebugMode = DebugMODE.DefaultDebug;
             VideoADManager.Me.TestADUnits = true;
         }
-        if (size1.Length > index)
+        if (fields.Length > index)
             Debug.Log("LoadGameInfo: Newer Version on Server");
     }
 
     public static void LoadGameConstants(string strData)
     {
         int index = 0;
-        string[] size1 = strData.Split(',');
-        TelegramChannelID = size1[index++].Trim();
-        TelegramSupportID = size1[index++].Trim();
-        InstagramID = size1[index++].Trim();
-        GiftCode = size1[index++].Trim();
-        GiftGold = int.Parse(size1[index++].Trim());
-        GiftChannel = size1[index++].Trim();
-        MaxInviteCount = int.Parse(size1[index++].Trim());
-        InviteRedeemGold = int.Parse(size1[index++].Trim());
-        DailyRewardInterval = int.Parse(size1[index++].Trim());
-        RespawnDelay = float.Parse(size1[index++].Trim());
-        RespawnCost = int.Parse(size1[index++].Trim());
-        AvatarCount = int.Parse(size1[index++].Trim());
-        GoldShopPossibility = float.Parse(size1[index++].Trim());
-        if (size1.Length > index)
+        string[] fields = strData.Split(',');
+        TelegramChannelID = fields[index++].Trim();
+        TelegramSupportID = fields[index++].Trim();
+        InstagramID = fields[index++].Trim();
+        GiftCode = fields[index++].Trim();
+        GiftGold = int.Parse(fields[index++].Trim());
+        GiftChannel = fields[index++].Trim();
+        MaxInviteCount = int.Parse(fields[index++].Trim());
+        InviteRedeemGold = int.Parse(fields[index++].Trim());
+        DailyRewardInterval = int.Parse(fields[index++].Trim());
+        RespawnDelay = float.Parse(fields[index++].Trim());
+        RespawnCost = int.Parse(fields[index++].Trim());
+        AvatarCount = int.Parse(fields[index++].Trim());
+        GoldShopPossibility = float.Parse(fields[index++].Trim());
+        if (fields.Length > index)
             Debug.Log("LoadGameConstants: Newer Version on Server");
     }
 
@@ -305,33 +305,33 @@ public static class CommonDB
     public static void LoadPushNotif(string strData)
     {
         int index = 0;
-        string[] size1 = strData.Split(',');
-        OneSignalId = size1[index++].Trim();
+        string[] fields = strData.Split(',');
+        OneSignalId = fields[index++].Trim();
         OneSignalTags = new string[10];
         for (int i = 0; i < OneSignalTags.Length; i++)
-            OneSignalTags[i] = size1[index++].Trim();
-        if (size1.Length > index)
+            OneSignalTags[i] = fields[index++].Trim();
+        if (fields.Length > index)
             Debug.Log("LoadPushNotif: Newer Version on Server");
     }
 
     public static void LoadMissionParams(string strData)
     {
         int index = 0;
-        string[] size1 = strData.Split(',');
-        GoldPerScore = float.Parse(size1[index++].Trim());
-        GoldToMissilePerScore = float.Parse(size1[index++].Trim());
-        ScorePerDamage = float.Parse(size1[index++].Trim());
-        ScorePerKill = float.Parse(size1[index++].Trim());
-        DifficultyMltplyr = float.Parse(size1[index++].Trim());
-        DifficultyPower = float.Parse(size1[index++].Trim());
-        DifficultyHealthMltplyr = float.Parse(size1[index++].Trim());
-        DifficultyMissileMltplyr = float.Parse(size1[index++].Trim());
-        OnlineScoreMltplyr = float.Parse(size1[index++].Trim());
+        string[] fields = strData.Split(',');
+        GoldPerScore = float.Parse(fields[index++].Trim());
+        GoldToMissilePerScore = float.Parse(fields[index++].Trim());
+        ScorePerDamage = float.Parse(fields[index++].Trim());
+        ScorePerKill = float.Parse(fields[index++].Trim());
+        DifficultyMltplyr = float.Parse(fields[index++].Trim());
+        DifficultyPower = float.Parse(fields[index++].Trim());
+        DifficultyHealthMltplyr = float.Parse(fields[index++].Trim());
+        DifficultyMissileMltplyr = float.Parse(fields[index++].Trim());
+        OnlineScoreMltplyr = float.Parse(fields[index++].Trim());
         // The row stores the down value before the up value, so these two reads must stay in this
         // order.
-        MMScoreDown = int.Parse(size1[index++].Trim());
-        MMScoreUp = int.Parse(size1[index++].Trim());
-        if (size1.Length > index)
+        MMScoreDown = int.Parse(fields[index++].Trim());
+        MMScoreUp = int.Parse(fields[index++].Trim());
+        if (fields.Length > index)
             Debug.Log("LoadMissionParams: Newer Version on Server");
     }
     #endregion
@@ -423,9 +423,9 @@ public static class CommonDB
                 bot.slot2 = int.Parse(oppDetail["missile_slot_2"]);
                 bot.slot3 = int.Parse(oppDetail["missile_slot_3"]);
 
-                var botFiter = Fighters[bot.fighter];
+                var botFighter = Fighters[bot.fighter];
                 var clientFighter = Fighters[GameManager.Client.fighter_id];
-                if (botFiter.No > clientFighter.No + 4 || botFiter.No < (int)op.MinFighterNo)
+                if (botFighter.No > clientFighter.No + 4 || botFighter.No < (int)op.MinFighterNo)
                 {
                     ZenrilorDebug.Log(bot.name + " OnlineBot FighterID is too BIG!");
                     //FillOnlineBot with random to avoid fake results;
@@ -602,31 +602,31 @@ public static class CommonDB
     public static SectionData DBFindSection(string strDatabase, string sectionName)
     {
         string[] rawRows = strDatabase.Split('\n');
-        bool f1 = false; // inside the target section
-        string lrsToReturn = "";
+        bool inSection = false; // inside the target section
+        string sectionText = "";
 
         foreach (string row in rawRows)
         {
             if (row.Length == 0) continue;
-            if (f1 && row[0] == '#') break;
+            if (inSection && row[0] == '#') break;
 
-            if (f1)
-                lrsToReturn = lrsToReturn + row + '\n';
-            if (!f1 && row == ("#" + sectionName))
-                f1 = true;
+            if (inSection)
+                sectionText = sectionText + row + '\n';
+            if (!inSection && row == ("#" + sectionName))
+                inSection = true;
         }
 
-        if (f1)
+        if (inSection)
         {
-            f1 = false;
-            SectionData lrsrToRet = new SectionData();
-            lrsrToRet.Data = lrsToReturn.Trim();
-            var rows = lrsrToRet.Data.Split('\n');
+            inSection = false;
+            SectionData section = new SectionData();
+            section.Data = sectionText.Trim();
+            var rows = section.Data.Split('\n');
             // Length - 1 because rows[0] is the column header line, which is left out of Rows.
-            lrsrToRet.Rows = new string[rows.Length - 1];
+            section.Rows = new string[rows.Length - 1];
             for (int i = 1; i < rows.Length; i++)
-                lrsrToRet.Rows[i - 1] = rows[i].Trim();
-            return lrsrToRet;
+                section.Rows[i - 1] = rows[i].Trim();
+            return section;
         }
 
         throw new System.Exception("Section: " + sectionName + " Not Founded!");
@@ -696,13 +696,13 @@ public static class CommonDB
         public LeagueData(string strData)
         {
             int index = 1;
-            string[] size1 = strData.Split(',');
-            Name = GameDic.db(size1[index++].Trim());
-            Category = int.Parse(size1[index++].Trim());
-            MinTrophy = int.Parse(size1[index++].Trim());
-            PrizeMoney = int.Parse(size1[index++].Trim());
+            string[] fields = strData.Split(',');
+            Name = GameDic.db(fields[index++].Trim());
+            Category = int.Parse(fields[index++].Trim());
+            MinTrophy = int.Parse(fields[index++].Trim());
+            PrizeMoney = int.Parse(fields[index++].Trim());
 
-            if (size1.Length > index)
+            if (fields.Length > index)
                 Debug.Log("LeagueData: Newer Version on Server");
         }
     }

@@ -94,11 +94,11 @@ public class GameDic : MonoBehaviour
         Lang.Init();
     }
 
-    private bool DicAvailable(EnumLangs canLang)
+    private bool DicAvailable(EnumLangs lang)
     {
         foreach (GameLang _lang in Langs)
         {
-            if (_lang.EnumLang == canLang)
+            if (_lang.EnumLang == lang)
                 return true;
         }
 
@@ -220,7 +220,7 @@ public class GameLang : MonoBehaviour
             }
 
             // The file format is four lines, each a JSON array, in the order St, Dy, DB,
-            // MissionScripts. This matches SerialieDicFile. A file with fewer than four lines is
+            // MissionScripts. This matches SerializeDicFile. A file with fewer than four lines is
             // ignored silently.
             string[] AllText = File.ReadAllText(localDicPath).Split('\n');
             try
@@ -330,7 +330,7 @@ public class GameLang : MonoBehaviour
         }
     }
 
-    public void SerialieDicFile()
+    public void SerializeDicFile()
     {
         // Writes the four-line layout that Init reads. Each array serialises to a single line
         // because values hold literal backslash-n rather than real newlines.

@@ -31,7 +31,7 @@ public class GUILoadingAd : MonoBehaviour
     void Update()
     {
         var TimeShown = Time.time - ShowTime;
-        var TimeShownUS = (DateTime.Now - ShowTimeUnscaled).TotalSeconds;
+        var TimeShownUnscaled = (DateTime.Now - ShowTimeUnscaled).TotalSeconds;
         if (TimeShown > CommonDB.ADConfig.ADSystemDelay)
         {
             // Show has already counted the first system, so ExclusiveAd ends the search after that
@@ -53,7 +53,7 @@ public class GUILoadingAd : MonoBehaviour
         // Time.time stalls while the app is paused behind a full-screen ad, but DateTime.Now keeps
         // running. A gap over 5 s therefore marks a pause of at least that length while showingAd
         // is set.
-        if (GameDic.Store.Region == MarketRegion.Iran && showingAd && TimeShownUS - TimeShown > 5)
+        if (GameDic.Store.Region == MarketRegion.Iran && showingAd && TimeShownUnscaled - TimeShown > 5)
         {
             PacketManager.ShopAdFinished(CurAdSystem);
             Hide();

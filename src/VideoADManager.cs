@@ -115,7 +115,7 @@ public class VideoADManager : MonoBehaviour
     string adMobRewUnitId = "";
     string adMobIntUnitId = "";
     RewardBasedVideoAd AdMobVideo;
-    internal GoogleMobileAds.Api.InterstitialAd AdMobBannerFull;
+    internal GoogleMobileAds.Api.InterstitialAd AdMobInterstitial;
 
     void InitAdMob()
     {
@@ -147,12 +147,12 @@ public class VideoADManager : MonoBehaviour
             AdMobVideo.OnAdClosed += HandleRewardBasedVideoClosed;
             AdMobVideo.OnAdLeavingApplication += HandleRewardBasedVideoLeftApplication;
 
-            AdMobBannerFull = new GoogleMobileAds.Api.InterstitialAd(adMobIntUnitId);
-            AdMobBannerFull.OnAdLoaded += HandleOnAdLoaded;
-            AdMobBannerFull.OnAdFailedToLoad += HandleOnAdFailedToLoad;
-            AdMobBannerFull.OnAdOpening += HandleOnAdOpened;
-            AdMobBannerFull.OnAdClosed += HandleOnAdClosed;
-            AdMobBannerFull.OnAdLeavingApplication += HandleOnAdLeavingApplication;
+            AdMobInterstitial = new GoogleMobileAds.Api.InterstitialAd(adMobIntUnitId);
+            AdMobInterstitial.OnAdLoaded += HandleOnAdLoaded;
+            AdMobInterstitial.OnAdFailedToLoad += HandleOnAdFailedToLoad;
+            AdMobInterstitial.OnAdOpening += HandleOnAdOpened;
+            AdMobInterstitial.OnAdClosed += HandleOnAdClosed;
+            AdMobInterstitial.OnAdLeavingApplication += HandleOnAdLeavingApplication;
 
             // The interstitial is preloaded here only when AdMob is the configured interstitial
             // network. Later loads come from HandleOnAdClosed.
@@ -181,7 +181,7 @@ public class VideoADManager : MonoBehaviour
     {
         try
         {
-            AdMobBannerFull.LoadAd(MakeRequest());
+            AdMobInterstitial.LoadAd(MakeRequest());
         }
         catch (System.Exception ex)
         {
@@ -236,9 +236,9 @@ public class VideoADManager : MonoBehaviour
         try
         {
             // Does nothing when no interstitial has loaded yet.
-            if (AdMobBannerFull.IsLoaded())
+            if (AdMobInterstitial.IsLoaded())
             {
-                AdMobBannerFull.Show();
+                AdMobInterstitial.Show();
             }
         }
         catch (System.Exception ex)
@@ -458,9 +458,9 @@ public class VideoADManager : MonoBehaviour
                                     FinalizeAD(CurReason);
                                 ZenrilorDebug.Log("DeemaSDKLog–> OnUnityCallback -> OnComplete status : " + completed);
                             },
-                            OnError: (System.Exception ecallback) =>
+                            OnError: (System.Exception error) =>
                             {
-                                ZenrilorDebug.Log("DeemaSDKLog–> OnUnityCallback -> OnError: " + ecallback.Message);
+                                ZenrilorDebug.Log("DeemaSDKLog–> OnUnityCallback -> OnError: " + error.Message);
 
                             },
                             OnReady: () =>
@@ -885,7 +885,7 @@ public class VideoADManager : MonoBehaviour
 
 
     /// <summary>
-    /// Set by Init. The static availability checks, the reloads and ShowInterstital all go through
+    /// Set by Init. The static availability checks, the reloads and ShowInterstitial all go through
     /// it, so Init must run before any of them.
     /// </summary>
     public static VideoADManager Me;
@@ -959,7 +959,7 @@ public class VideoADManager : MonoBehaviour
         ZenrilorAnalytics.AddTag($"vid_req_{reason}", 1);
     }
 
-    public static void ShowInterstital()
+    public static void ShowInterstitial()
     {
         // Overwrites any pending reward reason. Only AdMob and ChartBoost are handled; any other
         // configured system shows nothing, yet the request is still tagged.

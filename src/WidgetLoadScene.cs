@@ -61,7 +61,7 @@ public class WidgetLoadScene : MenuWidget
                     // dialog has been answered; -1 means the dialog has never been answered.
                     if (ZenrilorAnalytics.GetTag<int>("iap_buy", 0) == 0 && ZenrilorAnalytics.GetTag<int>("gdpr_consent", -1) != -1)
                     {
-                        VideoADManager.ShowInterstital();
+                        VideoADManager.ShowInterstitial();
                         // Returning here skips nothing after the switch, but LoadLevel stays true,
                         // so Update still loads the hangar once the show animation ends.
                         return;

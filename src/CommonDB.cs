@@ -658,9 +658,9 @@ public static class CommonDB
         public BuyGoldData(string strData)
         {
             int index = 1;
-            string[] lrsSplit = strData.Split(',');
-            Title = GameDic.db(lrsSplit[index++].Trim());
-            Description = GameDic.db(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            Title = GameDic.db(fields[index++].Trim());
+            Description = GameDic.db(fields[index++].Trim());
 
             int[] goldAmounts = new int[3];
             float[] goldPrices = new float[3];
@@ -668,9 +668,9 @@ public static class CommonDB
 
             for (int i = 0; i < 3; i++)
             {
-                goldAmounts[i] = int.Parse(lrsSplit[index++].Trim());
-                goldPrices[i] = float.Parse(lrsSplit[index++].Trim());
-                goldInitPrices[i] = float.Parse(lrsSplit[index++].Trim());
+                goldAmounts[i] = int.Parse(fields[index++].Trim());
+                goldPrices[i] = float.Parse(fields[index++].Trim());
+                goldInitPrices[i] = float.Parse(fields[index++].Trim());
             }
 
             // IAPCountryTier outside 0 to 2 throws here.
@@ -678,7 +678,7 @@ public static class CommonDB
             Price = goldPrices[IAPCountryTier];
             InitPrice = goldInitPrices[IAPCountryTier];
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("BuyGoldData: Newer Version on Server");
         }
     }
@@ -718,14 +718,14 @@ public static class CommonDB
         public ExperimentData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            Name = lrsSplit[index++].Trim();
-            Enabled = lrsSplit[index++].Trim();
-            Value1 = lrsSplit[index++].Trim();
-            Value2 = lrsSplit[index++].Trim();
-            Value3 = lrsSplit[index++].Trim();
+            string[] fields = strData.Split(',');
+            Name = fields[index++].Trim();
+            Enabled = fields[index++].Trim();
+            Value1 = fields[index++].Trim();
+            Value2 = fields[index++].Trim();
+            Value3 = fields[index++].Trim();
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("ExperimentData: Newer Version on Server");
 
         }
@@ -744,13 +744,13 @@ public static class CommonDB
         public OurGameData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            Bundle = lrsSplit[index++].Trim();
-            ImagePath = lrsSplit[index++].Trim();
-            Prize = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            Name = GameDic.db(fields[index++].Trim());
+            Bundle = fields[index++].Trim();
+            ImagePath = fields[index++].Trim();
+            Prize = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("OurGameData: Newer Version on Server");
         }
     }
@@ -773,30 +773,30 @@ public static class CommonDB
         public ADConfigData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            int cnt = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            int cnt = int.Parse(fields[index++].Trim());
             ADSystems = new ADSystem[cnt];
             for (int i = 0; i < cnt; i++)
             {
-                string adSystemName = lrsSplit[index++].Trim();
+                string adSystemName = fields[index++].Trim();
                 ADSystems[i] = ADSystem.None;
                 if (Enum.IsDefined(typeof(ADSystem), adSystemName))
                     ADSystems[i] = (ADSystem)Enum.Parse(typeof(ADSystem), adSystemName);
             }
 
-            ExclusiveAd = bool.Parse(lrsSplit[index++].Trim());
-            SpinWheelInterval = int.Parse(lrsSplit[index++].Trim());
-            ADSystemDelay = float.Parse(lrsSplit[index++].Trim());
-            string intADSystemName = lrsSplit[index++].Trim();
+            ExclusiveAd = bool.Parse(fields[index++].Trim());
+            SpinWheelInterval = int.Parse(fields[index++].Trim());
+            ADSystemDelay = float.Parse(fields[index++].Trim());
+            string intADSystemName = fields[index++].Trim();
 
             // An unknown name leaves IntADSystem at the enum's default value.
             if (Enum.IsDefined(typeof(ADSystem), intADSystemName))
                 IntADSystem = (ADSystem)Enum.Parse(typeof(ADSystem), intADSystemName);
 
-            IntADMissionCount = int.Parse(lrsSplit[index++].Trim());
-            CountryTier = int.Parse(lrsSplit[index++].Trim());
+            IntADMissionCount = int.Parse(fields[index++].Trim());
+            CountryTier = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("ADConfigData: Newer Version on Server");
         }
     }
@@ -813,21 +813,21 @@ public static class CommonDB
         public ADSystemData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
+            string[] fields = strData.Split(',');
             // This name is not trimmed, so stray spaces make it unknown and AdSystem keeps its
             // default.
-            string name = lrsSplit[index++];
+            string name = fields[index++];
 
             if (Enum.IsDefined(typeof(ADSystem), name))
                 AdSystem = (ADSystem)Enum.Parse(typeof(ADSystem), name);
 
-            Key = lrsSplit[index++].Trim();
-            RewardVideo = lrsSplit[index++].Trim();
-            Skippable = lrsSplit[index++].Trim();
-            Banner = lrsSplit[index++].Trim();
-            Interstitial = lrsSplit[index++].Trim();
+            Key = fields[index++].Trim();
+            RewardVideo = fields[index++].Trim();
+            Skippable = fields[index++].Trim();
+            Banner = fields[index++].Trim();
+            Interstitial = fields[index++].Trim();
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("ADSystemData: Newer Version on Server");
         }
     }
@@ -842,14 +842,14 @@ public static class CommonDB
         public OperationData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            Description = GameDic.db(lrsSplit[index++].Trim());
-            MinFighterNo = int.Parse(lrsSplit[index++].Trim());
-            isOnline = bool.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            Description = GameDic.db(fields[index++].Trim());
+            MinFighterNo = int.Parse(fields[index++].Trim());
+            isOnline = bool.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("OperationData: Newer Version on Server");
         }
     }
@@ -866,16 +866,16 @@ public static class CommonDB
         public SpinWheelData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
+            string[] fields = strData.Split(',');
 
-            MinLeague = int.Parse(lrsSplit[index++].Trim());
+            MinLeague = int.Parse(fields[index++].Trim());
             for (int i = 0; i < 10; i++)
             {
-                WheelKind[i] = int.Parse(lrsSplit[index++].Trim());
-                WheelReward[i] = int.Parse(lrsSplit[index++].Trim());
+                WheelKind[i] = int.Parse(fields[index++].Trim());
+                WheelReward[i] = int.Parse(fields[index++].Trim());
             }
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("SpinWheelData: Newer Version on Server");
         }
     }
@@ -895,15 +895,15 @@ public static class CommonDB
         public DiffData(string strData)
         {
             int index = 1;
-            string[] lrsSplit = strData.Split(',');
-            Description = lrsSplit[index++].Trim();
-            ClampMin = float.Parse(lrsSplit[index++].Trim());
-            ClampMax = float.Parse(lrsSplit[index++].Trim());
-            A = float.Parse(lrsSplit[index++].Trim());
-            B = float.Parse(lrsSplit[index++].Trim());
-            P = float.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            Description = fields[index++].Trim();
+            ClampMin = float.Parse(fields[index++].Trim());
+            ClampMax = float.Parse(fields[index++].Trim());
+            A = float.Parse(fields[index++].Trim());
+            B = float.Parse(fields[index++].Trim());
+            P = float.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("DiffData: Newer Version on Server");
         }
 
@@ -932,21 +932,21 @@ public static class CommonDB
         public MissionData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            Score = int.Parse(lrsSplit[index++].Trim());
-            Cost = int.Parse(lrsSplit[index++].Trim());
-            Prize = int.Parse(lrsSplit[index++].Trim());
-            Description = lrsSplit[index++].Trim();
-            SceneNo = int.Parse(lrsSplit[index++].Trim());
-            Stars = float.Parse(lrsSplit[index++].Trim());
-            MinFighter = int.Parse(lrsSplit[index++].Trim());
-            MinTurret = int.Parse(lrsSplit[index++].Trim());
-            MinMissile = int.Parse(lrsSplit[index++].Trim());
-            MinMissile4 = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            Score = int.Parse(fields[index++].Trim());
+            Cost = int.Parse(fields[index++].Trim());
+            Prize = int.Parse(fields[index++].Trim());
+            Description = fields[index++].Trim();
+            SceneNo = int.Parse(fields[index++].Trim());
+            Stars = float.Parse(fields[index++].Trim());
+            MinFighter = int.Parse(fields[index++].Trim());
+            MinTurret = int.Parse(fields[index++].Trim());
+            MinMissile = int.Parse(fields[index++].Trim());
+            MinMissile4 = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("MissionData: Newer Version on Server");
         }
     }
@@ -963,16 +963,16 @@ public static class CommonDB
         public FighterData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            Speed = float.Parse(lrsSplit[index++].Trim());
-            Radar = float.Parse(lrsSplit[index++].Trim());
-            Health = float.Parse(lrsSplit[index++].Trim());
-            UpgradeCost = int.Parse(lrsSplit[index++].Trim());
-            No = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            Speed = float.Parse(fields[index++].Trim());
+            Radar = float.Parse(fields[index++].Trim());
+            Health = float.Parse(fields[index++].Trim());
+            UpgradeCost = int.Parse(fields[index++].Trim());
+            No = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("MissileData: Newer Version on Server");
         }
     }
@@ -995,21 +995,21 @@ public static class CommonDB
         public MissileData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            SprNo = int.Parse(lrsSplit[index++].Trim());
-            UnlockScore = int.Parse(lrsSplit[index++].Trim());
-            UnlockPrice = int.Parse(lrsSplit[index++].Trim());
-            MinAmmo = int.Parse(lrsSplit[index++].Trim());
-            AmmoCost = int.Parse(lrsSplit[index++].Trim());
-            Damage = float.Parse(lrsSplit[index++].Trim());
-            Speed = float.Parse(lrsSplit[index++].Trim());
-            ReloadDur = float.Parse(lrsSplit[index++].Trim());
-            Tracking = float.Parse(lrsSplit[index++].Trim());
-            ScoreMltplyr = float.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            SprNo = int.Parse(fields[index++].Trim());
+            UnlockScore = int.Parse(fields[index++].Trim());
+            UnlockPrice = int.Parse(fields[index++].Trim());
+            MinAmmo = int.Parse(fields[index++].Trim());
+            AmmoCost = int.Parse(fields[index++].Trim());
+            Damage = float.Parse(fields[index++].Trim());
+            Speed = float.Parse(fields[index++].Trim());
+            ReloadDur = float.Parse(fields[index++].Trim());
+            Tracking = float.Parse(fields[index++].Trim());
+            ScoreMltplyr = float.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("MissileData: Newer Version on Server");
         }
     }
@@ -1025,13 +1025,13 @@ public static class CommonDB
         {
             int index = 0;
 
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            SprNo = int.Parse(lrsSplit[index++].Trim());
-            Skin = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            SprNo = int.Parse(fields[index++].Trim());
+            Skin = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("GroundUnitData: Newer Version on Server");
         }
     }

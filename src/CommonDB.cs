@@ -223,43 +223,43 @@ public static class CommonDB
     public static void LoadGameInfo(string strData)
     {
         int index = 0;
-        string[] size1 = strData.Split(',');
-        GameName = GameDic.db(size1[index++].Trim());
-        BundleID = size1[index++].Trim();
-        MinVersion = int.Parse(size1[index++].Trim());
-        RecomandedVersion = int.Parse(size1[index++].Trim());
-        ReleaseVersion = int.Parse(size1[index++].Trim());
-        bool isRelease = bool.Parse(size1[index++].Trim());
+        string[] fields = strData.Split(',');
+        GameName = GameDic.db(fields[index++].Trim());
+        BundleID = fields[index++].Trim();
+        MinVersion = int.Parse(fields[index++].Trim());
+        RecomandedVersion = int.Parse(fields[index++].Trim());
+        ReleaseVersion = int.Parse(fields[index++].Trim());
+        bool isRelease = bool.Parse(fields[index++].Trim());
         // Debug mode and test ad units are turned on if the force-debug flag is set, or if the
         // release flag is set and this build is newer than ReleaseVersion.
-        if (bool.Parse(size1[index++].Trim()) ||
+        if (bool.Parse(fields[index++].Trim()) ||
             (isRelease && GameManager.Me.Version > CommonDB.ReleaseVersion))
         {
             GameManager.Me.DebugMode = DebugMODE.DefaultDebug;
             VideoADManager.Me.TestADUnits = true;
         }
-        if (size1.Length > index)
+        if (fields.Length > index)
             Debug.Log("LoadGameInfo: Newer Version on Server");
     }
 
     public static void LoadGameConstants(string strData)
     {
         int index = 0;
-        string[] size1 = strData.Split(',');
-        TelegramChannelID = size1[index++].Trim();
-        TelegramSupportID = size1[index++].Trim();
-        InstagramID = size1[index++].Trim();
-        GiftCode = size1[index++].Trim();
-        GiftGold = int.Parse(size1[index++].Trim());
-        GiftChannel = size1[index++].Trim();
-        MaxInviteCount = int.Parse(size1[index++].Trim());
-        InviteRedeemGold = int.Parse(size1[index++].Trim());
-        DailyRewardInterval = int.Parse(size1[index++].Trim());
-        RespawnDelay = float.Parse(size1[index++].Trim());
-        RespawnCost = int.Parse(size1[index++].Trim());
-        AvatarCount = int.Parse(size1[index++].Trim());
-        GoldShopPossibility = float.Parse(size1[index++].Trim());
-        if (size1.Length > index)
+        string[] fields = strData.Split(',');
+        TelegramChannelID = fields[index++].Trim();
+        TelegramSupportID = fields[index++].Trim();
+        InstagramID = fields[index++].Trim();
+        GiftCode = fields[index++].Trim();
+        GiftGold = int.Parse(fields[index++].Trim());
+        GiftChannel = fields[index++].Trim();
+        MaxInviteCount = int.Parse(fields[index++].Trim());
+        InviteRedeemGold = int.Parse(fields[index++].Trim());
+        DailyRewardInterval = int.Parse(fields[index++].Trim());
+        RespawnDelay = float.Parse(fields[index++].Trim());
+        RespawnCost = int.Parse(fields[index++].Trim());
+        AvatarCount = int.Parse(fields[index++].Trim());
+        GoldShopPossibility = float.Parse(fields[index++].Trim());
+        if (fields.Length > index)
             Debug.Log("LoadGameConstants: Newer Version on Server");
     }
 
@@ -305,33 +305,33 @@ public static class CommonDB
     public static void LoadPushNotif(string strData)
     {
         int index = 0;
-        string[] size1 = strData.Split(',');
-        OneSignalId = size1[index++].Trim();
+        string[] fields = strData.Split(',');
+        OneSignalId = fields[index++].Trim();
         OneSignalTags = new string[10];
         for (int i = 0; i < OneSignalTags.Length; i++)
-            OneSignalTags[i] = size1[index++].Trim();
-        if (size1.Length > index)
+            OneSignalTags[i] = fields[index++].Trim();
+        if (fields.Length > index)
             Debug.Log("LoadPushNotif: Newer Version on Server");
     }
 
     public static void LoadMissionParams(string strData)
     {
         int index = 0;
-        string[] size1 = strData.Split(',');
-        GoldPerScore = float.Parse(size1[index++].Trim());
-        GoldToMissilePerScore = float.Parse(size1[index++].Trim());
-        ScorePerDamage = float.Parse(size1[index++].Trim());
-        ScorePerKill = float.Parse(size1[index++].Trim());
-        DifficultyMltplyr = float.Parse(size1[index++].Trim());
-        DifficultyPower = float.Parse(size1[index++].Trim());
-        DifficultyHealthMltplyr = float.Parse(size1[index++].Trim());
-        DifficultyMissileMltplyr = float.Parse(size1[index++].Trim());
-        OnlineScoreMltplyr = float.Parse(size1[index++].Trim());
+        string[] fields = strData.Split(',');
+        GoldPerScore = float.Parse(fields[index++].Trim());
+        GoldToMissilePerScore = float.Parse(fields[index++].Trim());
+        ScorePerDamage = float.Parse(fields[index++].Trim());
+        ScorePerKill = float.Parse(fields[index++].Trim());
+        DifficultyMltplyr = float.Parse(fields[index++].Trim());
+        DifficultyPower = float.Parse(fields[index++].Trim());
+        DifficultyHealthMltplyr = float.Parse(fields[index++].Trim());
+        DifficultyMissileMltplyr = float.Parse(fields[index++].Trim());
+        OnlineScoreMltplyr = float.Parse(fields[index++].Trim());
         // The row stores the down value before the up value, so these two reads must stay in this
         // order.
-        MMScoreDown = int.Parse(size1[index++].Trim());
-        MMScoreUp = int.Parse(size1[index++].Trim());
-        if (size1.Length > index)
+        MMScoreDown = int.Parse(fields[index++].Trim());
+        MMScoreUp = int.Parse(fields[index++].Trim());
+        if (fields.Length > index)
             Debug.Log("LoadMissionParams: Newer Version on Server");
     }
     #endregion
@@ -423,9 +423,9 @@ public static class CommonDB
                 bot.slot2 = int.Parse(oppDetail["missile_slot_2"]);
                 bot.slot3 = int.Parse(oppDetail["missile_slot_3"]);
 
-                var botFiter = Fighters[bot.fighter];
+                var botFighter = Fighters[bot.fighter];
                 var clientFighter = Fighters[GameManager.Client.fighter_id];
-                if (botFiter.No > clientFighter.No + 4 || botFiter.No < (int)op.MinFighterNo)
+                if (botFighter.No > clientFighter.No + 4 || botFighter.No < (int)op.MinFighterNo)
                 {
                     ZenrilorDebug.Log(bot.name + " OnlineBot FighterID is too BIG!");
                     //FillOnlineBot with random to avoid fake results;
@@ -602,31 +602,31 @@ public static class CommonDB
     public static SectionData DBFindSection(string strDatabase, string sectionName)
     {
         string[] rawRows = strDatabase.Split('\n');
-        bool f1 = false; // inside the target section
-        string lrsToReturn = "";
+        bool inSection = false; // inside the target section
+        string sectionText = "";
 
         foreach (string row in rawRows)
         {
             if (row.Length == 0) continue;
-            if (f1 && row[0] == '#') break;
+            if (inSection && row[0] == '#') break;
 
-            if (f1)
-                lrsToReturn = lrsToReturn + row + '\n';
-            if (!f1 && row == ("#" + sectionName))
-                f1 = true;
+            if (inSection)
+                sectionText = sectionText + row + '\n';
+            if (!inSection && row == ("#" + sectionName))
+                inSection = true;
         }
 
-        if (f1)
+        if (inSection)
         {
-            f1 = false;
-            SectionData lrsrToRet = new SectionData();
-            lrsrToRet.Data = lrsToReturn.Trim();
-            var rows = lrsrToRet.Data.Split('\n');
+            inSection = false;
+            SectionData section = new SectionData();
+            section.Data = sectionText.Trim();
+            var rows = section.Data.Split('\n');
             // Length - 1 because rows[0] is the column header line, which is left out of Rows.
-            lrsrToRet.Rows = new string[rows.Length - 1];
+            section.Rows = new string[rows.Length - 1];
             for (int i = 1; i < rows.Length; i++)
-                lrsrToRet.Rows[i - 1] = rows[i].Trim();
-            return lrsrToRet;
+                section.Rows[i - 1] = rows[i].Trim();
+            return section;
         }
 
         throw new System.Exception("Section: " + sectionName + " Not Founded!");
@@ -658,9 +658,9 @@ public static class CommonDB
         public BuyGoldData(string strData)
         {
             int index = 1;
-            string[] lrsSplit = strData.Split(',');
-            Title = GameDic.db(lrsSplit[index++].Trim());
-            Description = GameDic.db(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            Title = GameDic.db(fields[index++].Trim());
+            Description = GameDic.db(fields[index++].Trim());
 
             int[] goldAmounts = new int[3];
             float[] goldPrices = new float[3];
@@ -668,9 +668,9 @@ public static class CommonDB
 
             for (int i = 0; i < 3; i++)
             {
-                goldAmounts[i] = int.Parse(lrsSplit[index++].Trim());
-                goldPrices[i] = float.Parse(lrsSplit[index++].Trim());
-                goldInitPrices[i] = float.Parse(lrsSplit[index++].Trim());
+                goldAmounts[i] = int.Parse(fields[index++].Trim());
+                goldPrices[i] = float.Parse(fields[index++].Trim());
+                goldInitPrices[i] = float.Parse(fields[index++].Trim());
             }
 
             // IAPCountryTier outside 0 to 2 throws here.
@@ -678,7 +678,7 @@ public static class CommonDB
             Price = goldPrices[IAPCountryTier];
             InitPrice = goldInitPrices[IAPCountryTier];
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("BuyGoldData: Newer Version on Server");
         }
     }
@@ -696,13 +696,13 @@ public static class CommonDB
         public LeagueData(string strData)
         {
             int index = 1;
-            string[] size1 = strData.Split(',');
-            Name = GameDic.db(size1[index++].Trim());
-            Category = int.Parse(size1[index++].Trim());
-            MinTrophy = int.Parse(size1[index++].Trim());
-            PrizeMoney = int.Parse(size1[index++].Trim());
+            string[] fields = strData.Split(',');
+            Name = GameDic.db(fields[index++].Trim());
+            Category = int.Parse(fields[index++].Trim());
+            MinTrophy = int.Parse(fields[index++].Trim());
+            PrizeMoney = int.Parse(fields[index++].Trim());
 
-            if (size1.Length > index)
+            if (fields.Length > index)
                 Debug.Log("LeagueData: Newer Version on Server");
         }
     }
@@ -718,14 +718,14 @@ public static class CommonDB
         public ExperimentData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            Name = lrsSplit[index++].Trim();
-            Enabled = lrsSplit[index++].Trim();
-            Value1 = lrsSplit[index++].Trim();
-            Value2 = lrsSplit[index++].Trim();
-            Value3 = lrsSplit[index++].Trim();
+            string[] fields = strData.Split(',');
+            Name = fields[index++].Trim();
+            Enabled = fields[index++].Trim();
+            Value1 = fields[index++].Trim();
+            Value2 = fields[index++].Trim();
+            Value3 = fields[index++].Trim();
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("ExperimentData: Newer Version on Server");
 
         }
@@ -744,13 +744,13 @@ public static class CommonDB
         public OurGameData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            Bundle = lrsSplit[index++].Trim();
-            ImagePath = lrsSplit[index++].Trim();
-            Prize = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            Name = GameDic.db(fields[index++].Trim());
+            Bundle = fields[index++].Trim();
+            ImagePath = fields[index++].Trim();
+            Prize = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("OurGameData: Newer Version on Server");
         }
     }
@@ -773,30 +773,30 @@ public static class CommonDB
         public ADConfigData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            int cnt = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            int cnt = int.Parse(fields[index++].Trim());
             ADSystems = new ADSystem[cnt];
             for (int i = 0; i < cnt; i++)
             {
-                string adSystemName = lrsSplit[index++].Trim();
+                string adSystemName = fields[index++].Trim();
                 ADSystems[i] = ADSystem.None;
                 if (Enum.IsDefined(typeof(ADSystem), adSystemName))
                     ADSystems[i] = (ADSystem)Enum.Parse(typeof(ADSystem), adSystemName);
             }
 
-            ExclusiveAd = bool.Parse(lrsSplit[index++].Trim());
-            SpinWheelInterval = int.Parse(lrsSplit[index++].Trim());
-            ADSystemDelay = float.Parse(lrsSplit[index++].Trim());
-            string intADSystemName = lrsSplit[index++].Trim();
+            ExclusiveAd = bool.Parse(fields[index++].Trim());
+            SpinWheelInterval = int.Parse(fields[index++].Trim());
+            ADSystemDelay = float.Parse(fields[index++].Trim());
+            string intADSystemName = fields[index++].Trim();
 
             // An unknown name leaves IntADSystem at the enum's default value.
             if (Enum.IsDefined(typeof(ADSystem), intADSystemName))
                 IntADSystem = (ADSystem)Enum.Parse(typeof(ADSystem), intADSystemName);
 
-            IntADMissionCount = int.Parse(lrsSplit[index++].Trim());
-            CountryTier = int.Parse(lrsSplit[index++].Trim());
+            IntADMissionCount = int.Parse(fields[index++].Trim());
+            CountryTier = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("ADConfigData: Newer Version on Server");
         }
     }
@@ -813,21 +813,21 @@ public static class CommonDB
         public ADSystemData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
+            string[] fields = strData.Split(',');
             // This name is not trimmed, so stray spaces make it unknown and AdSystem keeps its
             // default.
-            string name = lrsSplit[index++];
+            string name = fields[index++];
 
             if (Enum.IsDefined(typeof(ADSystem), name))
                 AdSystem = (ADSystem)Enum.Parse(typeof(ADSystem), name);
 
-            Key = lrsSplit[index++].Trim();
-            RewardVideo = lrsSplit[index++].Trim();
-            Skippable = lrsSplit[index++].Trim();
-            Banner = lrsSplit[index++].Trim();
-            Interstitial = lrsSplit[index++].Trim();
+            Key = fields[index++].Trim();
+            RewardVideo = fields[index++].Trim();
+            Skippable = fields[index++].Trim();
+            Banner = fields[index++].Trim();
+            Interstitial = fields[index++].Trim();
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("ADSystemData: Newer Version on Server");
         }
     }
@@ -842,14 +842,14 @@ public static class CommonDB
         public OperationData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            Description = GameDic.db(lrsSplit[index++].Trim());
-            MinFighterNo = int.Parse(lrsSplit[index++].Trim());
-            isOnline = bool.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            Description = GameDic.db(fields[index++].Trim());
+            MinFighterNo = int.Parse(fields[index++].Trim());
+            isOnline = bool.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("OperationData: Newer Version on Server");
         }
     }
@@ -866,16 +866,16 @@ public static class CommonDB
         public SpinWheelData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
+            string[] fields = strData.Split(',');
 
-            MinLeague = int.Parse(lrsSplit[index++].Trim());
+            MinLeague = int.Parse(fields[index++].Trim());
             for (int i = 0; i < 10; i++)
             {
-                WheelKind[i] = int.Parse(lrsSplit[index++].Trim());
-                WheelReward[i] = int.Parse(lrsSplit[index++].Trim());
+                WheelKind[i] = int.Parse(fields[index++].Trim());
+                WheelReward[i] = int.Parse(fields[index++].Trim());
             }
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("SpinWheelData: Newer Version on Server");
         }
     }
@@ -895,15 +895,15 @@ public static class CommonDB
         public DiffData(string strData)
         {
             int index = 1;
-            string[] lrsSplit = strData.Split(',');
-            Description = lrsSplit[index++].Trim();
-            ClampMin = float.Parse(lrsSplit[index++].Trim());
-            ClampMax = float.Parse(lrsSplit[index++].Trim());
-            A = float.Parse(lrsSplit[index++].Trim());
-            B = float.Parse(lrsSplit[index++].Trim());
-            P = float.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            Description = fields[index++].Trim();
+            ClampMin = float.Parse(fields[index++].Trim());
+            ClampMax = float.Parse(fields[index++].Trim());
+            A = float.Parse(fields[index++].Trim());
+            B = float.Parse(fields[index++].Trim());
+            P = float.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("DiffData: Newer Version on Server");
         }
 
@@ -932,21 +932,21 @@ public static class CommonDB
         public MissionData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            Score = int.Parse(lrsSplit[index++].Trim());
-            Cost = int.Parse(lrsSplit[index++].Trim());
-            Prize = int.Parse(lrsSplit[index++].Trim());
-            Description = lrsSplit[index++].Trim();
-            SceneNo = int.Parse(lrsSplit[index++].Trim());
-            Stars = float.Parse(lrsSplit[index++].Trim());
-            MinFighter = int.Parse(lrsSplit[index++].Trim());
-            MinTurret = int.Parse(lrsSplit[index++].Trim());
-            MinMissile = int.Parse(lrsSplit[index++].Trim());
-            MinMissile4 = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            Score = int.Parse(fields[index++].Trim());
+            Cost = int.Parse(fields[index++].Trim());
+            Prize = int.Parse(fields[index++].Trim());
+            Description = fields[index++].Trim();
+            SceneNo = int.Parse(fields[index++].Trim());
+            Stars = float.Parse(fields[index++].Trim());
+            MinFighter = int.Parse(fields[index++].Trim());
+            MinTurret = int.Parse(fields[index++].Trim());
+            MinMissile = int.Parse(fields[index++].Trim());
+            MinMissile4 = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("MissionData: Newer Version on Server");
         }
     }
@@ -963,16 +963,16 @@ public static class CommonDB
         public FighterData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            Speed = float.Parse(lrsSplit[index++].Trim());
-            Radar = float.Parse(lrsSplit[index++].Trim());
-            Health = float.Parse(lrsSplit[index++].Trim());
-            UpgradeCost = int.Parse(lrsSplit[index++].Trim());
-            No = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            Speed = float.Parse(fields[index++].Trim());
+            Radar = float.Parse(fields[index++].Trim());
+            Health = float.Parse(fields[index++].Trim());
+            UpgradeCost = int.Parse(fields[index++].Trim());
+            No = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("MissileData: Newer Version on Server");
         }
     }
@@ -995,21 +995,21 @@ public static class CommonDB
         public MissileData(string strData)
         {
             int index = 0;
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            SprNo = int.Parse(lrsSplit[index++].Trim());
-            UnlockScore = int.Parse(lrsSplit[index++].Trim());
-            UnlockPrice = int.Parse(lrsSplit[index++].Trim());
-            MinAmmo = int.Parse(lrsSplit[index++].Trim());
-            AmmoCost = int.Parse(lrsSplit[index++].Trim());
-            Damage = float.Parse(lrsSplit[index++].Trim());
-            Speed = float.Parse(lrsSplit[index++].Trim());
-            ReloadDur = float.Parse(lrsSplit[index++].Trim());
-            Tracking = float.Parse(lrsSplit[index++].Trim());
-            ScoreMltplyr = float.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            SprNo = int.Parse(fields[index++].Trim());
+            UnlockScore = int.Parse(fields[index++].Trim());
+            UnlockPrice = int.Parse(fields[index++].Trim());
+            MinAmmo = int.Parse(fields[index++].Trim());
+            AmmoCost = int.Parse(fields[index++].Trim());
+            Damage = float.Parse(fields[index++].Trim());
+            Speed = float.Parse(fields[index++].Trim());
+            ReloadDur = float.Parse(fields[index++].Trim());
+            Tracking = float.Parse(fields[index++].Trim());
+            ScoreMltplyr = float.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("MissileData: Newer Version on Server");
         }
     }
@@ -1025,13 +1025,13 @@ public static class CommonDB
         {
             int index = 0;
 
-            string[] lrsSplit = strData.Split(',');
-            UID = int.Parse(lrsSplit[index++].Trim());
-            Name = GameDic.db(lrsSplit[index++].Trim());
-            SprNo = int.Parse(lrsSplit[index++].Trim());
-            Skin = int.Parse(lrsSplit[index++].Trim());
+            string[] fields = strData.Split(',');
+            UID = int.Parse(fields[index++].Trim());
+            Name = GameDic.db(fields[index++].Trim());
+            SprNo = int.Parse(fields[index++].Trim());
+            Skin = int.Parse(fields[index++].Trim());
 
-            if (lrsSplit.Length > index)
+            if (fields.Length > index)
                 Debug.Log("GroundUnitData: Newer Version on Server");
         }
     }

@@ -77,7 +77,6 @@ public class GUIFightingHUD : MonoBehaviour
 		guiDFC.gameObject.SetActive(value: true);
 		icnReticle1.transform.localScale = Vector3.zero;
 		icnReticle1.gameObject.SetActive(value: true);
-		icnReticle1.gameObject.SetActive(value: true);
 		icnReticle2.gameObject.SetActive(value: true);
 	}
 
@@ -92,41 +91,41 @@ public class GUIFightingHUD : MonoBehaviour
 			return;
 		}
 		float deltaTime = Time.deltaTime;
-		Vector3 vector = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.MyWeapons.Turret.transform.position + Player.Me.MyWeapons.Turret.transform.forward * 100f);
+		Vector3 aimPoint = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.MyWeapons.Turret.transform.position + Player.Me.MyWeapons.Turret.transform.forward * 100f);
         // The aim reticle eases toward the screen point 100 units ahead of the turret. Both
         // anchors on each axis get the same value, which pins the widget to one point.
-        icnReticle2.leftAnchor.relative = icnReticle2.rightAnchor.relative = Mathf.Lerp(icnReticle2.rightAnchor.relative, vector.x / (float)Screen.width, Reticle2LerpSpeed * deltaTime);
-        icnReticle2.topAnchor.relative = icnReticle2.bottomAnchor.relative = Mathf.Lerp(icnReticle2.topAnchor.relative, vector.y / (float)Screen.height, Reticle2LerpSpeed * deltaTime);
+        icnReticle2.leftAnchor.relative = icnReticle2.rightAnchor.relative = Mathf.Lerp(icnReticle2.rightAnchor.relative, aimPoint.x / Screen.width, Reticle2LerpSpeed * deltaTime);
+        icnReticle2.topAnchor.relative = icnReticle2.bottomAnchor.relative = Mathf.Lerp(icnReticle2.topAnchor.relative, aimPoint.y / Screen.height, Reticle2LerpSpeed * deltaTime);
 		for (int i = 0; i < MissionManager.Me.AIAirForces.Length; i++)
 		{
-			AIForce aIForce = MissionManager.Me.AIAirForces[i];
-			GUITarget gUITarget = iconAirTargets[i];
-			if (aIForce == null || aIForce.IsDead)
+			AIForce airForce = MissionManager.Me.AIAirForces[i];
+			GUITarget airIcon = iconAirTargets[i];
+			if (airForce == null || airForce.IsDead)
 			{
-				if (gUITarget.gameObject.activeInHierarchy)
+				if (airIcon.gameObject.activeInHierarchy)
 				{
-					gUITarget.gameObject.SetActive(value: false);
+					airIcon.gameObject.SetActive(value: false);
 				}
 			}
 			else
 			{
-				ShowGUITargetOnAI(gUITarget, aIForce, isAir: true);
+				ShowGUITargetOnAI(airIcon, airForce, isAir: true);
 			}
 		}
 		for (int j = 0; j < MissionManager.Me.AIGroundForces.Length; j++)
 		{
-			AIForce aIForce2 = MissionManager.Me.AIGroundForces[j];
-			GUITarget gUITarget2 = iconGroundTargets[j];
-			if (aIForce2 == null || aIForce2.IsDead)
+			AIForce groundForce = MissionManager.Me.AIGroundForces[j];
+			GUITarget groundIcon = iconGroundTargets[j];
+			if (groundForce == null || groundForce.IsDead)
 			{
-				if (gUITarget2.gameObject.activeInHierarchy)
+				if (groundIcon.gameObject.activeInHierarchy)
 				{
-					gUITarget2.gameObject.SetActive(value: false);
+					groundIcon.gameObject.SetActive(value: false);
 				}
 			}
 			else
 			{
-				ShowGUITargetOnAI(gUITarget2, aIForce2, isAir: false);
+				ShowGUITargetOnAI(groundIcon, groundForce, isAir: false);
 			}
 		}
 		// The secondary-weapon label blinks only once its timer is at least 99% of the interval.
@@ -161,8 +160,8 @@ public class GUIFightingHUD : MonoBehaviour
 		}
 		else if (Player.Me.LockedEnemy.Kind == FORCE_KIND.Air)
 		{
-			Vector3 vector2 = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.LockedEnemy.transform.position);
-			DFCGUIRelative = Vector2.Lerp(DFCGUIRelative, new Vector2(vector2.x / (float)Screen.width, vector2.y / (float)Screen.height), deltaTime);
+			Vector3 lockedPoint = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.LockedEnemy.transform.position);
+			DFCGUIRelative = Vector2.Lerp(DFCGUIRelative, new Vector2(lockedPoint.x / Screen.width, lockedPoint.y / Screen.height), deltaTime);
 			guiDFC.wdgMe.leftAnchor.relative = (guiDFC.wdgMe.rightAnchor.relative = DFCGUIRelative.x);
 			guiDFC.wdgMe.topAnchor.relative = (guiDFC.wdgMe.bottomAnchor.relative = DFCGUIRelative.y);
 			// Progress is 0 until LockTimePassed reaches LockDuration, then rises to 1 over
@@ -171,30 +170,28 @@ public class GUIFightingHUD : MonoBehaviour
 		}
 		// This is the radius, in screen fractions around centre, that the goal indicator is kept
 		// within.
-		float num = 0.25f;
+		float indicRadius = 0.25f;
 		if (MissionManager.IsOnlineOperation || MissionManager.RemainingEnemies == 0)
 		{
 			texGoalIndic.alpha = 0f;
 		}
 		else if (Player.Me.CandidatedEnemyTrans != null)
 		{
-			Vector3 vector3 = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.CandidatedEnemyTrans.position);
-			float num2 = 0f;
-			float num3 = 0f;
+			Vector3 goalPoint = Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.CandidatedEnemyTrans.position);
 			// For points behind the camera (z < 0) the offset from centre is mirrored, so the arrow
 			// points toward the side the target is on.
-			num2 = Mathf.Sign(vector3.z) * (vector3.x / (float)Screen.width - 0.5f);
-			num3 = Mathf.Sign(vector3.z) * (vector3.y / (float)Screen.height - 0.5f);
-			float num4 = Mathf.Sqrt(num2 * num2 + num3 * num3);
+			float indicX = Mathf.Sign(goalPoint.z) * (goalPoint.x / Screen.width - 0.5f);
+			float indicY = Mathf.Sign(goalPoint.z) * (goalPoint.y / Screen.height - 0.5f);
+			float offsetLength = Mathf.Sqrt(indicX * indicX + indicY * indicY);
 			// The offset is clamped to length 0.25 around centre. An offset of (0.4, 0.3) has
 			// length 0.5 and becomes (0.2, 0.15), placing the indicator at (0.7, 0.65).
-			num2 = num2 / num4 * Mathf.Min(num4, num) + 0.5f;
-			num3 = num3 / num4 * Mathf.Min(num4, num) + 0.5f;
-			IndicPosX = Mathf.Lerp(IndicPosX, num2, 5f * Time.deltaTime);
-			IndicPosY = Mathf.Lerp(IndicPosY, num3, 5f * Time.deltaTime);
+			indicX = indicX / offsetLength * Mathf.Min(offsetLength, indicRadius) + 0.5f;
+			indicY = indicY / offsetLength * Mathf.Min(offsetLength, indicRadius) + 0.5f;
+			IndicPosX = Mathf.Lerp(IndicPosX, indicX, 5f * Time.deltaTime);
+			IndicPosY = Mathf.Lerp(IndicPosY, indicY, 5f * Time.deltaTime);
 			texGoalIndic.leftAnchor.relative = texGoalIndic.rightAnchor.relative = IndicPosX;
 			texGoalIndic.topAnchor.relative = texGoalIndic.bottomAnchor.relative = IndicPosY;
-			if (vector3.z < 0f)
+			if (goalPoint.z < 0f)
 			{
 				texGoalIndic.alpha = 1f;
 			}
@@ -202,7 +199,7 @@ public class GUIFightingHUD : MonoBehaviour
 			{
 				// For targets in front of the camera, the indicator fades in only beyond the clamp
 				// radius and is fully opaque at twice that radius (0.5).
-				texGoalIndic.alpha = Mathf.Clamp01(num4 / num - 1f);
+				texGoalIndic.alpha = Mathf.Clamp01(offsetLength / indicRadius - 1f);
 			}
 		}
         icnReticle1.transform.localScale = Vector3.Lerp(icnReticle1.transform.localScale, Vector3.zero, 8f * deltaTime);
@@ -220,25 +217,25 @@ public class GUIFightingHUD : MonoBehaviour
 
 	private void ShowGUITargetOnAI(GUITarget iconTarget, AIForce aiForce, bool isAir)
 	{
-		Vector3 vector = Vector3.zero;
+		Vector3 screenPoint = Vector3.zero;
 		if (isAir)
 		{
-			vector = Player.Me.PlayerCamera.WorldToScreenPoint(((AIAirForce)aiForce).MyFighter.transform.position);
+			screenPoint = Player.Me.PlayerCamera.WorldToScreenPoint(((AIAirForce)aiForce).MyFighter.transform.position);
 		}
 		else
 		{
-			vector = Player.Me.PlayerCamera.WorldToScreenPoint(aiForce.transform.position);
+			screenPoint = Player.Me.PlayerCamera.WorldToScreenPoint(aiForce.transform.position);
 		}
 		// IsInsight is reset on every call and set again only when the target lies within the
 		// central 90% of the screen.
 		aiForce.IsInsight = false;
-		bool flag = aiForce.MyPilot.Team == Player.Me.MyPilot.Team;
+		bool isAlly = aiForce.MyPilot.Team == Player.Me.MyPilot.Team;
 		// Allied units have their lock effect hidden; only enemies show it and their lock progress.
-		if (flag && iconTarget.effLock.gameObject.activeInHierarchy)
+		if (isAlly && iconTarget.effLock.gameObject.activeInHierarchy)
 		{
 			iconTarget.effLock.gameObject.SetActive(value: false);
 		}
-		else if (!flag)
+		else if (!isAlly)
 		{
 			if (!iconTarget.effLock.gameObject.activeInHierarchy)
 			{
@@ -246,26 +243,26 @@ public class GUIFightingHUD : MonoBehaviour
 			}
 			iconTarget.effLock.Percent = aiForce.LockTimePassed / Player.Me.LockDuration;
 		}
-		if (vector.z > 0f)
+		if (screenPoint.z > 0f)
 		{
 			iconTarget.prgsHealth.value = aiForce.Hitpoint / aiForce.MyProps.MaxHitpoint;
 			if (!iconTarget.gameObject.activeInHierarchy)
 			{
 				iconTarget.gameObject.SetActive(value: true);
 			}
-			float num = vector.x / (float)Screen.width;
-			float num2 = vector.y / (float)Screen.height;
-			float magnitude = (aiForce.transform.position - Player.Me.transform.position).magnitude;
+			float relX = screenPoint.x / Screen.width;
+			float relY = screenPoint.y / Screen.height;
+			float distance = (aiForce.transform.position - Player.Me.transform.position).magnitude;
 			CommonDB.FighterData fighterData = CommonDB.Fighters[Player.Me.MyOnlinePlayer.sharedData.fighter];
-			iconTarget.wdgMe.leftAnchor.relative = (iconTarget.wdgMe.rightAnchor.relative = num);
-			iconTarget.wdgMe.topAnchor.relative = (iconTarget.wdgMe.bottomAnchor.relative = num2);
-			iconTarget.lblDistant.text = Dist2string(magnitude);
+			iconTarget.wdgMe.leftAnchor.relative = (iconTarget.wdgMe.rightAnchor.relative = relX);
+			iconTarget.wdgMe.topAnchor.relative = (iconTarget.wdgMe.bottomAnchor.relative = relY);
+			iconTarget.lblDistant.text = Dist2string(distance);
 			iconTarget.lblName.text = aiForce.MyPilot.Name;
-			if (0.05f < num && num < 0.95f && 0.05f < num2 && num2 < 0.95f)
+			if (0.05f < relX && relX < 0.95f && 0.05f < relY && relY < 0.95f)
 			{
 				aiForce.IsInsight = true;
 			}
-			if (magnitude < (float)fighterData.Radar * 100f)
+			if (distance < (float)fighterData.Radar * 100f)
 			{
 				if (!iconTarget.icnMain.gameObject.activeInHierarchy)
 				{
@@ -278,22 +275,21 @@ public class GUIFightingHUD : MonoBehaviour
 			}
 			// This is the ratio of radar reach to distance, where above 1 means in radar range.
 			// Radar 20 gives 2000 units, so at 4000 units the name curves are evaluated at 0.5.
-			float num3 = (float)fighterData.Radar * 100f / magnitude;
-			iconTarget.lblName.transform.localScale = Vector3.one * curvNameScale.Evaluate(num3);
-			iconTarget.lblName.alpha = curvNameAlpha.Evaluate(num3);
-			if (flag)
+			float radarRatio = (float)fighterData.Radar * 100f / distance;
+			iconTarget.lblName.transform.localScale = Vector3.one * curvNameScale.Evaluate(radarRatio);
+			iconTarget.lblName.alpha = curvNameAlpha.Evaluate(radarRatio);
+			if (isAlly)
 			{
 				if (iconTarget.icnLocked.gameObject.activeInHierarchy)
 				{
 					iconTarget.icnLocked.gameObject.SetActive(value: false);
 				}
-				Color color2 = (iconTarget.icnGrad.color = (iconTarget.lblName.effectColor = (iconTarget.icnMain.color = (iconTarget.lblDistant.color = colSupport))));
+				iconTarget.icnGrad.color = iconTarget.lblName.effectColor = iconTarget.icnMain.color = iconTarget.lblDistant.color = colSupport;
 				iconTarget.icnGrad.alpha = 0.8f;
 			}
 			else
 			{
-				UILabel lblName = iconTarget.lblName;
-				Color color2 = (iconTarget.icnGrad.color = (lblName.effectColor = colLocked));
+				iconTarget.icnGrad.color = iconTarget.lblName.effectColor = colLocked;
 				iconTarget.icnGrad.alpha = 0.8f;
 				if (aiForce.LockTimePassed < Player.Me.LockDuration)
 				{
@@ -316,8 +312,8 @@ public class GUIFightingHUD : MonoBehaviour
 							NoDirectBeep = true;
 							iconTarget.lblDistant.alpha = BlinkCurve.Evaluate(Time.time);
 						}
-						Vector3 vector2 = aiForce.transform.position - Player.Me.transform.position;
-						if (vector2.sqrMagnitude > Player.Me.MyWeapons.LockRange * Player.Me.MyWeapons.LockRange)
+						Vector3 offset = aiForce.transform.position - Player.Me.transform.position;
+						if (offset.sqrMagnitude > Player.Me.MyWeapons.LockRange * Player.Me.MyWeapons.LockRange)
 						{
 							iconTarget.lblDistant.alpha = 1f;
 						}

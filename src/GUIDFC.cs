@@ -24,21 +24,19 @@ public class GUIDFC : MonoBehaviour
 		// or above the icons turn red, grow to 1.3 and spin at 90 degrees per second.
 		if (ShowPercent < 0.99f)
 		{
-			UISprite[] array = icnBack;
-			foreach (UISprite uISprite in array)
+			foreach (UISprite icn in icnBack)
 			{
-				uISprite.color = colGreen;
+				icn.color = colGreen;
 			}
-			UISprite[] array2 = icnPrgrs;
-			foreach (UISprite uISprite2 in array2)
+			foreach (UISprite icn in icnPrgrs)
 			{
-				uISprite2.color = colGreen;
+				icn.color = colGreen;
 			}
 			for (int j = 0; j < icnPrgrs.Length; j++)
 			{
 				// Each of the n icons is fully lit or dark (Ceiling of a 0..1 value). With 4 icons
 				// at 0.6, icons 0, 1 and 2 light, because 2.4 - 2 = 0.4 rounds up to 1.
-				icnPrgrs[j].alpha = (float)Math.Ceiling(Mathf.Clamp01((float)icnPrgrs.Length * ShowPercent - (float)j)) * BlicnkCurve.Evaluate(Time.time);
+				icnPrgrs[j].alpha = (float)Math.Ceiling(Mathf.Clamp01(icnPrgrs.Length * ShowPercent - j)) * BlicnkCurve.Evaluate(Time.time);
 			}
 			// The icon reaches full scale at 10% progress.
 			base.transform.localScale = new Vector3(1f, 1f, 1f) * Mathf.Min(1f, 10f * ShowPercent);
@@ -46,15 +44,13 @@ public class GUIDFC : MonoBehaviour
 		}
 		else
 		{
-			UISprite[] array3 = icnBack;
-			foreach (UISprite uISprite3 in array3)
+			foreach (UISprite icn in icnBack)
 			{
-				uISprite3.color = colRed;
+				icn.color = colRed;
 			}
-			UISprite[] array4 = icnPrgrs;
-			foreach (UISprite uISprite4 in array4)
+			foreach (UISprite icn in icnPrgrs)
 			{
-				uISprite4.color = colRed;
+				icn.color = colRed;
 			}
             base.transform.localScale = Vector3.Lerp(base.transform.localScale, new Vector3(1f, 1f, 1f) * 1.3f, 5f * deltaTime);
 			Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.MyWeapons.Turret.transform.position + Player.Me.MyWeapons.Turret.transform.forward * 100f);

@@ -10,15 +10,14 @@ public class GUIHitmanager : MonoBehaviour
 
 	public void HitTurret()
 	{
-		GUIHitEffect[] hitEffects = HitEffects;
 		// The first inactive effect is used. If all are showing, this hit adds no crack but still
 		// shakes the camera.
-		foreach (GUIHitEffect gUIHitEffect in hitEffects)
+		foreach (GUIHitEffect hitEffect in HitEffects)
 		{
-			if (!gUIHitEffect.gameObject.activeInHierarchy)
+			if (!hitEffect.gameObject.activeInHierarchy)
 			{
-				gUIHitEffect.gameObject.SetActive(value: true);
-				gUIHitEffect.HitTurret();
+				hitEffect.gameObject.SetActive(value: true);
+				hitEffect.HitTurret();
 				break;
 			}
 		}
@@ -35,15 +34,13 @@ public class GUIHitmanager : MonoBehaviour
 		Me = this;
 		// The effects are enabled and then disabled so each one runs Awake and caches its
 		// components before the first hit.
-		GUIHitEffect[] hitEffects = HitEffects;
-		foreach (GUIHitEffect gUIHitEffect in hitEffects)
+		foreach (GUIHitEffect hitEffect in HitEffects)
 		{
-			gUIHitEffect.gameObject.SetActive(value: true);
+			hitEffect.gameObject.SetActive(value: true);
 		}
-		GUIHitEffect[] hitEffects2 = HitEffects;
-		foreach (GUIHitEffect gUIHitEffect2 in hitEffects2)
+		foreach (GUIHitEffect hitEffect in HitEffects)
 		{
-			gUIHitEffect2.gameObject.SetActive(value: false);
+			hitEffect.gameObject.SetActive(value: false);
 		}
 	}
 

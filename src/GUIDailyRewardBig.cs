@@ -47,9 +47,9 @@ public class GUIDailyRewardBig : MonoBehaviour {
 	}
 
 	public void btnQuestionMark_Clicked() {
-		int temp;
-		PacketManager.ShopDailyReward(out temp);
-		lblRewardAmount.text = string.Format("{0:N0}", temp);
+		int reward;
+		PacketManager.ShopDailyReward(out reward);
+		lblRewardAmount.text = string.Format("{0:N0}", reward);
 		lblRewardAmount.gameObject.SetActive(true);
 		GUIManager.UpdateGUIGold();
 		lblGather.gameObject.SetActive(false);

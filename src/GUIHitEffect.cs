@@ -32,11 +32,11 @@ public class GUIHitEffect : MonoBehaviour
 
 	private void Update()
 	{
-		float num = ShowCurve.Evaluate((Time.time - BeginTime) * SpeedMltplyr);
-		texBrokenGlass.alpha = num;
+		float alpha = ShowCurve.Evaluate((Time.time - BeginTime) * SpeedMltplyr);
+		texBrokenGlass.alpha = alpha;
 		// The effect deactivates itself once the curve falls to 0.01. That frees this slot for
 		// GUIHitmanager to reuse.
-		if (num <= 0.01f)
+		if (alpha <= 0.01f)
 		{
 			base.gameObject.SetActive(value: false);
 		}

@@ -20,10 +20,10 @@ public class GUIIconLock : MonoBehaviour
 			}
 			// adjScale.x stretches the curve's input and adjScale.y scales its output. Alpha
 			// reaches full at 20% progress, since 0.2 * 5 = 1.
-			float num = adjScale.y * curvScale.Evaluate(value * adjScale.x);
-			float num2 = Mathf.Clamp01(value * 5f);
-            sprMain.transform.localScale = Vector3.one * num;
-			sprMain.alpha = num2;
+			float scale = adjScale.y * curvScale.Evaluate(value * adjScale.x);
+			float alpha = Mathf.Clamp01(value * 5f);
+            sprMain.transform.localScale = Vector3.one * scale;
+			sprMain.alpha = alpha;
 		}
 	}
 

@@ -8,7 +8,7 @@ public class GUIKillEffect : MonoBehaviour
 
 		public KillEffect(int money)
 		{
-			Money = (SafeInt)money;
+			Money = money;
 		}
 	}
 
@@ -50,22 +50,22 @@ public class GUIKillEffect : MonoBehaviour
 	private void Update()
 	{
 		// Unscaled time keeps the effect running while the game is paused or slowed. A Duration of
-		// zero would make num infinite or NaN.
-		float num = (Time.unscaledTime - StartTime) / Duration;
-		// Evaluation still runs this frame after deactivation, with num above 1.
-		if (num > 1f)
+		// zero would make progress infinite or NaN.
+		float progress = (Time.unscaledTime - StartTime) / Duration;
+		// Evaluation still runs this frame after deactivation, with progress above 1.
+		if (progress > 1f)
 		{
 			base.gameObject.SetActive(value: false);
 			IsActive = false;
 		}
-		icnGlow.alpha = GlowCurve.Evaluate(num) * AmountMltplyr;
-		lblScore.alpha = AlphaCurve.Evaluate(num) * AmountMltplyr;
-		lblScore.transform.localScale = new Vector3(1f, 1f, 1f) * ScaleCurve.Evaluate(num) * AmountMltplyr;
+		icnGlow.alpha = GlowCurve.Evaluate(progress) * AmountMltplyr;
+		lblScore.alpha = AlphaCurve.Evaluate(progress) * AmountMltplyr;
+		lblScore.transform.localScale = new Vector3(1f, 1f, 1f) * ScaleCurve.Evaluate(progress) * AmountMltplyr;
 		// A one-in-three chance per frame jitters the effect by the curve amount. The Lerp below
 		// then pulls it back toward its start point.
 		if (UnityEngine.Random.Range(0, 3) == 2)
 		{
-			base.transform.localPosition = InitLocal + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0f) * MoveCurve.Evaluate(num);
+			base.transform.localPosition = InitLocal + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0f) * MoveCurve.Evaluate(progress);
 		}
 		base.transform.localPosition = Vector3.Lerp(base.transform.localPosition, InitLocal, 10f * Time.deltaTime);
 	}

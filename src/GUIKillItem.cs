@@ -28,15 +28,15 @@ public class GUIKillItem : MonoBehaviour
 
 	private void Update()
 	{
-		// Unscaled time lets the kill feed expire during a pause. At num > 1, 10 seconds by
+		// Unscaled time lets the kill feed expire during a pause. At progress > 1, 10 seconds by
 		// default, the item hides itself.
-		float num = (Time.unscaledTime - StartTime) / Duration;
-		if (num > 1f)
+		float progress = (Time.unscaledTime - StartTime) / Duration;
+		if (progress > 1f)
 		{
 			base.gameObject.SetActive(value: false);
 		}
-		base.transform.transform.localPosition = Vector3.Lerp(base.transform.transform.localPosition, DesPos, 5f * Time.deltaTime);
-		base.transform.localScale = vecUnity * curveScale.Evaluate(num);
+		base.transform.localPosition = Vector3.Lerp(base.transform.localPosition, DesPos, 5f * Time.deltaTime);
+		base.transform.localScale = vecUnity * curveScale.Evaluate(progress);
 	}
 
 	public void Initialize(int killerTeam, string killerName, int killedTeam, string killedName, int missileIndex)
@@ -57,7 +57,7 @@ public class GUIKillItem : MonoBehaviour
 		gradKiller.color = ((Player.Me.MyPilot.Team == killerTeam) ? colOurTeam : colEnemyTeam);
 		gradKilled.color = ((Player.Me.MyPilot.Team == killedTeam) ? colOurTeam : colEnemyTeam);
 		StartTime = Time.unscaledTime;
-		base.transform.transform.localPosition = Vector3.zero;
+		base.transform.localPosition = Vector3.zero;
 		// DesPos starts at the origin. Other code can move it later so the item slides toward its
 		// new slot.
 		DesPos = base.transform.localPosition;

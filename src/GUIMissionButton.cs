@@ -11,9 +11,9 @@ public class GUIMissionButton : MonoBehaviour
     [HideInInspector]
     internal int  MissionNo;
 
-    public void Initialize(int missonNo)
+    public void Initialize(int missionNo)
     {
-        MissionNo = missonNo;
+        MissionNo = missionNo;
 
         
     }

@@ -35,9 +35,9 @@ public class GUIMissionIcon : MonoBehaviour
         Effect.SetActive(false);
     }
 
-    public void Initialize(int missonNo)
+    public void Initialize(int missionNo)
     {
-        MissionNo = missonNo;
+        MissionNo = missionNo;
         // The sprite is fetched here, not in Awake, so Initialize must run before any sprite use.
         sprDot = GetComponent<UISprite>();
 

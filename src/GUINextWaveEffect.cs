@@ -43,7 +43,7 @@ public class GUINextWaveEffect : MonoBehaviour
 	{
 		string sprNo = "";
 		// Any ID other than Endless leaves the sprite name empty.
-		if ((int)id == (int)NextWaveID.Endless) sprNo = "icon Star 2";
+		if (id == NextWaveID.Endless) sprNo = "icon Star 2";
 		icnMain.spriteName = sprNo;
 		lblText.text = text;
 		StartTime = RealTime.time;

@@ -39,11 +39,11 @@ public class GUIOnOffToggle : MonoBehaviour
     {
         _Toggle = 1 - _Toggle;
 
-        bool flag = (_Toggle == 1) ? true : false;
-        SprOn.SetActive(flag);
-        SprOff.SetActive(!flag);
+        bool isOn = _Toggle == 1;
+        SprOn.SetActive(isOn);
+        SprOff.SetActive(!isOn);
 
-        if (flag == true)
+        if (isOn)
         {
             SetON();
         }

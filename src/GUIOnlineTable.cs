@@ -17,9 +17,9 @@ public class GUIOnlineTable : MonoBehaviour
 			OnlineItems = new GUIOnlineTableItem[10];
 			SampleItem.gameObject.SetActive(false);
 			for (int i=0; i < OnlineItems.Length; ++i) {
-				GameObject g = (GameObject)GameObject.Instantiate(SampleItem.gameObject, SampleItem.transform.parent);
+				GameObject g = GameObject.Instantiate(SampleItem.gameObject, SampleItem.transform.parent);
 				GUIOnlineTableItem component = g.GetComponent<GUIOnlineTableItem>();
-				component.transform.localPosition += Vector3.up * (float)i * ItemDist;
+				component.transform.localPosition += Vector3.up * i * ItemDist;
 				OnlineItems[i] = component;
 			}
 		}

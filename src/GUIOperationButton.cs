@@ -15,14 +15,14 @@ public class GUIOperationButton : MonoBehaviour
 
         CommonDB.OperationData op = CommonDB.Operations[OperationUID];
         // The operation locks when the player's fighter ranks below the minimum fighter by No.
-        CommonDB.FighterData minf = CommonDB.Fighters[CommonDB.FighterNo2ID(op.MinFighterNo)];
-        CommonDB.FighterData clif = CommonDB.Fighters[(int)GameManager.Client.fighter_id];
+        CommonDB.FighterData minFighter = CommonDB.Fighters[CommonDB.FighterNo2ID(op.MinFighterNo)];
+        CommonDB.FighterData clientFighter = CommonDB.Fighters[(int)GameManager.Client.fighter_id];
 
-        MinFighterId = minf.UID;
+        MinFighterId = minFighter.UID;
 
         lblOperationName.text = op.Name;
 
-        if (clif.No < minf.No)
+        if (clientFighter.No < minFighter.No)
         {
             iconLock.gameObject.SetActive(true);
         }

@@ -22,7 +22,7 @@ public class GUICareerMissionShowcase : MonoBehaviour {
 
 	private bool _Equipted;  
 	/// <summary>
-	/// Setting this only toggles the marker; UpgadteGUI sets the marker from the slots without
+	/// Setting this only toggles the marker; UpdateGUI sets the marker from the slots without
 	/// using this property.
 	/// </summary>
 	public bool Equipt { 
@@ -39,7 +39,7 @@ public class GUICareerMissionShowcase : MonoBehaviour {
 	
 	}
 
-	public void UpgadteGUI ()
+	public void UpdateGUI ()
 	{
 		// Locked missiles show a lock but still show their ammo and equip state.
 		if (CommonDB.MissileCondition(MissileID) == CommonDB.ItemCondition.Locked) {
@@ -91,7 +91,7 @@ public class GUICareerMissionShowcase : MonoBehaviour {
 		lblAmmoCost.text = string.Format("{0:N0}", database.AmmoCost);
 
 		// Refreshes the equip and ammo state after the static stats are set.
-		UpgadteGUI();
+		UpdateGUI();
 	}
 
 	public void btnEquipt_Clicked()

@@ -40,7 +40,7 @@ public class GUIMissileShowCaseScrollItem : MonoBehaviour
 	
 
 
-    public void UpgadteGUI()
+    public void UpdateGUI()
     {
         if (CommonDB.MissileCondition(MissileID) == CommonDB.ItemCondition.Locked)
         {
@@ -124,7 +124,7 @@ public class GUIMissileShowCaseScrollItem : MonoBehaviour
 
         
         // Runs last so lock, equip state and ammo reflect the ID and slot stored just above.
-        UpgadteGUI();
+        UpdateGUI();
 
     }
 

@@ -93,7 +93,7 @@ public class WidgetEquipmentsShowcase : MenuWidget {
 
         foreach (var item in ScrollItems)
         {
-            item.UpgadteGUI();
+            item.UpdateGUI();
         }
     }
 

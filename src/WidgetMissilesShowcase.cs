@@ -78,7 +78,7 @@ public class WidgetMissilesShowcase : MenuWidget
         base.UpdateGUIInfo();
         foreach (GUIMissileShowCaseScrollItem item in ScrollItems)
         {
-            item.UpgadteGUI();
+            item.UpdateGUI();
         }
 
     }

@@ -15,10 +15,10 @@ public class GUIUseMissile : MonoBehaviour
 			InputControls.TurretButtonDown = pressed;
 			break;
 		case 2:
-			InputControls.PrimMissleButtonDown = pressed;
+			InputControls.PrimMissileButtonDown = pressed;
 			break;
 		case 3:
-			InputControls.SecMissleButtonDown = pressed;
+			InputControls.SecMissileButtonDown = pressed;
 			break;
 		case 4:
 			InputControls.CallSupport = pressed;

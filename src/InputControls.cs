@@ -39,8 +39,8 @@ public class InputControls : MonoBehaviour
     public static float RollFast = 0;
     public static float PitchAmount = 0;
     public static bool TurretButtonDown = false;
-    public static bool PrimMissleButtonDown = false;
-    public static bool SecMissleButtonDown = false;
+    public static bool PrimMissileButtonDown = false;
+    public static bool SecMissileButtonDown = false;
     public static bool CallSupport = false;
     public static bool AntiMissile = false;
     public static float LastMoveTime = 0;
@@ -92,7 +92,7 @@ public class InputControls : MonoBehaviour
         if ((GameManager.Me == null || GameManager.GameMode != GameMODE.Strike))
         {
             RollFast = PitchAmount = RollAmount = 0;
-            SecMissleButtonDown = PrimMissleButtonDown = TurretButtonDown = CallSupport = AntiMissile = false;
+            SecMissileButtonDown = PrimMissileButtonDown = TurretButtonDown = CallSupport = AntiMissile = false;
             UserAccBrake = 0;
             return;
         }

@@ -78,8 +78,8 @@ public class PlayerWeapons : MonoBehaviour
     PrimMissileIdx = 0;
     SecMissileIdx = 0;
     InputControls.TurretButtonDown = false;
-    InputControls.PrimMissleButtonDown = false;
-    InputControls.SecMissleButtonDown = false;
+    InputControls.PrimMissileButtonDown = false;
+    InputControls.SecMissileButtonDown = false;
     InputControls.CallSupport = false;
     InputControls.AntiMissile = false;
     InputControls.UserAccBrake = 0;
@@ -134,14 +134,14 @@ public class PlayerWeapons : MonoBehaviour
     var emission2 = TurretBallestics.emission;
     emission2.rateOverTime = emission.rateOverTime;
 
-    if (InputControls.PrimMissleButtonDown)
+    if (InputControls.PrimMissileButtonDown)
       if (GameManager.Client.missiles_data[primMissileNo].Ammo > 0)
         if (PrimMissleTimer >= PrimInterval)
         {
           PrimMissleTimer = 0;
           LaunchPrimMissile(primMissileNo);
         }
-    if (InputControls.SecMissleButtonDown)
+    if (InputControls.SecMissileButtonDown)
       if (GameManager.Client.missiles_data[secMissileNo].Ammo > 0)
         if (SecMissleTimer >= SecInterval)
         {

@@ -39,8 +39,8 @@ public class GUIDFC : MonoBehaviour
 				icnPrgrs[j].alpha = (float)Math.Ceiling(Mathf.Clamp01(icnPrgrs.Length * ShowPercent - j)) * BlicnkCurve.Evaluate(Time.time);
 			}
 			// The icon reaches full scale at 10% progress.
-			base.transform.localScale = new Vector3(1f, 1f, 1f) * Mathf.Min(1f, 10f * ShowPercent);
-			base.transform.localEulerAngles = new Vector3(0f, 0f, 0f);
+			transform.localScale = new Vector3(1f, 1f, 1f) * Mathf.Min(1f, 10f * ShowPercent);
+			transform.localEulerAngles = new Vector3(0f, 0f, 0f);
 		}
 		else
 		{
@@ -52,9 +52,9 @@ public class GUIDFC : MonoBehaviour
 			{
 				icn.color = colRed;
 			}
-            base.transform.localScale = Vector3.Lerp(base.transform.localScale, new Vector3(1f, 1f, 1f) * 1.3f, 5f * deltaTime);
+            transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(1f, 1f, 1f) * 1.3f, 5f * deltaTime);
 			Player.Me.PlayerCamera.WorldToScreenPoint(Player.Me.MyWeapons.Turret.transform.position + Player.Me.MyWeapons.Turret.transform.forward * 100f);
-			base.transform.Rotate(0f, 0f, 90f * deltaTime, Space.World);
+			transform.Rotate(0f, 0f, 90f * deltaTime, Space.World);
 		}
 	}
 }

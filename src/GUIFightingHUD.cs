@@ -60,24 +60,24 @@ public class GUIFightingHUD : MonoBehaviour
 	private void Awake()
 	{
 		Me = this;
-		SampleAirTarget.gameObject.SetActive(value: false);
-		SampleGroundTarget.gameObject.SetActive(value: false);
+		SampleAirTarget.gameObject.SetActive(false);
+		SampleGroundTarget.gameObject.SetActive(false);
 		for (int i = 0; i < iconAirTargets.Length; i++)
 		{
-			iconAirTargets[i] = UnityEngine.Object.Instantiate(SampleAirTarget.gameObject, base.transform).GetComponent<GUITarget>();
+			iconAirTargets[i] = UnityEngine.Object.Instantiate(SampleAirTarget.gameObject, transform).GetComponent<GUITarget>();
 			iconAirTargets[i].Initialize();
 		}
 		for (int j = 0; j < iconGroundTargets.Length; j++)
 		{
-			iconGroundTargets[j] = UnityEngine.Object.Instantiate(SampleGroundTarget.gameObject, base.transform).GetComponent<GUITarget>();
+			iconGroundTargets[j] = UnityEngine.Object.Instantiate(SampleGroundTarget.gameObject, transform).GetComponent<GUITarget>();
 			iconGroundTargets[j].Initialize();
 		}
 		lblSecondaryReady.alpha = 0f;
-		lblSecondaryReady.gameObject.SetActive(value: true);
-		guiDFC.gameObject.SetActive(value: true);
+		lblSecondaryReady.gameObject.SetActive(true);
+		guiDFC.gameObject.SetActive(true);
 		icnReticle1.transform.localScale = Vector3.zero;
-		icnReticle1.gameObject.SetActive(value: true);
-		icnReticle2.gameObject.SetActive(value: true);
+		icnReticle1.gameObject.SetActive(true);
+		icnReticle2.gameObject.SetActive(true);
 	}
 
 	private void Update()
@@ -104,7 +104,7 @@ public class GUIFightingHUD : MonoBehaviour
 			{
 				if (airIcon.gameObject.activeInHierarchy)
 				{
-					airIcon.gameObject.SetActive(value: false);
+					airIcon.gameObject.SetActive(false);
 				}
 			}
 			else
@@ -120,7 +120,7 @@ public class GUIFightingHUD : MonoBehaviour
 			{
 				if (groundIcon.gameObject.activeInHierarchy)
 				{
-					groundIcon.gameObject.SetActive(value: false);
+					groundIcon.gameObject.SetActive(false);
 				}
 			}
 			else
@@ -233,13 +233,13 @@ public class GUIFightingHUD : MonoBehaviour
 		// Allied units have their lock effect hidden; only enemies show it and their lock progress.
 		if (isAlly && iconTarget.effLock.gameObject.activeInHierarchy)
 		{
-			iconTarget.effLock.gameObject.SetActive(value: false);
+			iconTarget.effLock.gameObject.SetActive(false);
 		}
 		else if (!isAlly)
 		{
 			if (!iconTarget.effLock.gameObject.activeInHierarchy)
 			{
-				iconTarget.effLock.gameObject.SetActive(value: true);
+				iconTarget.effLock.gameObject.SetActive(true);
 			}
 			iconTarget.effLock.Percent = aiForce.LockTimePassed / Player.Me.LockDuration;
 		}
@@ -248,7 +248,7 @@ public class GUIFightingHUD : MonoBehaviour
 			iconTarget.prgsHealth.value = aiForce.Hitpoint / aiForce.MyProps.MaxHitpoint;
 			if (!iconTarget.gameObject.activeInHierarchy)
 			{
-				iconTarget.gameObject.SetActive(value: true);
+				iconTarget.gameObject.SetActive(true);
 			}
 			float relX = screenPoint.x / Screen.width;
 			float relY = screenPoint.y / Screen.height;
@@ -266,12 +266,12 @@ public class GUIFightingHUD : MonoBehaviour
 			{
 				if (!iconTarget.icnMain.gameObject.activeInHierarchy)
 				{
-					iconTarget.icnMain.gameObject.SetActive(value: true);
+					iconTarget.icnMain.gameObject.SetActive(true);
 				}
 			}
 			else if (iconTarget.icnMain.gameObject.activeInHierarchy)
 			{
-				iconTarget.icnMain.gameObject.SetActive(value: false);
+				iconTarget.icnMain.gameObject.SetActive(false);
 			}
 			// This is the ratio of radar reach to distance, where above 1 means in radar range.
 			// Radar 20 gives 2000 units, so at 4000 units the name curves are evaluated at 0.5.
@@ -282,7 +282,7 @@ public class GUIFightingHUD : MonoBehaviour
 			{
 				if (iconTarget.icnLocked.gameObject.activeInHierarchy)
 				{
-					iconTarget.icnLocked.gameObject.SetActive(value: false);
+					iconTarget.icnLocked.gameObject.SetActive(false);
 				}
 				iconTarget.icnGrad.color = iconTarget.lblName.effectColor = iconTarget.icnMain.color = iconTarget.lblDistant.color = colSupport;
 				iconTarget.icnGrad.alpha = 0.8f;
@@ -295,7 +295,7 @@ public class GUIFightingHUD : MonoBehaviour
 				{
 					if (iconTarget.icnLocked.gameObject.activeInHierarchy)
 					{
-						iconTarget.icnLocked.gameObject.SetActive(value: false);
+						iconTarget.icnLocked.gameObject.SetActive(false);
 					}
 					if (aiForce.SecLockTimePassed > 0f)
 					{
@@ -326,7 +326,7 @@ public class GUIFightingHUD : MonoBehaviour
 					iconTarget.lblDistant.color = colLocked;
 					if (!iconTarget.icnLocked.gameObject.activeInHierarchy)
 					{
-						iconTarget.icnLocked.gameObject.SetActive(value: true);
+						iconTarget.icnLocked.gameObject.SetActive(true);
 					}
 				}
 			}

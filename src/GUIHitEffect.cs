@@ -38,7 +38,7 @@ public class GUIHitEffect : MonoBehaviour
 		// GUIHitmanager to reuse.
 		if (alpha <= 0.01f)
 		{
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 		}
 	}
 }

@@ -16,7 +16,7 @@ public class GUIHitmanager : MonoBehaviour
 		{
 			if (!hitEffect.gameObject.activeInHierarchy)
 			{
-				hitEffect.gameObject.SetActive(value: true);
+				hitEffect.gameObject.SetActive(true);
 				hitEffect.HitTurret();
 				break;
 			}
@@ -36,24 +36,24 @@ public class GUIHitmanager : MonoBehaviour
 		// components before the first hit.
 		foreach (GUIHitEffect hitEffect in HitEffects)
 		{
-			hitEffect.gameObject.SetActive(value: true);
+			hitEffect.gameObject.SetActive(true);
 		}
 		foreach (GUIHitEffect hitEffect in HitEffects)
 		{
-			hitEffect.gameObject.SetActive(value: false);
+			hitEffect.gameObject.SetActive(false);
 		}
 	}
 
 	private void OnEnable()
 	{
-		BloodFade.SetActive(value: false);
+		BloodFade.SetActive(false);
 	}
 
 	private void Update()
 	{
 		if (GameManager.GameMode == GameMODE.Strike && Player.Me.Hitpoint < 0.3f * Player.Me.MyProps.MaxHitpoint && !BloodFade.activeInHierarchy)
 		{
-			BloodFade.SetActive(value: true);
+			BloodFade.SetActive(true);
 		}
 	}
 }

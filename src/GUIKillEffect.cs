@@ -36,14 +36,14 @@ public class GUIKillEffect : MonoBehaviour
 
 	private void Start()
 	{
-		InitLocal = base.transform.localPosition;
+		InitLocal = transform.localPosition;
 	}
 
 	public void Show(int score)
 	{
 		lblScore.text = $"+{score:N0}";
 		StartTime = Time.unscaledTime;
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 		IsActive = true;
 	}
 
@@ -55,7 +55,7 @@ public class GUIKillEffect : MonoBehaviour
 		// Evaluation still runs this frame after deactivation, with progress above 1.
 		if (progress > 1f)
 		{
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 			IsActive = false;
 		}
 		icnGlow.alpha = GlowCurve.Evaluate(progress) * AmountMltplyr;
@@ -65,8 +65,8 @@ public class GUIKillEffect : MonoBehaviour
 		// then pulls it back toward its start point.
 		if (UnityEngine.Random.Range(0, 3) == 2)
 		{
-			base.transform.localPosition = InitLocal + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0f) * MoveCurve.Evaluate(progress);
+			transform.localPosition = InitLocal + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0f) * MoveCurve.Evaluate(progress);
 		}
-		base.transform.localPosition = Vector3.Lerp(base.transform.localPosition, InitLocal, 10f * Time.deltaTime);
+		transform.localPosition = Vector3.Lerp(transform.localPosition, InitLocal, 10f * Time.deltaTime);
 	}
 }

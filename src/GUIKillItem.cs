@@ -33,15 +33,15 @@ public class GUIKillItem : MonoBehaviour
 		float progress = (Time.unscaledTime - StartTime) / Duration;
 		if (progress > 1f)
 		{
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 		}
-		base.transform.localPosition = Vector3.Lerp(base.transform.localPosition, DesPos, 5f * Time.deltaTime);
-		base.transform.localScale = vecUnity * curveScale.Evaluate(progress);
+		transform.localPosition = Vector3.Lerp(transform.localPosition, DesPos, 5f * Time.deltaTime);
+		transform.localScale = vecUnity * curveScale.Evaluate(progress);
 	}
 
 	public void Initialize(int killerTeam, string killerName, int killedTeam, string killedName, int missileIndex)
 	{
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 		// A negative missileIndex selects the "none" sprite. Any other value must be a valid index
 		// into CommonDB.Missiles.
 		if (missileIndex < 0)
@@ -57,9 +57,9 @@ public class GUIKillItem : MonoBehaviour
 		gradKiller.color = ((Player.Me.MyPilot.Team == killerTeam) ? colOurTeam : colEnemyTeam);
 		gradKilled.color = ((Player.Me.MyPilot.Team == killedTeam) ? colOurTeam : colEnemyTeam);
 		StartTime = Time.unscaledTime;
-		base.transform.localPosition = Vector3.zero;
+		transform.localPosition = Vector3.zero;
 		// DesPos starts at the origin. Other code can move it later so the item slides toward its
 		// new slot.
-		DesPos = base.transform.localPosition;
+		DesPos = transform.localPosition;
 	}
 }

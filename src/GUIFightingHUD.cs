@@ -39,9 +39,9 @@ public class GUIFightingHUD : MonoBehaviour
 
 	public AudioSource AudNoDirectBeep;
 
-	private GUITarget[] iconAirTargets = new GUITarget[10];
+	private GUITarget[] iconAirTargets = new GUITarget[GameManager.MaxAIAirCount];
 
-	private GUITarget[] iconGroundTargets = new GUITarget[10];
+	private GUITarget[] iconGroundTargets = new GUITarget[GameManager.MaxAIGroundCount];
 
 	private Vector2 DFCGUIRelative = Vector2.zero;
 

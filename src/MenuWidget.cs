@@ -27,13 +27,13 @@ public class MenuWidget: MonoBehaviour
 	protected class SHOW
 	{
 		public bool Show;
-		public float Delay;
+		public float StartTime;
 		public string Data;
 		
-		public SHOW(bool show, float delay, string data)
+		public SHOW(bool show, float startTime, string data)
 		{
 			this.Show = show;
-			this.Delay = delay;
+			this.StartTime = startTime;
 			this.Data = data;
 		}
 	}
@@ -45,7 +45,7 @@ public class MenuWidget: MonoBehaviour
 		if (ShowQueue.Count > 0 && ShowQueue.Peek().Show)
 			return;
 
-		// Delay is stored as an absolute unscaled start time.
+		// The delay is stored as an absolute unscaled start time.
 		ShowQueue.Enqueue(new SHOW(true, RealTime.time + delay, serializedData));
 
  		gameObject.SetActive(true);
@@ -105,7 +105,7 @@ public class MenuWidget: MonoBehaviour
  				}
 				else
 				{
-					ShowPercent = ShowCurve.Evaluate((RealTime.time - currShow.Delay) * AnimationTimeMultiplyer);
+					ShowPercent = ShowCurve.Evaluate((RealTime.time - currShow.StartTime) * AnimationTimeMultiplyer);
 					IsShowing = true;
 
 					// Curves are only near 1 or 0 at their ends, so thresholds snap the value.
@@ -133,7 +133,7 @@ public class MenuWidget: MonoBehaviour
 				else
 				{
 					
- 					ShowPercent = 1 - HideCurve.Evaluate((RealTime.time - currShow.Delay) * AnimationTimeMultiplyer);
+ 					ShowPercent = 1 - HideCurve.Evaluate((RealTime.time - currShow.StartTime) * AnimationTimeMultiplyer);
 					
 					if (ShowPercent < 0.01f)
 					{

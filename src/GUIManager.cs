@@ -245,9 +245,9 @@ public class GUIManager : MonoBehaviour
     {
         foreach (SectionStruct e in Me.SectionStructs)
         {
-            T1 lT1 = e.SectionWidget as T1;
-            if (lT1 != null)
-                return lT1;
+            T1 widget = e.SectionWidget as T1;
+            if (widget != null)
+                return widget;
         }
 
         return null;
@@ -256,9 +256,9 @@ public class GUIManager : MonoBehaviour
     {
         foreach (SubSectionStruct e in Me.SubSectionStructs)
         {
-            T1 lT1 = e.SubSectionWidget as T1;
-            if (lT1 != null)
-                return lT1;
+            T1 widget = e.SubSectionWidget as T1;
+            if (widget != null)
+                return widget;
         }
 
         return null;
@@ -267,9 +267,9 @@ public class GUIManager : MonoBehaviour
     {
         foreach (PopupStruct e in Me.PopupStructs)
         {
-            T1 lT1 = e.PopupWidget as T1;
-            if (lT1 != null)
-                return lT1;
+            T1 widget = e.PopupWidget as T1;
+            if (widget != null)
+                return widget;
         }
 
         return null;

@@ -92,7 +92,7 @@ public class GUITop : MonoBehaviour
 
     public void btnPlus_Clicked()
     {
-        GUIManager.ShowPopupMessage(POPUP.Shop, string.Format("Gold") );
+        GUIManager.ShowPopupMessage(POPUP.Shop, "Gold");
     }
 
     public void btnEnergy_Clicked()

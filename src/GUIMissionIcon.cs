@@ -42,11 +42,11 @@ public class GUIMissionIcon : MonoBehaviour
         sprDot = GetComponent<UISprite>();
 
         EnoughScore = false;
-        CommonDB.MissionData ms = CommonDB.Missions[MissionNo];
+        CommonDB.MissionData mission = CommonDB.Missions[MissionNo];
 
         // Same unlock rule as the mission button: played before or score high enough.
         if (((int)GameManager.Client.missions_data[MissionNo].Level > 0) ||
-            ((int)GameManager.Client.score >= (int)ms.Score))
+            ((int)GameManager.Client.score >= (int)mission.Score))
         {
             sprDot.spriteName = "icon Mission Dot Yellow";
             EnoughScore = true;

@@ -41,10 +41,10 @@ public class GUINextWaveEffect : MonoBehaviour
 
 	public void Show(NextWaveID id, string text)
 	{
-		string sprNo = "";
+		string spriteName = "";
 		// Any ID other than Endless leaves the sprite name empty.
-		if (id == NextWaveID.Endless) sprNo = "icon Star 2";
-		icnMain.spriteName = sprNo;
+		if (id == NextWaveID.Endless) spriteName = "icon Star 2";
+		icnMain.spriteName = spriteName;
 		lblText.text = text;
 		StartTime = RealTime.time;
 		gameObject.SetActive(true);

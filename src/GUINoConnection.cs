@@ -27,11 +27,11 @@ public class GUINoConnection : MonoBehaviour
     
         // Modulo Length+1 includes the empty state: 3 antennas cycle through 0, 1, 2 and 3 lit
         // bars.
-        int AntennaIndex = Mathf.FloorToInt(Time.time / Interval) % (Antennas.Length + 1);
+        int litCount = Mathf.FloorToInt(Time.time / Interval) % (Antennas.Length + 1);
         for(int i =0; i != Antennas.Length; i++)
         {
             Antennas[i].SetActive(false);
-            if(i < AntennaIndex)
+            if(i < litCount)
             {
                 Antennas[i].SetActive(true);
             }

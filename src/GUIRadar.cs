@@ -49,7 +49,7 @@ public class GUIRadar : MonoBehaviour {
 
 	void Update ()
 	{
-		Vector3 topLeftCorner = tranBottomLeft.localPosition;
+		Vector3 bottomLeftCorner = tranBottomLeft.localPosition;
 		
 		// Null or dead slots keep their index but have their indicator hidden, so the arrays never
 		// shift.
@@ -78,7 +78,7 @@ public class GUIRadar : MonoBehaviour {
 				Vector3 newLoc = Width * (enemy.transform.position - new Vector3(-2500, 0, -2500));
 				
 				// World z becomes radar y because the map is viewed from above.
-				sprAirBotList[i].transform.localPosition = topLeftCorner + new Vector3(newLoc.x, newLoc.z, 0);
+				sprAirBotList[i].transform.localPosition = bottomLeftCorner + new Vector3(newLoc.x, newLoc.z, 0);
 				// Negated because UI z rotation runs counterclockwise while world yaw runs
 				// clockwise.
 				sprAirBotList[i].transform.localEulerAngles = new Vector3(0, 0, -enemy.transform.localEulerAngles.y);
@@ -114,7 +114,7 @@ public class GUIRadar : MonoBehaviour {
 				
 				Vector3 newLoc = Width * (groundForce.transform.position - new Vector3(-2500, 0, -2500));
 				
-				sprGroundBotList[i].transform.localPosition = topLeftCorner + new Vector3(newLoc.x, newLoc.z, 0);
+				sprGroundBotList[i].transform.localPosition = bottomLeftCorner + new Vector3(newLoc.x, newLoc.z, 0);
 				sprGroundBotList[i].transform.localEulerAngles = new Vector3(0, 0, -groundForce.transform.localEulerAngles.y);
 			}
 			else
@@ -127,7 +127,7 @@ public class GUIRadar : MonoBehaviour {
 		}
 
 		Vector3 newPlayerLoc = Width * (Player.Me.transform.position - new Vector3(-2500, 0, -2500));
-		sprPlayer.transform.localPosition = topLeftCorner + new Vector3(newPlayerLoc.x, newPlayerLoc.z, 0);
+		sprPlayer.transform.localPosition = bottomLeftCorner + new Vector3(newPlayerLoc.x, newPlayerLoc.z, 0);
 		sprPlayer.transform.localEulerAngles = new Vector3(0, 0, -Player.Me.transform.localEulerAngles.y);
 		
 		// The map turns with the player's heading, so the radar reads heading-up.

@@ -10,15 +10,14 @@ public class GUIHitmanager : MonoBehaviour
 
 	public void HitTurret()
 	{
-		GUIHitEffect[] hitEffects = HitEffects;
 		// The first inactive effect is used. If all are showing, this hit adds no crack but still
 		// shakes the camera.
-		foreach (GUIHitEffect gUIHitEffect in hitEffects)
+		foreach (GUIHitEffect hitEffect in HitEffects)
 		{
-			if (!gUIHitEffect.gameObject.activeInHierarchy)
+			if (!hitEffect.gameObject.activeInHierarchy)
 			{
-				gUIHitEffect.gameObject.SetActive(value: true);
-				gUIHitEffect.HitTurret();
+				hitEffect.gameObject.SetActive(true);
+				hitEffect.HitTurret();
 				break;
 			}
 		}
@@ -35,28 +34,26 @@ public class GUIHitmanager : MonoBehaviour
 		Me = this;
 		// The effects are enabled and then disabled so each one runs Awake and caches its
 		// components before the first hit.
-		GUIHitEffect[] hitEffects = HitEffects;
-		foreach (GUIHitEffect gUIHitEffect in hitEffects)
+		foreach (GUIHitEffect hitEffect in HitEffects)
 		{
-			gUIHitEffect.gameObject.SetActive(value: true);
+			hitEffect.gameObject.SetActive(true);
 		}
-		GUIHitEffect[] hitEffects2 = HitEffects;
-		foreach (GUIHitEffect gUIHitEffect2 in hitEffects2)
+		foreach (GUIHitEffect hitEffect in HitEffects)
 		{
-			gUIHitEffect2.gameObject.SetActive(value: false);
+			hitEffect.gameObject.SetActive(false);
 		}
 	}
 
 	private void OnEnable()
 	{
-		BloodFade.SetActive(value: false);
+		BloodFade.SetActive(false);
 	}
 
 	private void Update()
 	{
 		if (GameManager.GameMode == GameMODE.Strike && Player.Me.Hitpoint < 0.3f * Player.Me.MyProps.MaxHitpoint && !BloodFade.activeInHierarchy)
 		{
-			BloodFade.SetActive(value: true);
+			BloodFade.SetActive(true);
 		}
 	}
 }

@@ -35,18 +35,18 @@ public class GUIMissionIcon : MonoBehaviour
         Effect.SetActive(false);
     }
 
-    public void Initialize(int missonNo)
+    public void Initialize(int missionNo)
     {
-        MissionNo = missonNo;
+        MissionNo = missionNo;
         // The sprite is fetched here, not in Awake, so Initialize must run before any sprite use.
         sprDot = GetComponent<UISprite>();
 
         EnoughScore = false;
-        CommonDB.MissionData ms = CommonDB.Missions[MissionNo];
+        CommonDB.MissionData mission = CommonDB.Missions[MissionNo];
 
         // Same unlock rule as the mission button: played before or score high enough.
         if (((int)GameManager.Client.missions_data[MissionNo].Level > 0) ||
-            ((int)GameManager.Client.score >= (int)ms.Score))
+            ((int)GameManager.Client.score >= (int)mission.Score))
         {
             sprDot.spriteName = "icon Mission Dot Yellow";
             EnoughScore = true;

@@ -227,14 +227,14 @@ public class WidgetEndlessSelectMission : MenuWidget
         // Init*ShowPercent. At 0 the container sits fully off screen; at 1 it is at rest.
         base.Update();
 
-        LeftContainer.leftAnchor.absolute = (int)((float)InitValueLeft * (ShowPercent - 1));
-        LeftContainer.rightAnchor.absolute = (int)((float)InitValueLeft * ShowPercent);
-        RightContainer.rightAnchor.absolute = (int)((float)InitValueRight * (ShowPercent - 1));
-        RightContainer.leftAnchor.absolute = (int)((float)InitValueRight * ShowPercent);
-        TopContainer.topAnchor.absolute = (int)((float)InitValueTop * (ShowPercent-1));
-        TopContainer.bottomAnchor.absolute = (int)((float)InitValueTop * ShowPercent);
-        BottomContainer.bottomAnchor.absolute = (int)((float)InitValueBottom * (ShowPercent - 1));
-        BottomContainer.topAnchor.absolute = (int)((float)InitValueBottom * ShowPercent);
+        LeftContainer.leftAnchor.absolute = (int)(InitValueLeft * (ShowPercent - 1));
+        LeftContainer.rightAnchor.absolute = (int)(InitValueLeft * ShowPercent);
+        RightContainer.rightAnchor.absolute = (int)(InitValueRight * (ShowPercent - 1));
+        RightContainer.leftAnchor.absolute = (int)(InitValueRight * ShowPercent);
+        TopContainer.topAnchor.absolute = (int)(InitValueTop * (ShowPercent-1));
+        TopContainer.bottomAnchor.absolute = (int)(InitValueTop * ShowPercent);
+        BottomContainer.bottomAnchor.absolute = (int)(InitValueBottom * (ShowPercent - 1));
+        BottomContainer.topAnchor.absolute = (int)(InitValueBottom * ShowPercent);
 
         if (UpdateOnSecond)
         {

@@ -124,12 +124,12 @@ public class WidgetEquipmentsShowcase : MenuWidget {
     {
         base.Update();
 
-        LeftContainer.leftAnchor.absolute = (int)((float)InitValueLeft * (ShowPercent - 1));
-        LeftContainer.rightAnchor.absolute = (int)((float)InitValueLeft * ShowPercent);
-        RightContainer.leftAnchor.absolute = (int)((float)InitValueRight * ShowPercent);
-        RightContainer.rightAnchor.absolute = (int)((float)InitValueRight * (ShowPercent - 1));
-        BottomContainer.bottomAnchor.absolute = (int)((float)InitValueBottom * (ShowPercent - 1));
-        BottomContainer.topAnchor.absolute = (int)((float)InitValueBottom * ShowPercent);
+        LeftContainer.leftAnchor.absolute = (int)(InitValueLeft * (ShowPercent - 1));
+        LeftContainer.rightAnchor.absolute = (int)(InitValueLeft * ShowPercent);
+        RightContainer.leftAnchor.absolute = (int)(InitValueRight * ShowPercent);
+        RightContainer.rightAnchor.absolute = (int)(InitValueRight * (ShowPercent - 1));
+        BottomContainer.bottomAnchor.absolute = (int)(InitValueBottom * (ShowPercent - 1));
+        BottomContainer.topAnchor.absolute = (int)(InitValueBottom * ShowPercent);
         MainContainer.alpha = ShowPercent;
 
         if (UpdateOnSecond)

@@ -36,11 +36,11 @@ public class WidgetFreeHangarCam : MenuWidget {
 
         // Same slide pattern as the other widgets. ShowPercent 0 puts the bars fully off screen; 1
         // puts them at rest.
-        LeftContainer.leftAnchor.absolute = (int)((float)InitValueLeft * (ShowPercent - 1));
-        LeftContainer.rightAnchor.absolute = (int)((float)InitValueLeft * ShowPercent);
+        LeftContainer.leftAnchor.absolute = (int)(InitValueLeft * (ShowPercent - 1));
+        LeftContainer.rightAnchor.absolute = (int)(InitValueLeft * ShowPercent);
 
-        BottomContainer.topAnchor.absolute = (int)((float)InitValueBottom * ShowPercent);
-        BottomContainer.bottomAnchor.absolute = (int)((float)InitValueBottom * (ShowPercent - 1));
+        BottomContainer.topAnchor.absolute = (int)(InitValueBottom * ShowPercent);
+        BottomContainer.bottomAnchor.absolute = (int)(InitValueBottom * (ShowPercent - 1));
 
         if (UpdateOnSecond)
         {

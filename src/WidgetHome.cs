@@ -215,15 +215,15 @@ public class WidgetHome : MenuWidget
     {
         base.Update();
 
-        TopContainer.bottomAnchor.absolute = (int)((float)InitValueTop * ShowPercent);
-        TopContainer.topAnchor.absolute = (int)((float)InitValueTop * (ShowPercent-1));
+        TopContainer.bottomAnchor.absolute = (int)(InitValueTop * ShowPercent);
+        TopContainer.topAnchor.absolute = (int)(InitValueTop * (ShowPercent-1));
 
-        LeftContainer.leftAnchor.absolute = (int)((float)InitValueLeft * (ShowPercent - 1));
-        LeftContainer.rightAnchor.absolute = (int)((float)InitValueLeft * ShowPercent);
-        RightContainer.leftAnchor.absolute = (int)((float)InitValueRight * ShowPercent);
-        RightContainer.rightAnchor.absolute = (int)((float)InitValueRight * (ShowPercent - 1));
-        BottomContainer.topAnchor.absolute = (int)((float)InitValueBottom * ShowPercent);
-        BottomContainer.bottomAnchor.absolute = (int)((float)InitValueBottom * (ShowPercent - 1));
+        LeftContainer.leftAnchor.absolute = (int)(InitValueLeft * (ShowPercent - 1));
+        LeftContainer.rightAnchor.absolute = (int)(InitValueLeft * ShowPercent);
+        RightContainer.leftAnchor.absolute = (int)(InitValueRight * ShowPercent);
+        RightContainer.rightAnchor.absolute = (int)(InitValueRight * (ShowPercent - 1));
+        BottomContainer.topAnchor.absolute = (int)(InitValueBottom * ShowPercent);
+        BottomContainer.bottomAnchor.absolute = (int)(InitValueBottom * (ShowPercent - 1));
 
         CenterContainer.alpha = ShowPercent;
 

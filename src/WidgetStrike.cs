@@ -377,14 +377,14 @@ public class WidgetStrike : MenuWidget
 
         // With ShowPercent at 1, each container sits at its initial anchors. With ShowPercent at
         // 0, it is shifted by its full width or height past the screen edge.
-        LeftContainer.leftAnchor.absolute = (int)((float)InitValueLeft * (ShowPercent - 1f));
-        LeftContainer.rightAnchor.absolute = (int)((float)InitValueLeft * ShowPercent);
-        RightContainer.leftAnchor.absolute = (int)((float)InitValueRight * ShowPercent);
-        RightContainer.rightAnchor.absolute = (int)((float)InitValueRight * (ShowPercent - 1f));
-        BottomContainer.bottomAnchor.absolute = (int)((float)InitValueBottom * (ShowPercent - 1f));
-        BottomContainer.topAnchor.absolute = (int)((float)InitValueBottom * ShowPercent);
-        TopContainer.bottomAnchor.absolute = (int)((float)InitValueTop * ShowPercent);
-        TopContainer.topAnchor.absolute = (int)((float)InitValueTop * (ShowPercent - 1f));
+        LeftContainer.leftAnchor.absolute = (int)(InitValueLeft * (ShowPercent - 1f));
+        LeftContainer.rightAnchor.absolute = (int)(InitValueLeft * ShowPercent);
+        RightContainer.leftAnchor.absolute = (int)(InitValueRight * ShowPercent);
+        RightContainer.rightAnchor.absolute = (int)(InitValueRight * (ShowPercent - 1f));
+        BottomContainer.bottomAnchor.absolute = (int)(InitValueBottom * (ShowPercent - 1f));
+        BottomContainer.topAnchor.absolute = (int)(InitValueBottom * ShowPercent);
+        TopContainer.bottomAnchor.absolute = (int)(InitValueTop * ShowPercent);
+        TopContainer.topAnchor.absolute = (int)(InitValueTop * (ShowPercent - 1f));
 
         MainContainer.alpha = ShowPercent;
 

@@ -52,7 +52,7 @@ public class WidgetBuyAmmo : MenuWidget
 				lblTitle.text = string.Format(GameDic.tr(Dic.missile_title), md.Name);
 			}
 		}
-		else if (MissileID == 16)
+		else if (MissileID == GameManager.SupportID)
 		{
 			icnMain.gameObject.SetActive(false);
 			icnSupport.gameObject.SetActive(true);
@@ -60,7 +60,7 @@ public class WidgetBuyAmmo : MenuWidget
 
 			lblTitle.text = string.Format(GameDic.tr(Dic.ammo_title), md.Name);
 		}
-		else if (MissileID == 15)
+		else if (MissileID == GameManager.AntiMissileID)
 		{
 			icnMain.gameObject.SetActive(false);
 			icnSupport.gameObject.SetActive(false);

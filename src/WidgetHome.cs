@@ -133,8 +133,8 @@ public class WidgetHome : MenuWidget
 
         // Missile ids 15 and 16 are the anti-missile and support ammo, matching the BuyAmmo
         // buttons below.
-        GameClient.ClientMissile cmAM = GameManager.Client.missiles_data[15];
-        GameClient.ClientMissile cmSUP = GameManager.Client.missiles_data[16];
+        GameClient.ClientMissile cmAM = GameManager.Client.missiles_data[GameManager.AntiMissileID];
+        GameClient.ClientMissile cmSUP = GameManager.Client.missiles_data[GameManager.SupportID];
 
         GameClient.ClientFighter cfFighter = GameManager.Client.fighters_data[CurrentFighterID];
         CommonDB.FighterData cdbFighter = CommonDB.Fighters[CurrentFighterID];
@@ -293,12 +293,12 @@ public class WidgetHome : MenuWidget
 
     public void btnSupport_Clicked()
     {
-        GUIManager.ShowPopupMessage(POPUP.BuyAmmo, "" + 16);
+        GUIManager.ShowPopupMessage(POPUP.BuyAmmo, "" + GameManager.SupportID);
     }
 
     public void btnAntiMissile_Clicked()
     {
-        GUIManager.ShowPopupMessage(POPUP.BuyAmmo, "" + 15);
+        GUIManager.ShowPopupMessage(POPUP.BuyAmmo, "" + GameManager.AntiMissileID);
     }
 
     public void btnPrivacyPolicy_Clicked()

@@ -104,7 +104,7 @@ public class WidgetPauseAmmo : MenuWidget
         }
         // Support and anti-missile use fixed missile IDs 16 and 15 rather than player slots;
         // btnBuyAmmo_Clicked sends the same IDs.
-        SliderChanged(16, sldSupport, lblSupportAmmo, out AmmoSupport, out AmmoCostSupport);
+        SliderChanged(GameManager.SupportID, sldSupport, lblSupportAmmo, out AmmoSupport, out AmmoCostSupport);
     }
     public void sldAntiMissile_Changed()
     {
@@ -112,7 +112,7 @@ public class WidgetPauseAmmo : MenuWidget
         {
             return;
         }
-        SliderChanged(15, sldAntiMissile, lblAntiMissileAmmo, out AmmoAntiMissile, out AmmoCostAntiMissile);
+        SliderChanged(GameManager.AntiMissileID, sldAntiMissile, lblAntiMissileAmmo, out AmmoAntiMissile, out AmmoCostAntiMissile);
     }
     public void SliderChanged(int missileID, UISlider sldrMain, UILabel lblAmmo, out int ammoPacksToAdd, out int ammoCost)
     {
@@ -182,13 +182,13 @@ public class WidgetPauseAmmo : MenuWidget
             // Missile: Support
             if (AmmoSupport > 0)
             {
-                PacketManager.MissileBuyAmmo(16, AmmoSupport);
+                PacketManager.MissileBuyAmmo(GameManager.SupportID, AmmoSupport);
             }
 
             // Missile: Anti Missile
             if (AmmoAntiMissile > 0)
             {
-                PacketManager.MissileBuyAmmo(15, AmmoAntiMissile);
+                PacketManager.MissileBuyAmmo(GameManager.AntiMissileID, AmmoAntiMissile);
             }
 
 

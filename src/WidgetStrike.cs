@@ -341,8 +341,8 @@ public class WidgetStrike : MenuWidget
 
         // Indices 15 and 16 are the fixed entries in missiles_data read for the anti-missile and
         // support counters.
-        GameClient.ClientMissile antiMissile = GameManager.Client.missiles_data[15];
-        GameClient.ClientMissile support = GameManager.Client.missiles_data[16];
+        GameClient.ClientMissile antiMissile = GameManager.Client.missiles_data[GameManager.AntiMissileID];
+        GameClient.ClientMissile support = GameManager.Client.missiles_data[GameManager.SupportID];
         lblAntiMissileCnt.text = string.Format("{0:N0}", antiMissile.Ammo);
         lblSupportCnt.text = string.Format("{0:N0}", support.Ammo);
     }

@@ -190,24 +190,24 @@ public class WidgetStrike : MenuWidget
 
         switch ( MissionManager.OperationUID )
         {
-            case 0:
+            case (int)OPERATION_TYPE.Career:
                 objStory.SetActive(true);
                 break;
-            case 1:
+            case (int)OPERATION_TYPE.Endless:
 				SlotSupport.gameObject.SetActive(true);
 				btnPause.gameObject.SetActive(true);
                 objEndless.SetActive(true);
                 btnAnimissileEndless.SetActive(true);
                 break;
-            case 2:
+            case (int)OPERATION_TYPE.Online:
                 objTeamOnline.SetActive(true);
                 btnAnimissileOnline.SetActive(true);
                 break;
-            case 3:
+            case (int)OPERATION_TYPE.HighMountain:
                 objDeathMatch.SetActive(true);
                 btnAnimissileOnline.SetActive(true);
                 break;
-            case 4:
+            case (int)OPERATION_TYPE.IronMountain:
                 objNavyOnline.SetActive(true);
                 btnAnimissileOnline.SetActive(true);
                 break;
@@ -320,7 +320,7 @@ public class WidgetStrike : MenuWidget
 		}
 		// Navy mode sums the clamped hitpoints of each team's ground forces. Null entries are
 		// skipped, and each percentage is clamped to 0..1 against MaxNavyOnlineShipHealth.
-		if( MissionManager.OperationUID == 4 )
+		if( MissionManager.OperationUID == (int)OPERATION_TYPE.IronMountain )
 		{
 			float ourShipHealth = 0;
 			float oppShipHealth = 0;
@@ -414,10 +414,10 @@ public class WidgetStrike : MenuWidget
         int myTeamID = Player.Me.MyPilot.Team;
 		switch ( MissionManager.OperationUID )
 		{
-			case 1:
+			case (int)OPERATION_TYPE.Endless:
 				lblWaves.text = string.Format(GameDic.tr(Dic.wave_name), MissionManager.WaveNo);
 				break;
-			case 2:
+			case (int)OPERATION_TYPE.Online:
 				// Team IDs are assumed to pair so that the opponent index is 4 minus ours. Each
 				// side starts with 10 tickets and loses one per point the other team scores.
 				int oppIndex = 4 - myTeamID;
@@ -428,7 +428,7 @@ public class WidgetStrike : MenuWidget
 				prgOurTicket.value = ourTicket/10f;
 				prgOppTicket.value = oppTicket/10f;
 				break;
-			case 3:
+			case (int)OPERATION_TYPE.HighMountain:
 				int myScore = Mathf.Clamp( (int)MissionManager.TeamScore[myTeamID], 0, 10);
 				// In a duel, the opponent is taken as the first entry of PlayerScores, so that
 				// list must hold at least one player.

@@ -93,7 +93,7 @@ public class WidgetStrikeBegin : MenuWidget {
         }
 
 		// Story mission 15 plays the logo intro instead of the operation title.
-		if(MissionManager.OperationUID==0 && MissionManager.MissionNo == 15)
+		if(MissionManager.OperationUID==(int)OPERATION_TYPE.Career && MissionManager.MissionNo == 15)
 		{
 			backTutorial.alpha = 1f;
 			texZenrilorGames.alpha = 0f;
@@ -179,7 +179,7 @@ public class WidgetStrikeBegin : MenuWidget {
 
 			switch ( MissionManager.OperationUID )
 			{
-				case 1:
+				case (int)OPERATION_TYPE.Endless:
 					lblWaves.alpha = 0;
 					lblWaves.text = string.Format("{0:N0}", MissionManager.WaveNo);
 					
@@ -219,9 +219,9 @@ public class WidgetStrikeBegin : MenuWidget {
 					Player.Me.MyPilot.IsReady = true;
 					yield return null;
 					break;
-				case 2:
-				case 3:
-				case 4:
+				case (int)OPERATION_TYPE.Online:
+				case (int)OPERATION_TYPE.HighMountain:
+				case (int)OPERATION_TYPE.IronMountain:
 					float frame = 0f;
 					iconVS.gameObject.SetActive(true);
 					objTeamOnline.SetActive(true);

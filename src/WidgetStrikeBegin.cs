@@ -69,8 +69,8 @@ public class WidgetStrikeBegin : MenuWidget {
     System.Collections.IEnumerator Start_co()
     {
 
-        // A non-zero DebugMode skips the intro entirely and marks the pilot ready at once.
-        if (GameManager.Me.DebugMode != 0)
+        // Any DebugMode but Release skips the intro entirely and marks the pilot ready at once.
+        if (GameManager.Me.DebugMode != DebugMODE.Release)
         {
             Player.Me.AudJet.Play();
 			Player.Me.MyPilot.IsReady = true;

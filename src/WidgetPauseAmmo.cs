@@ -116,9 +116,9 @@ public class WidgetPauseAmmo : MenuWidget
     }
     public void SliderChanged(int missileID, UISlider sldrMain, UILabel lblAmmo, out int ammoPacksToAdd, out int ammoCost)
     {
-        int tempVal = 0; // For Having Some Local Variable for Minimum Ammo for Each Missile Type
+        int minAmmo = 0;
         CommonDB.MissileData missileInfo = CommonDB.Missiles[missileID];
-        tempVal = (int)missileInfo.MinAmmo;
+        minAmmo = (int)missileInfo.MinAmmo;
         ammoCost = (int)missileInfo.AmmoCost;
         // The slider gives 0..20 steps, doubled, for 0..40 packs. A value of 0.5 gives 10 steps,
         // so 20 packs.
@@ -126,7 +126,7 @@ public class WidgetPauseAmmo : MenuWidget
         // The cost is the pack count times the per-pack cost; the label shows packs times MinAmmo
         // rounds.
         ammoCost = ammoPacksToAdd * ammoCost;
-        lblAmmo.text = string.Format("{0:N0}", (ammoPacksToAdd * tempVal));
+        lblAmmo.text = string.Format("{0:N0}", (ammoPacksToAdd * minAmmo));
 
         UpdateGoldAmount();
     }

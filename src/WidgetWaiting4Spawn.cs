@@ -76,11 +76,11 @@ public class WidgetWaiting4Spawn : MenuWidget
 
         lblRespawnTimer.transform.localScale = Vector3.Lerp(lblRespawnTimer.transform.localScale, Vector3.one, 2 * Time.deltaTime);
 
-        int temp = IntTimer;
+        int lastIntTimer = IntTimer;
 
         IntTimer = Mathf.CeilToInt(Timer);
 
-        if (temp != IntTimer)
+        if (lastIntTimer != IntTimer)
         {
             lblRespawnTimer.transform.localScale = Vector3.one * 5;
 

@@ -55,7 +55,7 @@ public class WidgetEndlessSelectMission : MenuWidget
     {
         // Minimum margin, in UI units, that must remain between the map edge and the visible area.
         // A move that would breach it is undone on that axis.
-        int approch = 20;
+        int minMargin = 20;
 
         float relativex = delta.x / Screen.width;
         float relativey = delta.y / Screen.height;
@@ -63,27 +63,27 @@ public class WidgetEndlessSelectMission : MenuWidget
         IranMap.leftAnchor.relative += relativex;
         IranMap.bottomAnchor.relative += relativey;
 
-        // b is the offset from the map's left/bottom edge to the visible area's left/bottom edge.
+        // viewOffset runs from the map's left/bottom edge to the visible area's left/bottom edge.
         // For example, a map 2000 wide, back 1000 wide and relative 0.5 gives 1000 - 500 = 500.
-        Vector2 b = new Vector2(IranMap.width * 0.5f - BackContainer.width * IranMap.leftAnchor.relative, IranMap.height * 0.5f - BackContainer.height * IranMap.bottomAnchor.relative);
-        if (b.x < approch)
+        Vector2 viewOffset = new Vector2(IranMap.width * 0.5f - BackContainer.width * IranMap.leftAnchor.relative, IranMap.height * 0.5f - BackContainer.height * IranMap.bottomAnchor.relative);
+        if (viewOffset.x < minMargin)
         {
             // Undo only the x step; the y step is judged on its own, so a diagonal drag can still
             // slide along the blocked edge.
             IranMap.leftAnchor.relative -= relativex;
         }
-        else if (IranMap.width - b.x - BackContainer.width < approch)
+        else if (IranMap.width - viewOffset.x - BackContainer.width < minMargin)
         {
             IranMap.leftAnchor.relative -= relativex;
 
         }
 
-        if (b.y < approch)
+        if (viewOffset.y < minMargin)
         {
             IranMap.bottomAnchor.relative -= relativey;
 
         }
-        else if (IranMap.height - b.y - BackContainer.height < approch)
+        else if (IranMap.height - viewOffset.y - BackContainer.height < minMargin)
         {
             IranMap.bottomAnchor.relative -= relativey;
 
@@ -166,21 +166,21 @@ public class WidgetEndlessSelectMission : MenuWidget
     {
         // Screen pixels are scaled to the back container's UI units, so the tap and the map share
         // one space.
-        Vector2 taped = new Vector2(screenPos.x / Screen.width * BackContainer.width, screenPos.y / Screen.height * BackContainer.height);
-        Vector2 b = new Vector2(IranMap.width * 0.5f - BackContainer.width * IranMap.leftAnchor.relative, IranMap.height * 0.5f - BackContainer.height * IranMap.bottomAnchor.relative);
-        // a is the tap position relative to the map centre, which is the same space as the icons'
+        Vector2 tapPos = new Vector2(screenPos.x / Screen.width * BackContainer.width, screenPos.y / Screen.height * BackContainer.height);
+        Vector2 viewOffset = new Vector2(IranMap.width * 0.5f - BackContainer.width * IranMap.leftAnchor.relative, IranMap.height * 0.5f - BackContainer.height * IranMap.bottomAnchor.relative);
+        // tapOnMap is the tap position relative to the map centre, which is the same space as the icons'
         // localPosition.
-        Vector2 a = new Vector2(taped.x + b.x - IranMap.width * 0.5f, taped.y + b.y - IranMap.height * 0.5f);
+        Vector2 tapOnMap = new Vector2(tapPos.x + viewOffset.x - IranMap.width * 0.5f, tapPos.y + viewOffset.y - IranMap.height * 0.5f);
 
         bool HandledUserTap = false;
 
         foreach (var item in MissionIcons)
         {
-            Vector2 c = new Vector2(item.transform.localPosition.x, item.transform.localPosition.y) - a;
+            Vector2 iconOffset = new Vector2(item.transform.localPosition.x, item.transform.localPosition.y) - tapOnMap;
 
             // Hit test against the indicator frame size centred on the icon, not against the
             // icon's own bounds.
-            bool Intersect = Mathf.Abs(c.x) < MissionIndicator.FramWidth * 0.5f && Mathf.Abs(c.y) < MissionIndicator.FramHeight * 0.5f;
+            bool Intersect = Mathf.Abs(iconOffset.x) < MissionIndicator.FramWidth * 0.5f && Mathf.Abs(iconOffset.y) < MissionIndicator.FramHeight * 0.5f;
             if (Intersect)
             {
                 // Tapping the icon that is already selected counts as handled but does not replay

@@ -232,17 +232,17 @@ public class WidgetHome : MenuWidget
 
         if (HangarManager.Me != null)
         {
-            Vector3 WinTrPos = HangarManager.Me.HangCamera.Me.WorldToScreenPoint(HangarManager.Me.TransSpecialPrize.position);
-            WinTrPos = new Vector3(WinTrPos.x / Screen.width, WinTrPos.y / Screen.height, WinTrPos.z);
+            Vector3 prizeScreenPos = HangarManager.Me.HangCamera.Me.WorldToScreenPoint(HangarManager.Me.TransSpecialPrize.position);
+            prizeScreenPos = new Vector3(prizeScreenPos.x / Screen.width, prizeScreenPos.y / Screen.height, prizeScreenPos.z);
 
             // z > 0 means the prize lies in front of the hangar camera. Behind it, the icon keeps
             // its last position.
-            if (WinTrPos.z > 0)
+            if (prizeScreenPos.z > 0)
             {
                 // The icon is pinned to the prize's screen position by collapsing both horizontal
                 // anchors, and both vertical anchors, onto one point.
-                iconSpecialPrize.leftAnchor.relative = iconSpecialPrize.rightAnchor.relative = WinTrPos.x;
-                iconSpecialPrize.topAnchor.relative = iconSpecialPrize.bottomAnchor.relative = WinTrPos.y;
+                iconSpecialPrize.leftAnchor.relative = iconSpecialPrize.rightAnchor.relative = prizeScreenPos.x;
+                iconSpecialPrize.topAnchor.relative = iconSpecialPrize.bottomAnchor.relative = prizeScreenPos.y;
             }
         }
 

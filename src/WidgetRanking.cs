@@ -180,27 +180,27 @@ public class WidgetRanking : MenuWidget
 
             // If the reply holds more players than the pool has rows, indexing past the pool
             // throws, and any rows already filled stay.
-            int i2 = 0;
+            int row = 0;
             foreach (var bodyLine in ResultList)
             {
                 var lineData = bodyLine.Split(',');
 
-                myLists[i2].lblPlayerName.text = GUIManager.LangFix(lineData[0]);
-                myLists[i2].lblPlayerTrophy.text = string.Format("{0:N0}", int.Parse(lineData[1]));
-                myLists[i2].lblPlayerLevel.text = string.Format("{0:N0}", CommonDB.XPtoLevel(int.Parse(lineData[2])));
-                myLists[i2].icnLeague.spriteName = string.Format(GameDic.tr(Dic.rank_icon), int.Parse(lineData[3]));
+                myLists[row].lblPlayerName.text = GUIManager.LangFix(lineData[0]);
+                myLists[row].lblPlayerTrophy.text = string.Format("{0:N0}", int.Parse(lineData[1]));
+                myLists[row].lblPlayerLevel.text = string.Format("{0:N0}", CommonDB.XPtoLevel(int.Parse(lineData[2])));
+                myLists[row].icnLeague.spriteName = string.Format(GameDic.tr(Dic.rank_icon), int.Parse(lineData[3]));
                 var AvatarNo = int.Parse(lineData[4]);
                 // An avatar number of -1 keeps whatever avatar sprite the row showed before.
                 if (AvatarNo != -1)
                 {
-                    myLists[i2].icnAvatar.spriteName = string.Format(GameDic.tr(Dic.pilot_av), AvatarNo);
+                    myLists[row].icnAvatar.spriteName = string.Format(GameDic.tr(Dic.pilot_av), AvatarNo);
                 }
                 // Once real data is written, the row's loading indicators are hidden.
-                foreach (var item in myLists[i2].Waitings)
+                foreach (var item in myLists[row].Waitings)
                 {
                     item.gameObject.SetActive(false);
                 }
-                i2++;
+                row++;
             }
         }
         catch (Exception)

@@ -283,7 +283,7 @@ public class WidgetStrike : MenuWidget
 		}else{
 			healthColor = Color.Lerp(colCriticalHealth, colWarningHealth, healthPrc * 2);
 		}
-		foreach(UISprite lbl in sprHealthes) {lbl.color = healthColor;}
+		foreach(UISprite spr in sprHealthes) {spr.color = healthColor;}
 		lblHealth.text= string.Format("{0:N0}", Mathf.Max(0, (float)Player.Me.Hitpoint));
 
         GameClient.ClientMissile missile1 = GameManager.Client.missiles_data[Player.Slot1UID];

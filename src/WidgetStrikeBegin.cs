@@ -222,7 +222,7 @@ public class WidgetStrikeBegin : MenuWidget {
 				case (int)OPERATION_TYPE.Online:
 				case (int)OPERATION_TYPE.HighMountain:
 				case (int)OPERATION_TYPE.IronMountain:
-					float frame = 0f;
+					float elapsed = 0f;
 					iconVS.gameObject.SetActive(true);
 					objTeamOnline.SetActive(true);
 					int allies = 0;
@@ -248,18 +248,18 @@ public class WidgetStrikeBegin : MenuWidget {
 							enemies++;
 						}
 					}
-					while(frame < 2f)
+					while(elapsed < 2f)
 					{
 						for(int i = 0; i < 4; i++)
 						{
 							// Each of the 4 rows animates on its own schedule: x scales time, y
 							// scales distance, and z is a start delay. Mirrored rows move to
 							// opposite sides, placed 90 units apart starting at y = 40.
-							float movement = adjOnlinePlayerRows[i].y * curvOnlinePlayer.Evaluate((frame - adjOnlinePlayerRows[i].z) * adjOnlinePlayerRows[i].x);
+							float movement = adjOnlinePlayerRows[i].y * curvOnlinePlayer.Evaluate((elapsed - adjOnlinePlayerRows[i].z) * adjOnlinePlayerRows[i].x);
 							Players[i].transform.localPosition = new Vector3(-movement, 40f-i*90f, 0f);
 							Players[7-i].transform.localPosition = new Vector3(+movement, 40f-i*90f, 0f);
 						}
-						frame+=Time.deltaTime;
+						elapsed+=Time.deltaTime;
 						yield return null;
 					}
 					Player.Me.AudJet.Play();

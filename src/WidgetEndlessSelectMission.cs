@@ -134,7 +134,7 @@ public class WidgetEndlessSelectMission : MenuWidget
 
         // Below the score of mission 1, the first icon is preselected so a new player sees where
         // to start.
-        if(GameManager.Client.score < (int)CommonDB.Missions[1].Score)
+        if(GameManager.Client.score < CommonDB.Missions[1].Score)
         {
             MissionIcons[0].IsSelected = true;
         }

@@ -90,7 +90,7 @@ public class WidgetHome : MenuWidget
         // 0 means no fighter has been browsed yet, so the view starts on the equipped fighter. A
         // browsed fighter is kept across visits.
         if (CurrentFighterID == 0)
-            CurrentFighterID = (int)GameManager.Client.fighter_id;
+            CurrentFighterID = GameManager.Client.fighter_id;
 
         GUIManager.Me.TopWidget.gameObject.SetActive(true);
 

@@ -22,7 +22,7 @@ public class WidgetRankUp : MenuWidget
     {
         base.SetData(serializedData);
         // The league is worked out from the current score, not passed in through serializedData.
-        int myNewLeague = CommonDB.TrophyToLeague((int)GameManager.Client.score);
+        int myNewLeague = CommonDB.TrophyToLeague(GameManager.Client.score);
         var myLeague = CommonDB.Leagues[myNewLeague];
 
         // The effect is enabled on every SetData, and Start keeps it off until then.

@@ -242,7 +242,7 @@ public class WidgetSetting : MenuWidget
         // Back is where sensitivity and invert are persisted, so leaving the screen any other way
         // discards changes.
         int InvertAxis = chkInvertAxis.gameObject.activeSelf ? 1 : 0;
-        ZenrilorAnalytics.SetTag("Sensitivity", (float)prgSensitivity.value + 0.5f);
+        ZenrilorAnalytics.SetTag("Sensitivity", prgSensitivity.value + 0.5f);
         ZenrilorAnalytics.SetTag("InvertAxis", InvertAxis);
     }
 }

@@ -29,7 +29,7 @@ public class WidgetWaiting4Spawn : MenuWidget
         btnRespawnFree.gameObject.SetActive(false);
         btnRespawnPaid.gameObject.SetActive(true);
 
-        RespawnCost = Mathf.RoundToInt((float)MissionManager.PlayerSpawnDelay / (float)CommonDB.RespawnDelay * (int)CommonDB.RespawnCost);
+        RespawnCost = Mathf.RoundToInt(MissionManager.PlayerSpawnDelay / CommonDB.RespawnDelay * (int)CommonDB.RespawnCost);
 
         lblRespawnPrice.text = string.Format("{0:N0}", RespawnCost);
 
@@ -70,7 +70,7 @@ public class WidgetWaiting4Spawn : MenuWidget
 
         Timer -= Time.deltaTime;
 
-        sprSlider.width = (int)(400 + Mathf.RoundToInt(((float)Timer / MissionManager.PlayerSpawnDelay) * 1600));
+        sprSlider.width = 400 + Mathf.RoundToInt(((float)Timer / MissionManager.PlayerSpawnDelay) * 1600);
 
         MainContainer.alpha = ShowPercent;
 

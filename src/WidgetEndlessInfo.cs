@@ -114,10 +114,8 @@ public class WidgetEndlessInfo : MenuWidget
 
 		GUIManager.GoBacK();
 
-		// Region is always 1 here; the scene is opened with "region#mission".
-		var region = 1;
-		var mission = MissionNo;
-		GUIManager.GoToSection(SECTION.LoadScene, string.Format("{0}#{1}", region, mission));
+		// The scene is opened with "operation#mission".
+		GUIManager.GoToSection(SECTION.LoadScene, string.Format("{0}#{1}", (int)OPERATION_TYPE.Endless, MissionNo));
 	}
 
 	public void btnUnlockSooner_Clicked()

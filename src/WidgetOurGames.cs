@@ -110,8 +110,7 @@ public class WidgetOurGames : MenuWidget
         {
             if (ok)
             {
-                GameClient client = GameManager.Client;
-                client.gold += (int)dbOurGame.Prize;
+                GameManager.Client.gold += (int)dbOurGame.Prize;
                 PacketManager.ClientUpdate("gold");
                 // The tag is set before the page closes, so the prize is paid once per bundle on
                 // this device.

@@ -149,14 +149,12 @@ public class WidgetStrike : MenuWidget
         SampleKillItem.gameObject.SetActive(false);
         for (int i = 0; i < KillItems.Length; i++)
         {
-            GUIKillItem item = Instantiate(SampleKillItem.gameObject, SampleKillItem.transform.parent).GetComponent<GUIKillItem>();
-            KillItems[i] = item;
+            KillItems[i] = Instantiate(SampleKillItem.gameObject, SampleKillItem.transform.parent).GetComponent<GUIKillItem>();
         }
         SampleHitScore.gameObject.SetActive(false);
         for (int i = 0; i < HitScores.Length; i++)
         {
-            GUIHitScore item = Instantiate(SampleHitScore.gameObject, SampleHitScore.transform.parent).GetComponent<GUIHitScore>();
-            HitScores[i] = item;
+            HitScores[i] = Instantiate(SampleHitScore.gameObject, SampleHitScore.transform.parent).GetComponent<GUIHitScore>();
         }
 
 		effOurTicket.SetActive(false);

@@ -48,17 +48,17 @@ public class WidgetEquipmentsShowcase : MenuWidget {
 
         for(int i=0;i< ScrollItems.Length; i++)
         {
-            GUIMissileShowCaseScrollItem g = (Instantiate(SampleScrollItem.gameObject, SampleScrollItem.transform.position, SampleScrollItem.transform.rotation)).GetComponent<GUIMissileShowCaseScrollItem>();
+            GUIMissileShowCaseScrollItem item = Instantiate(SampleScrollItem.gameObject, SampleScrollItem.transform.position, SampleScrollItem.transform.rotation).GetComponent<GUIMissileShowCaseScrollItem>();
 
-            g.gameObject.SetActive(true);
+            item.gameObject.SetActive(true);
 
-            g.transform.SetParent(SampleScrollItem.transform.parent);
-            g.transform.localScale = SampleScrollItem.transform.localScale;
-            g.transform.localPosition = SampleScrollItem.transform.localPosition + new Vector3(NextPosX, 0, 0);
+            item.transform.SetParent(SampleScrollItem.transform.parent);
+            item.transform.localScale = SampleScrollItem.transform.localScale;
+            item.transform.localPosition = SampleScrollItem.transform.localPosition + new Vector3(NextPosX, 0, 0);
 
             NextPosX += ItemDistant;
 
-            ScrollItems[i] = g;
+            ScrollItems[i] = item;
         }
 
         ScrlviewMissiles.InvalidateBounds();

@@ -48,17 +48,17 @@ public class WidgetEquipmentsShowcase : MenuWidget {
 
         for(int i=0;i< ScrollItems.Length; i++)
         {
-            GUIMissileShowCaseScrollItem g = (Instantiate(SampleScrollItem.gameObject, SampleScrollItem.transform.position, SampleScrollItem.transform.rotation)).GetComponent<GUIMissileShowCaseScrollItem>();
+            GUIMissileShowCaseScrollItem item = Instantiate(SampleScrollItem.gameObject, SampleScrollItem.transform.position, SampleScrollItem.transform.rotation).GetComponent<GUIMissileShowCaseScrollItem>();
 
-            g.gameObject.SetActive(true);
+            item.gameObject.SetActive(true);
 
-            g.transform.SetParent(SampleScrollItem.transform.parent);
-            g.transform.localScale = SampleScrollItem.transform.localScale;
-            g.transform.localPosition = SampleScrollItem.transform.localPosition + new Vector3(NextPosX, 0, 0);
+            item.transform.SetParent(SampleScrollItem.transform.parent);
+            item.transform.localScale = SampleScrollItem.transform.localScale;
+            item.transform.localPosition = SampleScrollItem.transform.localPosition + new Vector3(NextPosX, 0, 0);
 
             NextPosX += ItemDistant;
 
-            ScrollItems[i] = g;
+            ScrollItems[i] = item;
         }
 
         ScrlviewMissiles.InvalidateBounds();
@@ -124,12 +124,12 @@ public class WidgetEquipmentsShowcase : MenuWidget {
     {
         base.Update();
 
-        LeftContainer.leftAnchor.absolute = (int)((float)InitValueLeft * (ShowPercent - 1));
-        LeftContainer.rightAnchor.absolute = (int)((float)InitValueLeft * ShowPercent);
-        RightContainer.leftAnchor.absolute = (int)((float)InitValueRight * ShowPercent);
-        RightContainer.rightAnchor.absolute = (int)((float)InitValueRight * (ShowPercent - 1));
-        BottomContainer.bottomAnchor.absolute = (int)((float)InitValueBottom * (ShowPercent - 1));
-        BottomContainer.topAnchor.absolute = (int)((float)InitValueBottom * ShowPercent);
+        LeftContainer.leftAnchor.absolute = (int)(InitValueLeft * (ShowPercent - 1));
+        LeftContainer.rightAnchor.absolute = (int)(InitValueLeft * ShowPercent);
+        RightContainer.leftAnchor.absolute = (int)(InitValueRight * ShowPercent);
+        RightContainer.rightAnchor.absolute = (int)(InitValueRight * (ShowPercent - 1));
+        BottomContainer.bottomAnchor.absolute = (int)(InitValueBottom * (ShowPercent - 1));
+        BottomContainer.topAnchor.absolute = (int)(InitValueBottom * ShowPercent);
         MainContainer.alpha = ShowPercent;
 
         if (UpdateOnSecond)

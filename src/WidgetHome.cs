@@ -90,7 +90,7 @@ public class WidgetHome : MenuWidget
         // 0 means no fighter has been browsed yet, so the view starts on the equipped fighter. A
         // browsed fighter is kept across visits.
         if (CurrentFighterID == 0)
-            CurrentFighterID = (int)GameManager.Client.fighter_id;
+            CurrentFighterID = GameManager.Client.fighter_id;
 
         GUIManager.Me.TopWidget.gameObject.SetActive(true);
 
@@ -133,8 +133,8 @@ public class WidgetHome : MenuWidget
 
         // Missile ids 15 and 16 are the anti-missile and support ammo, matching the BuyAmmo
         // buttons below.
-        GameClient.ClientMissile cmAM = GameManager.Client.missiles_data[15];
-        GameClient.ClientMissile cmSUP = GameManager.Client.missiles_data[16];
+        GameClient.ClientMissile cmAM = GameManager.Client.missiles_data[GameManager.AntiMissileID];
+        GameClient.ClientMissile cmSUP = GameManager.Client.missiles_data[GameManager.SupportID];
 
         GameClient.ClientFighter cfFighter = GameManager.Client.fighters_data[CurrentFighterID];
         CommonDB.FighterData cdbFighter = CommonDB.Fighters[CurrentFighterID];
@@ -215,15 +215,15 @@ public class WidgetHome : MenuWidget
     {
         base.Update();
 
-        TopContainer.bottomAnchor.absolute = (int)((float)InitValueTop * ShowPercent);
-        TopContainer.topAnchor.absolute = (int)((float)InitValueTop * (ShowPercent-1));
+        TopContainer.bottomAnchor.absolute = (int)(InitValueTop * ShowPercent);
+        TopContainer.topAnchor.absolute = (int)(InitValueTop * (ShowPercent-1));
 
-        LeftContainer.leftAnchor.absolute = (int)((float)InitValueLeft * (ShowPercent - 1));
-        LeftContainer.rightAnchor.absolute = (int)((float)InitValueLeft * ShowPercent);
-        RightContainer.leftAnchor.absolute = (int)((float)InitValueRight * ShowPercent);
-        RightContainer.rightAnchor.absolute = (int)((float)InitValueRight * (ShowPercent - 1));
-        BottomContainer.topAnchor.absolute = (int)((float)InitValueBottom * ShowPercent);
-        BottomContainer.bottomAnchor.absolute = (int)((float)InitValueBottom * (ShowPercent - 1));
+        LeftContainer.leftAnchor.absolute = (int)(InitValueLeft * (ShowPercent - 1));
+        LeftContainer.rightAnchor.absolute = (int)(InitValueLeft * ShowPercent);
+        RightContainer.leftAnchor.absolute = (int)(InitValueRight * ShowPercent);
+        RightContainer.rightAnchor.absolute = (int)(InitValueRight * (ShowPercent - 1));
+        BottomContainer.topAnchor.absolute = (int)(InitValueBottom * ShowPercent);
+        BottomContainer.bottomAnchor.absolute = (int)(InitValueBottom * (ShowPercent - 1));
 
         CenterContainer.alpha = ShowPercent;
 
@@ -232,17 +232,17 @@ public class WidgetHome : MenuWidget
 
         if (HangarManager.Me != null)
         {
-            Vector3 WinTrPos = HangarManager.Me.HangCamera.Me.WorldToScreenPoint(HangarManager.Me.TransSpecialPrize.position);
-            WinTrPos = new Vector3(WinTrPos.x / Screen.width, WinTrPos.y / Screen.height, WinTrPos.z);
+            Vector3 prizeScreenPos = HangarManager.Me.HangCamera.Me.WorldToScreenPoint(HangarManager.Me.TransSpecialPrize.position);
+            prizeScreenPos = new Vector3(prizeScreenPos.x / Screen.width, prizeScreenPos.y / Screen.height, prizeScreenPos.z);
 
             // z > 0 means the prize lies in front of the hangar camera. Behind it, the icon keeps
             // its last position.
-            if (WinTrPos.z > 0)
+            if (prizeScreenPos.z > 0)
             {
                 // The icon is pinned to the prize's screen position by collapsing both horizontal
                 // anchors, and both vertical anchors, onto one point.
-                iconSpecialPrize.leftAnchor.relative = iconSpecialPrize.rightAnchor.relative = WinTrPos.x;
-                iconSpecialPrize.topAnchor.relative = iconSpecialPrize.bottomAnchor.relative = WinTrPos.y;
+                iconSpecialPrize.leftAnchor.relative = iconSpecialPrize.rightAnchor.relative = prizeScreenPos.x;
+                iconSpecialPrize.topAnchor.relative = iconSpecialPrize.bottomAnchor.relative = prizeScreenPos.y;
             }
         }
 
@@ -293,12 +293,12 @@ public class WidgetHome : MenuWidget
 
     public void btnSupport_Clicked()
     {
-        GUIManager.ShowPopupMessage(POPUP.BuyAmmo, "" + 16);
+        GUIManager.ShowPopupMessage(POPUP.BuyAmmo, "" + GameManager.SupportID);
     }
 
     public void btnAntiMissile_Clicked()
     {
-        GUIManager.ShowPopupMessage(POPUP.BuyAmmo, "" + 15);
+        GUIManager.ShowPopupMessage(POPUP.BuyAmmo, "" + GameManager.AntiMissileID);
     }
 
     public void btnPrivacyPolicy_Clicked()

@@ -104,7 +104,7 @@ public class WidgetPauseAmmo : MenuWidget
         }
         // Support and anti-missile use fixed missile IDs 16 and 15 rather than player slots;
         // btnBuyAmmo_Clicked sends the same IDs.
-        SliderChanged(16, sldSupport, lblSupportAmmo, out AmmoSupport, out AmmoCostSupport);
+        SliderChanged(GameManager.SupportID, sldSupport, lblSupportAmmo, out AmmoSupport, out AmmoCostSupport);
     }
     public void sldAntiMissile_Changed()
     {
@@ -112,13 +112,13 @@ public class WidgetPauseAmmo : MenuWidget
         {
             return;
         }
-        SliderChanged(15, sldAntiMissile, lblAntiMissileAmmo, out AmmoAntiMissile, out AmmoCostAntiMissile);
+        SliderChanged(GameManager.AntiMissileID, sldAntiMissile, lblAntiMissileAmmo, out AmmoAntiMissile, out AmmoCostAntiMissile);
     }
     public void SliderChanged(int missileID, UISlider sldrMain, UILabel lblAmmo, out int ammoPacksToAdd, out int ammoCost)
     {
-        int tempVal = 0; // For Having Some Local Variable for Minimum Ammo for Each Missile Type
+        int minAmmo = 0;
         CommonDB.MissileData missileInfo = CommonDB.Missiles[missileID];
-        tempVal = (int)missileInfo.MinAmmo;
+        minAmmo = (int)missileInfo.MinAmmo;
         ammoCost = (int)missileInfo.AmmoCost;
         // The slider gives 0..20 steps, doubled, for 0..40 packs. A value of 0.5 gives 10 steps,
         // so 20 packs.
@@ -126,7 +126,7 @@ public class WidgetPauseAmmo : MenuWidget
         // The cost is the pack count times the per-pack cost; the label shows packs times MinAmmo
         // rounds.
         ammoCost = ammoPacksToAdd * ammoCost;
-        lblAmmo.text = string.Format("{0:N0}", (ammoPacksToAdd * tempVal));
+        lblAmmo.text = string.Format("{0:N0}", (ammoPacksToAdd * minAmmo));
 
         UpdateGoldAmount();
     }
@@ -182,13 +182,13 @@ public class WidgetPauseAmmo : MenuWidget
             // Missile: Support
             if (AmmoSupport > 0)
             {
-                PacketManager.MissileBuyAmmo(16, AmmoSupport);
+                PacketManager.MissileBuyAmmo(GameManager.SupportID, AmmoSupport);
             }
 
             // Missile: Anti Missile
             if (AmmoAntiMissile > 0)
             {
-                PacketManager.MissileBuyAmmo(15, AmmoAntiMissile);
+                PacketManager.MissileBuyAmmo(GameManager.AntiMissileID, AmmoAntiMissile);
             }
 
 

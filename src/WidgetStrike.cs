@@ -149,14 +149,12 @@ public class WidgetStrike : MenuWidget
         SampleKillItem.gameObject.SetActive(false);
         for (int i = 0; i < KillItems.Length; i++)
         {
-            GUIKillItem item = Instantiate(SampleKillItem.gameObject, SampleKillItem.transform.parent).GetComponent<GUIKillItem>();
-            KillItems[i] = item;
+            KillItems[i] = Instantiate(SampleKillItem.gameObject, SampleKillItem.transform.parent).GetComponent<GUIKillItem>();
         }
         SampleHitScore.gameObject.SetActive(false);
         for (int i = 0; i < HitScores.Length; i++)
         {
-            GUIHitScore item = Instantiate(SampleHitScore.gameObject, SampleHitScore.transform.parent).GetComponent<GUIHitScore>();
-            HitScores[i] = item;
+            HitScores[i] = Instantiate(SampleHitScore.gameObject, SampleHitScore.transform.parent).GetComponent<GUIHitScore>();
         }
 
 		effOurTicket.SetActive(false);
@@ -190,24 +188,24 @@ public class WidgetStrike : MenuWidget
 
         switch ( MissionManager.OperationUID )
         {
-            case 0:
+            case (int)OPERATION_TYPE.Career:
                 objStory.SetActive(true);
                 break;
-            case 1:
+            case (int)OPERATION_TYPE.Endless:
 				SlotSupport.gameObject.SetActive(true);
 				btnPause.gameObject.SetActive(true);
                 objEndless.SetActive(true);
                 btnAnimissileEndless.SetActive(true);
                 break;
-            case 2:
+            case (int)OPERATION_TYPE.Online:
                 objTeamOnline.SetActive(true);
                 btnAnimissileOnline.SetActive(true);
                 break;
-            case 3:
+            case (int)OPERATION_TYPE.HighMountain:
                 objDeathMatch.SetActive(true);
                 btnAnimissileOnline.SetActive(true);
                 break;
-            case 4:
+            case (int)OPERATION_TYPE.IronMountain:
                 objNavyOnline.SetActive(true);
                 btnAnimissileOnline.SetActive(true);
                 break;
@@ -283,7 +281,7 @@ public class WidgetStrike : MenuWidget
 		}else{
 			healthColor = Color.Lerp(colCriticalHealth, colWarningHealth, healthPrc * 2);
 		}
-		foreach(UISprite lbl in sprHealthes) {lbl.color = healthColor;}
+		foreach(UISprite spr in sprHealthes) {spr.color = healthColor;}
 		lblHealth.text= string.Format("{0:N0}", Mathf.Max(0, (float)Player.Me.Hitpoint));
 
         GameClient.ClientMissile missile1 = GameManager.Client.missiles_data[Player.Slot1UID];
@@ -320,7 +318,7 @@ public class WidgetStrike : MenuWidget
 		}
 		// Navy mode sums the clamped hitpoints of each team's ground forces. Null entries are
 		// skipped, and each percentage is clamped to 0..1 against MaxNavyOnlineShipHealth.
-		if( MissionManager.OperationUID == 4 )
+		if( MissionManager.OperationUID == (int)OPERATION_TYPE.IronMountain )
 		{
 			float ourShipHealth = 0;
 			float oppShipHealth = 0;
@@ -341,8 +339,8 @@ public class WidgetStrike : MenuWidget
 
         // Indices 15 and 16 are the fixed entries in missiles_data read for the anti-missile and
         // support counters.
-        GameClient.ClientMissile antiMissile = GameManager.Client.missiles_data[15];
-        GameClient.ClientMissile support = GameManager.Client.missiles_data[16];
+        GameClient.ClientMissile antiMissile = GameManager.Client.missiles_data[GameManager.AntiMissileID];
+        GameClient.ClientMissile support = GameManager.Client.missiles_data[GameManager.SupportID];
         lblAntiMissileCnt.text = string.Format("{0:N0}", antiMissile.Ammo);
         lblSupportCnt.text = string.Format("{0:N0}", support.Ammo);
     }
@@ -377,14 +375,14 @@ public class WidgetStrike : MenuWidget
 
         // With ShowPercent at 1, each container sits at its initial anchors. With ShowPercent at
         // 0, it is shifted by its full width or height past the screen edge.
-        LeftContainer.leftAnchor.absolute = (int)((float)InitValueLeft * (ShowPercent - 1f));
-        LeftContainer.rightAnchor.absolute = (int)((float)InitValueLeft * ShowPercent);
-        RightContainer.leftAnchor.absolute = (int)((float)InitValueRight * ShowPercent);
-        RightContainer.rightAnchor.absolute = (int)((float)InitValueRight * (ShowPercent - 1f));
-        BottomContainer.bottomAnchor.absolute = (int)((float)InitValueBottom * (ShowPercent - 1f));
-        BottomContainer.topAnchor.absolute = (int)((float)InitValueBottom * ShowPercent);
-        TopContainer.bottomAnchor.absolute = (int)((float)InitValueTop * ShowPercent);
-        TopContainer.topAnchor.absolute = (int)((float)InitValueTop * (ShowPercent - 1f));
+        LeftContainer.leftAnchor.absolute = (int)(InitValueLeft * (ShowPercent - 1f));
+        LeftContainer.rightAnchor.absolute = (int)(InitValueLeft * ShowPercent);
+        RightContainer.leftAnchor.absolute = (int)(InitValueRight * ShowPercent);
+        RightContainer.rightAnchor.absolute = (int)(InitValueRight * (ShowPercent - 1f));
+        BottomContainer.bottomAnchor.absolute = (int)(InitValueBottom * (ShowPercent - 1f));
+        BottomContainer.topAnchor.absolute = (int)(InitValueBottom * ShowPercent);
+        TopContainer.bottomAnchor.absolute = (int)(InitValueTop * ShowPercent);
+        TopContainer.topAnchor.absolute = (int)(InitValueTop * (ShowPercent - 1f));
 
         MainContainer.alpha = ShowPercent;
 
@@ -414,10 +412,10 @@ public class WidgetStrike : MenuWidget
         int myTeamID = Player.Me.MyPilot.Team;
 		switch ( MissionManager.OperationUID )
 		{
-			case 1:
+			case (int)OPERATION_TYPE.Endless:
 				lblWaves.text = string.Format(GameDic.tr(Dic.wave_name), MissionManager.WaveNo);
 				break;
-			case 2:
+			case (int)OPERATION_TYPE.Online:
 				// Team IDs are assumed to pair so that the opponent index is 4 minus ours. Each
 				// side starts with 10 tickets and loses one per point the other team scores.
 				int oppIndex = 4 - myTeamID;
@@ -428,7 +426,7 @@ public class WidgetStrike : MenuWidget
 				prgOurTicket.value = ourTicket/10f;
 				prgOppTicket.value = oppTicket/10f;
 				break;
-			case 3:
+			case (int)OPERATION_TYPE.HighMountain:
 				int myScore = Mathf.Clamp( (int)MissionManager.TeamScore[myTeamID], 0, 10);
 				// In a duel, the opponent is taken as the first entry of PlayerScores, so that
 				// list must hold at least one player.

@@ -69,8 +69,8 @@ public class WidgetStrikeBegin : MenuWidget {
     System.Collections.IEnumerator Start_co()
     {
 
-        // A non-zero DebugMode skips the intro entirely and marks the pilot ready at once.
-        if (GameManager.Me.DebugMode != 0)
+        // Any DebugMode but Release skips the intro entirely and marks the pilot ready at once.
+        if (GameManager.Me.DebugMode != DebugMODE.Release)
         {
             Player.Me.AudJet.Play();
 			Player.Me.MyPilot.IsReady = true;
@@ -93,7 +93,7 @@ public class WidgetStrikeBegin : MenuWidget {
         }
 
 		// Story mission 15 plays the logo intro instead of the operation title.
-		if(MissionManager.OperationUID==0 && MissionManager.MissionNo == 15)
+		if(MissionManager.OperationUID==(int)OPERATION_TYPE.Career && MissionManager.MissionNo == 15)
 		{
 			backTutorial.alpha = 1f;
 			texZenrilorGames.alpha = 0f;
@@ -179,7 +179,7 @@ public class WidgetStrikeBegin : MenuWidget {
 
 			switch ( MissionManager.OperationUID )
 			{
-				case 1:
+				case (int)OPERATION_TYPE.Endless:
 					lblWaves.alpha = 0;
 					lblWaves.text = string.Format("{0:N0}", MissionManager.WaveNo);
 					
@@ -219,10 +219,10 @@ public class WidgetStrikeBegin : MenuWidget {
 					Player.Me.MyPilot.IsReady = true;
 					yield return null;
 					break;
-				case 2:
-				case 3:
-				case 4:
-					float frame = 0f;
+				case (int)OPERATION_TYPE.Online:
+				case (int)OPERATION_TYPE.HighMountain:
+				case (int)OPERATION_TYPE.IronMountain:
+					float elapsed = 0f;
 					iconVS.gameObject.SetActive(true);
 					objTeamOnline.SetActive(true);
 					int allies = 0;
@@ -248,18 +248,18 @@ public class WidgetStrikeBegin : MenuWidget {
 							enemies++;
 						}
 					}
-					while(frame < 2f)
+					while(elapsed < 2f)
 					{
 						for(int i = 0; i < 4; i++)
 						{
 							// Each of the 4 rows animates on its own schedule: x scales time, y
 							// scales distance, and z is a start delay. Mirrored rows move to
 							// opposite sides, placed 90 units apart starting at y = 40.
-							float movement = adjOnlinePlayerRows[i].y * curvOnlinePlayer.Evaluate((frame - adjOnlinePlayerRows[i].z) * adjOnlinePlayerRows[i].x);
+							float movement = adjOnlinePlayerRows[i].y * curvOnlinePlayer.Evaluate((elapsed - adjOnlinePlayerRows[i].z) * adjOnlinePlayerRows[i].x);
 							Players[i].transform.localPosition = new Vector3(-movement, 40f-i*90f, 0f);
 							Players[7-i].transform.localPosition = new Vector3(+movement, 40f-i*90f, 0f);
 						}
-						frame+=Time.deltaTime;
+						elapsed+=Time.deltaTime;
 						yield return null;
 					}
 					Player.Me.AudJet.Play();

@@ -29,7 +29,7 @@ public class WidgetWaiting4Spawn : MenuWidget
         btnRespawnFree.gameObject.SetActive(false);
         btnRespawnPaid.gameObject.SetActive(true);
 
-        RespawnCost = Mathf.RoundToInt((float)MissionManager.PlayerSpawnDelay / (float)CommonDB.RespawnDelay * (int)CommonDB.RespawnCost);
+        RespawnCost = Mathf.RoundToInt(MissionManager.PlayerSpawnDelay / CommonDB.RespawnDelay * (int)CommonDB.RespawnCost);
 
         lblRespawnPrice.text = string.Format("{0:N0}", RespawnCost);
 
@@ -70,17 +70,17 @@ public class WidgetWaiting4Spawn : MenuWidget
 
         Timer -= Time.deltaTime;
 
-        sprSlider.width = (int)(400 + Mathf.RoundToInt(((float)Timer / MissionManager.PlayerSpawnDelay) * 1600));
+        sprSlider.width = 400 + Mathf.RoundToInt(((float)Timer / MissionManager.PlayerSpawnDelay) * 1600);
 
         MainContainer.alpha = ShowPercent;
 
         lblRespawnTimer.transform.localScale = Vector3.Lerp(lblRespawnTimer.transform.localScale, Vector3.one, 2 * Time.deltaTime);
 
-        int temp = IntTimer;
+        int lastIntTimer = IntTimer;
 
         IntTimer = Mathf.CeilToInt(Timer);
 
-        if (temp != IntTimer)
+        if (lastIntTimer != IntTimer)
         {
             lblRespawnTimer.transform.localScale = Vector3.one * 5;
 

@@ -29,33 +29,33 @@ public class TurretBullet : MonoBehaviour
 	/// </summary>
 	public void Fire(Pilot senderPilot, Instrument senderInstrument, int turretId, float damage, float initSpeed, Vector3 pos, Quaternion quat, Instrument goalBody, bool playerFiredMe)
 	{
-		TurretBullet component = UnityEngine.Object.Instantiate(base.gameObject, pos, quat).GetComponent<TurretBullet>();
-		component.TurretId = turretId;
-		component.Speed += initSpeed;
-		component.GoalBody = goalBody;
-		component.Damage = damage;
-		component.PlayerFiredMe = playerFiredMe;
-		component.SenderPilot = senderPilot;
-		component.SenderInstrument = senderInstrument;
-		component.gameObject.SetActive(value: true);
+		TurretBullet bullet = Instantiate(gameObject, pos, quat).GetComponent<TurretBullet>();
+		bullet.TurretId = turretId;
+		bullet.Speed += initSpeed;
+		bullet.GoalBody = goalBody;
+		bullet.Damage = damage;
+		bullet.PlayerFiredMe = playerFiredMe;
+		bullet.SenderPilot = senderPilot;
+		bullet.SenderInstrument = senderInstrument;
+		bullet.gameObject.SetActive(true);
 		// This resets the checker on the calling instance, not on the clone.
 		FixedUpdateChecker = 0;
-		AudioSource component2 = component.GetComponent<AudioSource>();
-		if (component2 != null)
+		AudioSource audioSource = bullet.GetComponent<AudioSource>();
+		if (audioSource != null)
 		{
-			component2.pitch = UnityEngine.Random.Range(0.9f, 1.1f);
-			component2.Play();
+			audioSource.pitch = UnityEngine.Random.Range(0.9f, 1.1f);
+			audioSource.Play();
 		}
 		// The clone is destroyed after LifeTime seconds even if it never hits, which bounds its
 		// travel to roughly Speed * LifeTime.
-		UnityEngine.Object.Destroy(component.gameObject, LifeTime);
+		Destroy(bullet.gameObject, LifeTime);
 	}
 
 	private void FixedUpdate()
 	{
 		float fixedDeltaTime = Time.fixedDeltaTime;
 		// Movement runs in every game mode, so only hit testing is skipped outside Strike.
-		base.transform.position += base.transform.forward * Speed * fixedDeltaTime;
+		transform.position += transform.forward * Speed * fixedDeltaTime;
 		if (GameManager.GameMode != GameMODE.Strike)
 		{
 			return;
@@ -75,18 +75,16 @@ public class TurretBullet : MonoBehaviour
 			CheckBodyForHit(GoalBody);
 			return;
 		}
-		AIAirForce[] aIAirForces = MissionManager.Me.AIAirForces;
-		foreach (AIAirForce aIAirForce in aIAirForces)
+		foreach (AIAirForce aiAirForce in MissionManager.Me.AIAirForces)
 		{
-			if (!(aIAirForce == null) && !aIAirForce.IsDead && aIAirForce.MyPilot.Team != SenderPilot.Team && CheckBodyForHit(aIAirForce))
+			if (aiAirForce != null && !aiAirForce.IsDead && aiAirForce.MyPilot.Team != SenderPilot.Team && CheckBodyForHit(aiAirForce))
 			{
 				return;
 			}
 		}
-		AIGroundForce[] aIGroundForces = MissionManager.Me.AIGroundForces;
-		foreach (AIGroundForce aIGroundForce in aIGroundForces)
+		foreach (AIGroundForce aiGroundForce in MissionManager.Me.AIGroundForces)
 		{
-			if (!(aIGroundForce == null) && !aIGroundForce.IsDead && aIGroundForce.MyPilot.Team != SenderPilot.Team && CheckBodyForHit(aIGroundForce))
+			if (aiGroundForce != null && !aiGroundForce.IsDead && aiGroundForce.MyPilot.Team != SenderPilot.Team && CheckBodyForHit(aiGroundForce))
 			{
 				break;
 			}
@@ -97,7 +95,7 @@ public class TurretBullet : MonoBehaviour
 	{
 		// Distances are compared as squares to avoid a square root, so the radius is squared here
 		// as well.
-		if (goalBody != null && (base.transform.position - goalBody.transform.position).sqrMagnitude < HitRadius * HitRadius)
+		if (goalBody != null && (transform.position - goalBody.transform.position).sqrMagnitude < HitRadius * HitRadius)
 		{
 			HitGoalBody(goalBody);
 			return true;
@@ -118,6 +116,6 @@ public class TurretBullet : MonoBehaviour
 		// Damage is applied before this bullet is destroyed. A hit ends the bullet, so one bullet
 		// damages at most one body.
 		goalBody.ApplyDamage(SenderPilot, SenderInstrument, Damage, TurretId);
-		UnityEngine.Object.Destroy(base.gameObject);
+		Destroy(gameObject);
 	}
 }

@@ -164,7 +164,7 @@ public class MissionManager : MonoBehaviour
         Player.CamView = Player.CameraView.FarCamera;
         Player.Me.FarCameraAnim.SetTrigger("Start");
         Player.Me.FarCameraAnim.SetFloat("AnimSpeed", 1);
-        if (OperationUID == 4)
+        if (OperationUID == (int)OPERATION_TYPE.IronMountain)
         {
             SpawnNavyOnlineShip(0, 4, CommonDB.Diffs[0 + 7].Evaluate(0), 0, 0, false, true);
             for (int i = 0; i < 3; i++)
@@ -296,9 +296,9 @@ public class MissionManager : MonoBehaviour
   public void SpawnNavyOnlineShip(int team, int uid, float health, float angle, float dist,bool hasTurret, bool hasMissile)
   {
     int maxAIScore = (int)GameManager.Client.mm_score;
-    CommonDB.GroundUnitData fighterData = CommonDB.GroundUnits[uid];
-    AIGroundForce aiAirForce = SpawnAIGroundForce(
-        new Pilot(fighterData.Name, string.Format("AIG-{0}-{1}-{2}", team, uid, angle), team, PILOT.AI, AI_MODE.None),
+    CommonDB.GroundUnitData unitData = CommonDB.GroundUnits[uid];
+    AIGroundForce aiGroundForce = SpawnAIGroundForce(
+        new Pilot(unitData.Name, string.Format("AIG-{0}-{1}-{2}", team, uid, angle), team, PILOT.AI, AI_MODE.None),
         TeamPos(team, 0) + new Vector3(Mathf.Cos(angle), 0, Mathf.Sin(angle)) * dist,
         new InstrumentProps(
             uid, health, 0, 5, -1,
@@ -307,7 +307,7 @@ public class MissionManager : MonoBehaviour
             CommonDB.Diffs[5].Evaluate(maxAIScore),
             0, 0, 0, 180, 180, 200, 300));
     // Ships are placed at height 0 whatever the team point's altitude.
-    aiAirForce.transform.position = new Vector3(aiAirForce.transform.position.x, 0, aiAirForce.transform.position.z);
+    aiGroundForce.transform.position = new Vector3(aiGroundForce.transform.position.x, 0, aiGroundForce.transform.position.z);
   }
 
   void ContinueEndlessMission(bool firstWave)
@@ -347,7 +347,7 @@ public class MissionManager : MonoBehaviour
     int TotalFighters = Mathf.Min(Mathf.CeilToInt((int)WaveNo / 4f), 8);
     // Ground units first appear at wave 10, one more every 10 waves, capped at 3.
     int TotalGrounds = Mathf.Min(Mathf.FloorToInt((int)WaveNo / 10f), 3);
-    float strenght = CommonDB.DifficultyMltplyr * CommonDB.DifficultyHealthMltplyr * Mathf.Pow(WaveNo, CommonDB.DifficultyPower);
+    float strength = CommonDB.DifficultyMltplyr * CommonDB.DifficultyHealthMltplyr * Mathf.Pow(WaveNo, CommonDB.DifficultyPower);
     // Missile level is clamped to 0..4; shield and sulphur levels below are fixed offsets of 5 and
     // 10 from it.
     int missileLvl = Mathf.Clamp(Mathf.FloorToInt(CommonDB.DifficultyMltplyr * CommonDB.DifficultyMissileMltplyr * Mathf.Pow(WaveNo, CommonDB.DifficultyPower)) - 1, 0, 4);
@@ -382,7 +382,7 @@ public class MissionManager : MonoBehaviour
               (int)TEAM.Enemy, PILOT.AI, AI_MODE.None),
           EndlessGroundSpawnPoint(),
           new InstrumentProps(
-              AAArtID, strenght * 20, missileLvl, shieldLvl, sulphurLvl,
+              AAArtID, strength * 20, missileLvl, shieldLvl, sulphurLvl,
               0.0f, 20.0f, true, true, true, false, false,
               20, 60, 120, 0, 0,
               90, 90, 500, 800));
@@ -421,7 +421,6 @@ public class MissionManager : MonoBehaviour
 
   public AIAirForce SpawnSupport()
   {
-    GameClient Client = GameManager.Client;
     CommonDB.FighterData fighterData = CommonDB.Fighters[Player.FighterUID];
     return SpawnAIAirForce(
         new Pilot(
@@ -471,12 +470,12 @@ public class MissionManager : MonoBehaviour
     {
       if (AIGroundForces[i] == null || AIGroundForces[i].IsDead)
       {
-        AIGroundForce newAIAirForce = GameObject.Instantiate(
+        AIGroundForce newAIGroundForce = GameObject.Instantiate(
             SampleAIGroundForce.gameObject, pos, new Quaternion()).GetComponent<AIGroundForce>();
-        newAIAirForce.ResetFromDataBase(pilot, aiProp);
-        AIGroundForces[i] = newAIAirForce;
+        newAIGroundForce.ResetFromDataBase(pilot, aiProp);
+        AIGroundForces[i] = newAIGroundForce;
 
-        if (newAIAirForce.MyPilot.Team == Player.Me.MyPilot.Team)
+        if (newAIGroundForce.MyPilot.Team == Player.Me.MyPilot.Team)
         {
           AllySpawned++;
         }
@@ -484,7 +483,7 @@ public class MissionManager : MonoBehaviour
         {
           EnemySpawned++;
         }
-        return newAIAirForce;
+        return newAIGroundForce;
       }
     }
     return null;
@@ -538,7 +537,7 @@ public class MissionManager : MonoBehaviour
                 StartCoroutine(RespawnOnlineAIAirForce(killedIns, CommonDB.RespawnDelay * killedIns.MyOnlinePlayer.Deaths));
             }
 
-            if (OperationUID == 2 || OperationUID == 3)
+            if (OperationUID == (int)OPERATION_TYPE.Online || OperationUID == (int)OPERATION_TYPE.HighMountain)
             {
                 if (killer != null) TeamScore[killer.Team]++;
 
@@ -553,7 +552,7 @@ public class MissionManager : MonoBehaviour
                     yield break;
                 }
 
-                if (OperationUID == 2)
+                if (OperationUID == (int)OPERATION_TYPE.Online)
                 {
                     WidgetStrike.Me.effOurTicket.SetActive(false);
                     WidgetStrike.Me.effOppTicket.SetActive(false);
@@ -563,7 +562,7 @@ public class MissionManager : MonoBehaviour
                         WidgetStrike.Me.effOurTicket.SetActive(true);
                 }                
             }
-            else if (OperationUID == 4)
+            else if (OperationUID == (int)OPERATION_TYPE.IronMountain)
             {
                 // In this mode only ground kills score, and 4 ship kills win.
                 if (killedIns.Kind == FORCE_KIND.Ground)
@@ -782,12 +781,12 @@ public class MissionManager : MonoBehaviour
       else
         guiOutsideAlert.HideAlert();
 
-      float AltDefference = Player.Me.transform.position.y - LevelManager.Me.TerrainY(Player.Me.transform.position);
+      float altDifference = Player.Me.transform.position.y - LevelManager.Me.TerrainY(Player.Me.transform.position);
 
       // Being below the terrain counts as a crash and kills the player with no killer.
-      if (AltDefference < 0) Player.Me.Kill(null, null, -1);
+      if (altDifference < 0) Player.Me.Kill(null, null, -1);
       // The low-altitude alert is not shown while the outside alert is up.
-      if (!playerIsOutside && AltDefference < 15)
+      if (!playerIsOutside && altDifference < 15)
       {
         guiLowAltAlert.ShowAlert();
       }

@@ -21,7 +21,7 @@ public class Player : Instrument {
         // while the special views (10 and up) are not stored.
         set {
             int camIdx = (int)value; 
-            if(camIdx<10)
+            if(camIdx<(int)CameraView.PlayerPref)
                 {ZenrilorAnalytics.SetTag("CamView", camIdx);
                     Player.Me.PlayerPrefCamera =camIdx;}
             
@@ -219,7 +219,6 @@ public class Player : Instrument {
         Slot1UID = sharedData.slot1;
         Slot2UID = sharedData.slot2;
         Slot3UID = sharedData.slot3;
-        var client =GameManager.Client;
 
         CommonDB.FighterData fData = CommonDB.Fighters[FighterUID];
 
@@ -454,7 +453,7 @@ public class Player : Instrument {
 
         //FIND CANDIDATES
         AIForce closestEnemy = null;
-        AIForce closestEnemyDist = null;
+        AIForce firstEnemy = null;
         if(LockedEnemy == null || LockedEnemy.IsDead)
         {
             // A new target is searched for only after LockPercent has decayed below 0.1. This
@@ -468,8 +467,8 @@ public class Player : Instrument {
                         continue;
                     // Holds the first valid enemy found, not the nearest. It only feeds the goal
                     // indicator when nothing is locked.
-                    if (closestEnemyDist == null)
-                        closestEnemyDist = ai;
+                    if (firstEnemy == null)
+                        firstEnemy = ai;
                     goal2SelfVect = ai.transform.position - transform.position;
                     if (Vector3.Angle(goal2SelfVect, transform.forward) < LockAngleMin && goal2SelfVect.sqrMagnitude < MyWeapons.LockRange * MyWeapons.LockRange)
                     {
@@ -487,8 +486,8 @@ public class Player : Instrument {
                         AIForce ai = MissionManager.Me.AIGroundForces[i];
                         if (ai == null || ai.IsDead || ai.MyPilot.Team == MyPilot.Team)
                             continue;
-                        if (closestEnemyDist == null)
-                            closestEnemyDist = ai;
+                        if (firstEnemy == null)
+                            firstEnemy = ai;
                         goal2SelfVect = ai.transform.position - transform.position;
 
                         if (Vector3.Angle(goal2SelfVect, transform.forward) < LockAngleMin && goal2SelfVect.sqrMagnitude < MyWeapons.LockRange * MyWeapons.LockRange)
@@ -513,9 +512,9 @@ public class Player : Instrument {
         {
             CandidatedEnemyTrans = LockedEnemy.transform;
         }
-        else if (closestEnemyDist != null)
+        else if (firstEnemy != null)
         {
-            CandidatedEnemyTrans = closestEnemyDist.transform;
+            CandidatedEnemyTrans = firstEnemy.transform;
         }
 
         if (CandidatedEnemyTrans != null)
@@ -525,7 +524,7 @@ public class Player : Instrument {
     }
 
 
-    public void DFC_FixedUpdate(Vector3 goal2SelftVect, Vector3 goal2SelftNorm, float goal2SelftAmnt, out float dFCSpeedMltplyr)
+    public void DFC_FixedUpdate(Vector3 goal2SelfVect, Vector3 goal2SelfNorm, float goal2SelfAmnt, out float dFCSpeedMltplyr)
     {
         float dTime = Time.fixedDeltaTime;
         dFCSpeedMltplyr = 1;
@@ -538,19 +537,17 @@ public class Player : Instrument {
             // Maps distance from DFCMinDist to DFCMaxDist onto the speed curve, scaled by the
             // target speed. The result is kept in 0.2..2, so the fighter slows when close and
             // speeds up when far behind.
-            dFCSpeedMltplyr = Mathf.Max(0.2f, Mathf.Min(2f, DFCSpeedChngScale.Evaluate(otherSpeed / (DFCMaxDist - DFCMinDist) * (goal2SelftAmnt - DFCMinDist))));
+            dFCSpeedMltplyr = Mathf.Max(0.2f, Mathf.Min(2f, DFCSpeedChngScale.Evaluate(otherSpeed / (DFCMaxDist - DFCMinDist) * (goal2SelfAmnt - DFCMinDist))));
 
             // Steering toward the target uses the sideways and vertical components of its
             // direction. It is scaled by DFCPercent, so the assist fades in.
-            DfcRoll = -Vector3.Dot(goal2SelftNorm, transform.right) * DFCOverrideAmount * DFCPercent;
-            DfcPitch = -Vector3.Dot(goal2SelftNorm, transform.up) * DFCOverrideAmount * DFCPercent;
-            CommonDB.FighterData fData = CommonDB.Fighters[FighterUID];
+            DfcRoll = -Vector3.Dot(goal2SelfNorm, transform.right) * DFCOverrideAmount * DFCPercent;
+            DfcPitch = -Vector3.Dot(goal2SelfNorm, transform.up) * DFCOverrideAmount * DFCPercent;
             // The per-step clamp by DFCOverrideSat bounds how hard the assist can turn. Scaling by
             // NormalSpeed / 25 makes faster fighters correct more.
             DfcRoll = Mathf.Clamp(DfcRoll, -DFCOverrideSat * dTime, DFCOverrideSat * dTime) * MyFighter.NormalSpeed / 25;
             DfcPitch = Mathf.Clamp(DfcPitch, -DFCOverrideSat * dTime, DFCOverrideSat * dTime) * MyFighter.NormalSpeed / 25;
-            float DFCAngle = Vector3.Angle(goal2SelftNorm, transform.forward);
-            DesCamDFCRot = Quaternion.LookRotation(goal2SelftNorm, Vector3.up);
+            DesCamDFCRot = Quaternion.LookRotation(goal2SelfNorm, Vector3.up);
         }
     }
 

@@ -332,10 +332,10 @@ public class GameClient
         DefaultClient.missiles_data[DefaultClient.missile_slot_2].Ammo = int.Parse(c[i++].Trim());
         DefaultClient.missiles_data[DefaultClient.missile_slot_3].Unlocked = 1;
         DefaultClient.missiles_data[DefaultClient.missile_slot_3].Ammo = int.Parse(c[i++].Trim());
-        DefaultClient.missiles_data[(int)HcMissileSlot.SpecMsl1].Unlocked = 1;
-        DefaultClient.missiles_data[(int)HcMissileSlot.SpecMsl1].Ammo = int.Parse(c[i++].Trim());
-        DefaultClient.missiles_data[(int)HcMissileSlot.SpecMsl2].Unlocked = 1;
-        DefaultClient.missiles_data[(int)HcMissileSlot.SpecMsl2].Ammo = int.Parse(c[i++].Trim());
+        DefaultClient.missiles_data[(int)SpecialMissileSlot.AntiMissile].Unlocked = 1;
+        DefaultClient.missiles_data[(int)SpecialMissileSlot.AntiMissile].Ammo = int.Parse(c[i++].Trim());
+        DefaultClient.missiles_data[(int)SpecialMissileSlot.Support].Unlocked = 1;
+        DefaultClient.missiles_data[(int)SpecialMissileSlot.Support].Ammo = int.Parse(c[i++].Trim());
     }
 
     /// <summary>

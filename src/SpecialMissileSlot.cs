@@ -1,6 +1,6 @@
 // The two special missiles (indexes into missiles_data): anti-missile and support.
-public enum HcMissileSlot
+public enum SpecialMissileSlot
 {
-    SpecMsl1 = 15,
-    SpecMsl2 = 16
+    AntiMissile = 15,
+    Support = 16
 }

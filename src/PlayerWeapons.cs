@@ -97,13 +97,13 @@ public class PlayerWeapons : MonoBehaviour
     AntMissileTimer += dt;
     var emission = TurretShells.emission;
     // Each reload timer only advances while that slot still has ammo.
-    int turretMissileNo = (int)Player.Slot1UID;
+    int turretMissileNo = Player.Slot1UID;
     if (GameManager.Client.missiles_data[turretMissileNo].Ammo > 0)
       TurretTimer += dt;
-    int primMissileNo = (int)Player.Slot2UID;
+    int primMissileNo = Player.Slot2UID;
     if (GameManager.Client.missiles_data[primMissileNo].Ammo > 0)
       PrimMissleTimer += dt;
-    int secMissileNo = (int)Player.Slot3UID;
+    int secMissileNo = Player.Slot3UID;
     if (GameManager.Client.missiles_data[secMissileNo].Ammo > 0)
       SecMissleTimer += dt;
     if (InputControls.TurretButtonDown)
@@ -149,18 +149,18 @@ public class PlayerWeapons : MonoBehaviour
           LaunchSecMissile(secMissileNo);
         }
     if (InputControls.CallSupport)
-      if (GameManager.Client.missiles_data[16].Ammo > 0)
+      if (GameManager.Client.missiles_data[(int)SpecialMissileSlot.Support].Ammo > 0)
         if (MissionManager.RemainingSupports < 3)
           if (SupportTimer >= SupportInterval)
           {
             SupportTimer = 0;
             MissionManager.Me.SpawnSupport();
-            GameClient.ClientMissile support = GameManager.Client.missiles_data[16];
+            GameClient.ClientMissile support = GameManager.Client.missiles_data[(int)SpecialMissileSlot.Support];
             support.Ammo -= 1;
             WidgetStrike.Me.UpdateGUIInfo();
           }
     if (InputControls.AntiMissile)
-      if (GameManager.Client.missiles_data[15].Ammo > 0)
+      if (GameManager.Client.missiles_data[(int)SpecialMissileSlot.AntiMissile].Ammo > 0)
         if (AntMissileTimer >= AntMissileInterval)
         {
           AntMissileTimer = 0;
@@ -190,7 +190,6 @@ public class PlayerWeapons : MonoBehaviour
   {
     // Note that the index is advanced before the position is read, so launches start from mount 1
     // rather than mount 0.
-    var rotation = _myFighter.PrimMissilePos[PrimMissileIdx].rotation;
     PrimMissileIdx = (PrimMissileIdx + 1) % _myFighter.PrimMissilePos.Length;
     CommonDB.MissileData primMissileInfo = CommonDB.Missiles[Player.Slot2UID];
     AbstractMissile newMissile = Instantiate(PrimMissile.gameObject, _myFighter.PrimMissilePos[PrimMissileIdx].position, _myFighter.PrimMissilePos[PrimMissileIdx].rotation).GetComponent<AbstractMissile>();
@@ -211,8 +210,7 @@ public class PlayerWeapons : MonoBehaviour
     // 如果联网，多人对战
     if (MissionManager.IsOnlineOperation)
     {
-      AIForce target = lockedEnemy;
-      RealtimeManager.SendShot(Player.Me.MyPilot.id, 2, target == null ? "null" : target.MyPilot.id);
+      RealtimeManager.SendShot(Player.Me.MyPilot.id, 2, lockedEnemy == null ? "null" : lockedEnemy.MyPilot.id);
     }
     // 导弹数量改了
     GameClient.ClientMissile primMissile = GameManager.Client.missiles_data[primMissileNo];
@@ -228,7 +226,7 @@ public class PlayerWeapons : MonoBehaviour
     // Launch mulitipul missiles
     int missileNum = Mathf.Min((int)GameManager.Client.missiles_data[secMissileNo].Ammo, 4);
     for (int i = 0; i < missileNum; ++i)
-      StartCoroutine(LunchOneMissile(i * 0.2f + 0.5f));
+      StartCoroutine(LaunchOneMissile(i * 0.2f + 0.5f));
 
     // Sec Effect
     StartCoroutine(SecMissileCamEffect());
@@ -248,13 +246,12 @@ public class PlayerWeapons : MonoBehaviour
     SecCamEffPercent = 0;
     yield return null;
   }
-  IEnumerator LunchOneMissile(float delay)
+  IEnumerator LaunchOneMissile(float delay)
   {
     yield return new WaitForSeconds(delay);
     // This reads the slot when the missile actually fires, after the delay, not when the salvo
     // started.
     int secMissileNo = Player.Slot3UID;
-    var rotation = _myFighter.SecMissilePos[SecMissileIdx].rotation;
     SecMissileIdx = (SecMissileIdx + 1) % _myFighter.SecMissilePos.Length;
     CommonDB.MissileData secMissileInfo = CommonDB.Missiles[Player.Slot3UID];
     AbstractMissile newMissile = Instantiate(SecMissile.gameObject, _myFighter.SecMissilePos[SecMissileIdx].position, _myFighter.SecMissilePos[SecMissileIdx].rotation).GetComponent<AbstractMissile>();
@@ -305,7 +302,7 @@ public class PlayerWeapons : MonoBehaviour
     Invoke("ShowFlaresEffect", 0.2f);
     Invoke("ShowFlaresEffect", 0.4f);
     Invoke("ShowFlaresEffect", 0.6f);
-    GameClient.ClientMissile flare = GameManager.Client.missiles_data[15];
+    GameClient.ClientMissile flare = GameManager.Client.missiles_data[(int)SpecialMissileSlot.AntiMissile];
     flare.Ammo -= 1;
     WidgetStrike.Me.UpdateGUIInfo();
   }

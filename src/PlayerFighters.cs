@@ -14,12 +14,12 @@ public class PlayerFighters : MonoBehaviour
   /// Index into Fighters; it starts at 1, so Fighters needs at least two entries until
   /// SetFighterIndex is called, and that first call levels jet 1's model.
   /// </summary>
-  protected int MyFighetrIndex = 1;
+  protected int MyFighterIndex = 1;
 
   public PlayerFighter MyFighter
   {
     get {
-      return Fighters[MyFighetrIndex];    
+      return Fighters[MyFighterIndex];    
     }
   }
   protected PlayerFighter _MyFighter;
@@ -65,10 +65,10 @@ public class PlayerFighters : MonoBehaviour
   {
     // A roll still running stops here, and the last jet's model is set level again.
     StopAllCoroutines();
-    var lastEuler = Fighters[MyFighetrIndex].FighterModel.localEulerAngles;
+    var lastEuler = Fighters[MyFighterIndex].FighterModel.localEulerAngles;
     lastEuler.z = 0;
-    Fighters[MyFighetrIndex].FighterModel.localEulerAngles = lastEuler;
-    MyFighetrIndex = index;
+    Fighters[MyFighterIndex].FighterModel.localEulerAngles = lastEuler;
+    MyFighterIndex = index;
     // All jets are deactivated first, so only the selected one stays visible even if the index is
     // unchanged.
     foreach (var fighter in Fighters)
@@ -89,7 +89,7 @@ public class PlayerFighters : MonoBehaviour
   /// <summary>
   /// lr gives the roll direction passed to Co_Roll: 1 rolls right, -1 rolls left.
   /// </summary>
-  public void ManouverRoll(int lr)
+  public void ManeuverRoll(int lr)
   {
     // A roll needs nearly full energy and uses all of it up, so the threshold is 0.99 rather than
     // exactly 1.
@@ -122,7 +122,7 @@ public class PlayerFighters : MonoBehaviour
         missile.GoalBody = null;
     }
     Evading = lr;
-    var localEuler = Fighters[MyFighetrIndex].FighterModel.localEulerAngles;
+    var localEuler = Fighters[MyFighterIndex].FighterModel.localEulerAngles;
     localEuler.z = 0;  // make sure two fighter models are not twisted
     float duration = EvadeTime;
     float endTime = Time.time + duration;
@@ -132,11 +132,11 @@ public class PlayerFighters : MonoBehaviour
       float normTime = 1 - (endTime - Time.time) / duration;  // 0 ~ 1
       // A curve running from 0 to 1 gives one full turn of 360 degrees; the sign is set by lr.
       localEuler.z = curvEvade.Evaluate(normTime) * -360 * lr;
-      Fighters[MyFighetrIndex].FighterModel.localEulerAngles = localEuler;
+      Fighters[MyFighterIndex].FighterModel.localEulerAngles = localEuler;
       yield return new WaitForFixedUpdate();
     }
     localEuler.z = 0;  // make sure two fighter models are not twisted
-    Fighters[MyFighetrIndex].FighterModel.localEulerAngles = localEuler;
+    Fighters[MyFighterIndex].FighterModel.localEulerAngles = localEuler;
     Evading = 0;
     yield return null;
   }

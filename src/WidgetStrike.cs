@@ -356,7 +356,7 @@ public class WidgetStrike : MenuWidget
     {
         // Random.Range with ints excludes the upper bound, so this yields 0 or 1. That maps to a
         // roll direction of -1 or +1.
-        Player.Me.Fighters.ManouverRoll(Random.Range(0, 2) * 2 - 1);
+        Player.Me.Fighters.ManeuverRoll(Random.Range(0, 2) * 2 - 1);
     }
 
     public void btnCam_Clicked()

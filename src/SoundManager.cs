@@ -116,7 +116,7 @@ public class SoundManager : MonoBehaviour
     /// LostConnection shares the to-hangar clip. Reasons not listed keep the current clip. Either
     /// way it plays once without looping.
     /// </summary>
-    public static void PlayMissionFinsihMusic(END_REASON endReason)
+    public static void PlayMissionFinishMusic(END_REASON endReason)
     {
         switch (endReason)
         {

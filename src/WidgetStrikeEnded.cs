@@ -89,7 +89,7 @@ public class WidgetStrikeEnded : MenuWidget
             main.startColor = colVictory;
         }
 
-        SoundManager.PlayMissionFinsihMusic(EndReason);
+        SoundManager.PlayMissionFinishMusic(EndReason);
 
         StopAllCoroutines();
 

@@ -30,7 +30,7 @@ public class AIAirForce : AIForce
         transform.rotation = Quaternion.LookRotation(Player.Me.transform.position - transform.position);
         Target = null;
         Engaging = true;
-        StateEnd = Time.time + props.EngaugeDur;
+        StateEnd = Time.time + props.EngageDur;
         EvadeTime = Time.time + props.EvadeIntrvl;
         EvadeEnd = 0;
         // Wingmen of an offline mission take the first free place beside the player.
@@ -53,11 +53,11 @@ public class AIAirForce : AIForce
         }
 
         InstrumentProps p = MyProps;
-        // Patrol and engage take turns for PatrolDur and EngaugeDur seconds.
+        // Patrol and engage take turns for PatrolDur and EngageDur seconds.
         if (Time.time > StateEnd)
         {
             Engaging = !Engaging;
-            StateEnd = Time.time + (Engaging ? p.EngaugeDur : p.PatrolDur);
+            StateEnd = Time.time + (Engaging ? p.EngageDur : p.PatrolDur);
             PatrolPos = Player.Me.transform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-0.2f, 0.2f), Random.Range(-1f, 1f)) * 300f;
         }
 

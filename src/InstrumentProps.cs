@@ -19,7 +19,7 @@ public class InstrumentProps
 
 	public float PatrolDur;
 
-	public float EngaugeDur;
+	public float EngageDur;
 
 	public bool HasTurret;
 
@@ -53,7 +53,7 @@ public class InstrumentProps
 	/// The parameters are positional and many share a type, so swapping two floats or two bools
 	/// compiles silently. Keep the order matched at every call site.
 	/// </summary>
-	public InstrumentProps(int UID, float MaxHitpoint, int turretID, int missileID, int missile4ID, float PatrolDur, float EngaugeDur, bool HasTurret, bool HasMissile, bool Has4Missile, bool CanEvade, bool HasAA, float TurrIntrvl, float MslIntrvl, float Msl4Intrvl, float EvadeIntrvl, float AAIntrvl, float TurrAngle, float MslAngle, float TurrRange, float MslRange)
+	public InstrumentProps(int UID, float MaxHitpoint, int turretID, int missileID, int missile4ID, float PatrolDur, float EngageDur, bool HasTurret, bool HasMissile, bool Has4Missile, bool CanEvade, bool HasAA, float TurrIntrvl, float MslIntrvl, float Msl4Intrvl, float EvadeIntrvl, float AAIntrvl, float TurrAngle, float MslAngle, float TurrRange, float MslRange)
 	{
 		this.UID = UID;
 		this.MaxHitpoint = MaxHitpoint;
@@ -61,7 +61,7 @@ public class InstrumentProps
 		MissileID = missileID;
 		Missile4ID = missile4ID;
 		this.PatrolDur = PatrolDur;
-		this.EngaugeDur = EngaugeDur;
+		this.EngageDur = EngageDur;
 		this.HasTurret = HasTurret;
 		this.HasMissile = HasMissile;
 		this.Has4Missile = Has4Missile;

@@ -19,7 +19,7 @@ public class MuzzleFlashBot : MonoBehaviour
     public void OnEnable()
     {
         flashTimer = 0;
-        transform.Rotate(0, 0, (float)Random.Range(0, 360), Space.Self);
+        transform.Rotate(0, 0, Random.Range(0, 360), Space.Self);
 
 
         if(Random.value < .2f)

@@ -69,7 +69,7 @@ public class MuzzleFlashPlayer : MonoBehaviour {
         FlashObject.SetActive (true);
         SmokeObject.SetActive(false);
 
-        FlashObject.transform.Rotate (0, 0, (float)Random.Range (0, 360), Space.Self);
+        FlashObject.transform.Rotate (0, 0, Random.Range (0, 360), Space.Self);
         // Only the first shot of a burst sets the start time.
         if(!RapidFiring)
         RapidFireStartTime = Time.time;

@@ -47,16 +47,16 @@ public class SpecialEffects : MonoBehaviour
     Quaternion quat=new Quaternion();
     Vector3 position = goalBody.position;
     float lifetime = 0;
-    float volumn = 1;  // 音量
+    float volume = 1;  // 音量
 
     switch (effectName)
     {
       case EffectName.TurretSpark:
         // Only about one in five sparks makes a sound, at a low volume; the rest are silent.
         if (Random.Range(0, 5) ==0)
-          volumn = Random.Range(0.1f, 0.5f);
+          volume = Random.Range(0.1f, 0.5f);
         else
-          volumn = 0;
+          volume = 0;
         AIAirForce aifighter = goalBody.GetComponent<AIAirForce>();
         if (aifighter != null)
         {
@@ -73,17 +73,17 @@ public class SpecialEffects : MonoBehaviour
         break;
       case EffectName.ExplosionSmall:
         sample = ExplosionSmall;
-        volumn = 3f;
+        volume = 3f;
         lifetime = 5;
         break;
       case EffectName.ExplosionBig:
         sample = ExplosionBig;
-        volumn = 4f;
+        volume = 4f;
         lifetime = 10;
         break;
       case EffectName.ExplosionHuge:
         sample = ExplosionHuge;
-        volumn = 4f;
+        volume = 4f;
         lifetime = 10;
         break;
       case EffectName.ExplosionSmallPlayer:
@@ -97,7 +97,7 @@ public class SpecialEffects : MonoBehaviour
       case EffectName.Flare:
         sample = Flare;
         quat = Quaternion.LookRotation(Vector3.down);
-        volumn = 2f;
+        volume = 2f;
         lifetime = 5;
         break;
       default:
@@ -110,7 +110,7 @@ public class SpecialEffects : MonoBehaviour
       var sampleFX = newsample.GetComponent<SpecialEffectSample>();
       sampleFX.Velocity = velocity;
 
-      sampleFX.Volume = volumn;
+      sampleFX.Volume = volume;
       newsample.SetActive(true);
       // Each copy destroys itself after its lifetime; an unknown effect name returns null.
       Destroy(newsample, lifetime);

@@ -52,8 +52,8 @@ public class MissionManager : MonoBehaviour
   public AIGroundForce SampleAIGroundForce;
   public float FirstWaveDelay = 10f, WaveDelay = 10f;
   private bool NextWaveRequested;
-  internal AIAirForce[] AIAirForces = new AIAirForce[10];
-  internal AIGroundForce[] AIGroundForces = new AIGroundForce[10];
+  internal AIAirForce[] AIAirForces = new AIAirForce[GameManager.MaxAIAirCount];
+  internal AIGroundForce[] AIGroundForces = new AIGroundForce[GameManager.MaxAIGroundCount];
   private float StartMissionTime;
 
   private static int EnemySpawned = 0, EnemyKilled = 0;

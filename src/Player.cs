@@ -481,7 +481,7 @@ public class Player : Instrument {
                 {
                     // Scans a fixed ten ground slots, so AIGroundForces must have at least ten
                     // entries.
-                    for (int i = 0; i < 10; i++)
+                    for (int i = 0; i < GameManager.MaxAIGroundCount; i++)
                     {
                         AIForce ai = MissionManager.Me.AIGroundForces[i];
                         if (ai == null || ai.IsDead || ai.MyPilot.Team == MyPilot.Team)

@@ -149,18 +149,18 @@ public class PlayerWeapons : MonoBehaviour
           LaunchSecMissile(secMissileNo);
         }
     if (InputControls.CallSupport)
-      if (GameManager.Client.missiles_data[(int)SpecialMissileSlot.Support].Ammo > 0)
-        if (MissionManager.RemainingSupports < 3)
+      if (GameManager.Client.missiles_data[GameManager.SupportID].Ammo > 0)
+        if (MissionManager.RemainingSupports < GameManager.MaxSupportCount)
           if (SupportTimer >= SupportInterval)
           {
             SupportTimer = 0;
             MissionManager.Me.SpawnSupport();
-            GameClient.ClientMissile support = GameManager.Client.missiles_data[(int)SpecialMissileSlot.Support];
+            GameClient.ClientMissile support = GameManager.Client.missiles_data[GameManager.SupportID];
             support.Ammo -= 1;
             WidgetStrike.Me.UpdateGUIInfo();
           }
     if (InputControls.AntiMissile)
-      if (GameManager.Client.missiles_data[(int)SpecialMissileSlot.AntiMissile].Ammo > 0)
+      if (GameManager.Client.missiles_data[GameManager.AntiMissileID].Ammo > 0)
         if (AntMissileTimer >= AntMissileInterval)
         {
           AntMissileTimer = 0;
@@ -302,7 +302,7 @@ public class PlayerWeapons : MonoBehaviour
     Invoke("ShowFlaresEffect", 0.2f);
     Invoke("ShowFlaresEffect", 0.4f);
     Invoke("ShowFlaresEffect", 0.6f);
-    GameClient.ClientMissile flare = GameManager.Client.missiles_data[(int)SpecialMissileSlot.AntiMissile];
+    GameClient.ClientMissile flare = GameManager.Client.missiles_data[GameManager.AntiMissileID];
     flare.Ammo -= 1;
     WidgetStrike.Me.UpdateGUIInfo();
   }

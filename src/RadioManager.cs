@@ -60,28 +60,28 @@ public class RadioManager : MonoBehaviour
     /// </summary>
     public static void AddRadioSound(RADIO_COMMAND command)
     {
-        LangRadioClips RadioClips = null;
+        LangRadioClips langClips = null;
 
         if (GameDic.Lang.EnumLang == EnumLangs.Fa)
-            RadioClips = Me.FaRadioClips;
+            langClips = Me.FaRadioClips;
         else
-            RadioClips = Me.EnRadioClip;
+            langClips = Me.EnRadioClip;
 
         AudioClip[] clips = null;
 
         switch (command)
         {
             case RADIO_COMMAND.Kill:
-                clips = RadioClips.RadioKill;
+                clips = langClips.RadioKill;
                 break;
             case RADIO_COMMAND.Death:
-                clips = RadioClips.RadioDeath;
+                clips = langClips.RadioDeath;
                 break;
             case RADIO_COMMAND.CommanderStartWave:
-                clips = RadioClips.RadioCommanderStartWave;
+                clips = langClips.RadioCommanderStartWave;
                 break;
             case RADIO_COMMAND.PlayerStartWave:
-                clips = RadioClips.RadioPlayerStartWave;
+                clips = langClips.RadioPlayerStartWave;
                 break;
             default:
                 break;

@@ -39,9 +39,9 @@ public class LevelManager : MonoBehaviour
                         t.LoadImage(File.ReadAllBytes(texturePath));
                         SetTerrainTexture(MainTerrains[i], t);
                     }
-                    catch (Exception _e)
+                    catch (Exception e)
                     {
-                        ZenrilorDebug.LogError(_e.Message);
+                        ZenrilorDebug.LogError(e.Message);
                     }
                 }
             }

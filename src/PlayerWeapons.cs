@@ -265,8 +265,7 @@ public class PlayerWeapons : MonoBehaviour
       lockedEnemy = AllInsightEnemies[SecMissileEnemyIdx];
       if (MissionManager.IsOnlineOperation)
       {
-        AIForce target = AllInsightEnemies[SecMissileEnemyIdx];
-        RealtimeManager.SendShot(Player.Me.MyPilot.id, 3, target == null ? "null" : target.MyPilot.id);
+        RealtimeManager.SendShot(Player.Me.MyPilot.id, 3, lockedEnemy == null ? "null" : lockedEnemy.MyPilot.id);
       }
     }
     newMissile.FireMissile(

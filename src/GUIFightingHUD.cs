@@ -129,7 +129,7 @@ public class GUIFightingHUD : MonoBehaviour
 			}
 		}
 		// The secondary-weapon label blinks only once its timer is at least 99% of the interval.
-		if (Mathf.Min(1f, PlayerWeapons.Me.SecMissleTimer / PlayerWeapons.Me.SecInterval) > 0.99f)
+		if (Mathf.Min(1f, PlayerWeapons.Me.SecMissileTimer / PlayerWeapons.Me.SecInterval) > 0.99f)
 		{
 			lblSecondaryReady.alpha = BlinkCurve.Evaluate(Time.time);
 		}

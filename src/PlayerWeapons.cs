@@ -33,8 +33,8 @@ public class PlayerWeapons : MonoBehaviour
 
   // Timer
   internal float TurretTimer;
-  internal float PrimMissleTimer;
-  internal float SecMissleTimer;
+  internal float PrimMissileTimer;
+  internal float SecMissileTimer;
   internal float SupportTimer;
   internal float AntMissileTimer;
   public static float SecCamEffPercent;
@@ -67,10 +67,10 @@ public class PlayerWeapons : MonoBehaviour
     TurretMuzzleEffect.SetActive(false);
     // Timer
     TurretTimer = TurretInterval;
-    PrimMissleTimer = PrimInterval;
+    PrimMissileTimer = PrimInterval;
     // The secondary starts at 0, unlike the gun and primary, so its first salvo waits one full
     // SecInterval.
-    SecMissleTimer = 0;
+    SecMissileTimer = 0;
     SecCamEffPercent = 0;
     SupportTimer = SupportInterval;
     AntMissileTimer = AntMissileInterval;
@@ -102,10 +102,10 @@ public class PlayerWeapons : MonoBehaviour
       TurretTimer += dt;
     int primMissileNo = Player.Slot2UID;
     if (GameManager.Client.missiles_data[primMissileNo].Ammo > 0)
-      PrimMissleTimer += dt;
+      PrimMissileTimer += dt;
     int secMissileNo = Player.Slot3UID;
     if (GameManager.Client.missiles_data[secMissileNo].Ammo > 0)
-      SecMissleTimer += dt;
+      SecMissileTimer += dt;
     if (InputControls.TurretButtonDown)
     {
       if (GameManager.Client.missiles_data[turretMissileNo].Ammo > 0)
@@ -136,16 +136,16 @@ public class PlayerWeapons : MonoBehaviour
 
     if (InputControls.PrimMissileButtonDown)
       if (GameManager.Client.missiles_data[primMissileNo].Ammo > 0)
-        if (PrimMissleTimer >= PrimInterval)
+        if (PrimMissileTimer >= PrimInterval)
         {
-          PrimMissleTimer = 0;
+          PrimMissileTimer = 0;
           LaunchPrimMissile(primMissileNo);
         }
     if (InputControls.SecMissileButtonDown)
       if (GameManager.Client.missiles_data[secMissileNo].Ammo > 0)
-        if (SecMissleTimer >= SecInterval)
+        if (SecMissileTimer >= SecInterval)
         {
-          SecMissleTimer = 0;
+          SecMissileTimer = 0;
           LaunchSecMissile(secMissileNo);
         }
     if (InputControls.CallSupport)

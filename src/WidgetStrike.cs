@@ -398,8 +398,8 @@ public class WidgetStrike : MenuWidget
         fillTurret.fillAmount = 0f;
         // Cooldown fills rise from 0 to 1 as the timer drops to zero. For example, a timer of 2
         // with an interval of 8 gives a fill of 0.75.
-        fillPrim.fillAmount = 1f - Mathf.Min(1f, weapon.PrimMissleTimer / weapon.PrimInterval);
-        fillSec.fillAmount = 1f - Mathf.Min(1f, weapon.SecMissleTimer / weapon.SecInterval);
+        fillPrim.fillAmount = 1f - Mathf.Min(1f, weapon.PrimMissileTimer / weapon.PrimInterval);
+        fillSec.fillAmount = 1f - Mathf.Min(1f, weapon.SecMissileTimer / weapon.SecInterval);
         fillSupport.fillAmount = 1f - Mathf.Min(1f, weapon.SupportTimer / weapon.SupportInterval);
         fillAntiMissile.fillAmount = 1f - Mathf.Min(1f, weapon.AntMissileTimer / weapon.AntMissileInterval);
 

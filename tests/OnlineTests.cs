@@ -147,10 +147,12 @@ public class OnlineTests
         // The kills table, our team (the player first) then theirs, as the last screen shows it.
         int[] kills = Regex.Matches(output, "^lblName: .+\\s+lblScore: (\\d+)", RegexOptions.Multiline).Cast<Match>().Select(m => N(m.Groups[1].Value)).Reverse().Take(8).Reverse().ToArray();
 
-        // The team whose pilots together reached ten kills won, and the match ended with that result.
+        // The team whose pilots together reached ten kills won, and the match ended with that result (kills in the
+        // 2.5 s before the end screen still count).
         Assert.True(end.Success, output);
         Assert.Contains(end.Groups[1].Value, new[] { "Victory", "Defeat" });
-        Assert.Equal(10, kills.Skip(end.Groups[1].Value == "Victory" ? 0 : 4).Take(4).Sum());
+        int winners = kills.Skip(end.Groups[1].Value == "Victory" ? 0 : 4).Take(4).Sum();
+        Assert.True(winners >= 10 && winners >= kills.Sum() - winners, string.Join(" ", kills));
         // The end reached the account: score, prize less the paid respawns, and the match-making score by deaths.
         var account = GameRun.Account(data);
         int deaths = N(end.Groups[2].Value), paid = Regex.Matches(output, "lblRespawnPrice: ([\\d,]+)[^>]*\\s+> tap WidgetWaiting4Spawn/btnSpawnedPaid\\r?\\n(?!!)")

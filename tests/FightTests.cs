@@ -20,12 +20,13 @@ public class FightTests
     static int Number(string screen, string label) => int.Parse(Regex.Match(screen, label + @": ([\d,]+)").Groups[1].Value.Replace(",", ""));
 
 
-    // An endless sortie with the gun held and wingmen called until a kill, a later wave and a score of the player's own show, then
+    // An endless sortie with the gun held, wingmen called after the first enemy's head-on pass (called at once, they often shoot
+    // it down first and the player scores nothing), until a kill, a later wave and a score of the player's own show, then
     // left from the pause menu (J38, J43).
     static readonly Lazy<(string data, string[] screens)> GunRun = new Lazy<(string, string[])>(() =>
     {
         string data = GameRun.NewPlayer();
-        return (data, GameRun.Screens(GameRun.PlayUntil(data, Sortie("press btnGun", "press btnSupport"), new[] { "wait 5", "screen" },
+        return (data, GameRun.Screens(GameRun.PlayUntil(data, Sortie("press btnGun", "screen", "wait 20", "press btnSupport"), new[] { "wait 5", "screen" },
             o => o.Contains("lblKilled: Falcon") && Regex.IsMatch(GameRun.Screens(o).Last(), "lblWaves: Wave [2-9][\\s\\S]*lblScores0: [1-9]"), 30,
             "release btnGun", "release btnSupport", "back", "wait 1", "tap WidgetPause/btnExit", "wait 12", "screen")));
     });

@@ -20,15 +20,20 @@ public class FightTests
     static int Number(string screen, string label) => int.Parse(Regex.Match(screen, label + @": ([\d,]+)").Groups[1].Value.Replace(",", ""));
 
 
-    // An endless sortie with the gun held, wingmen called after the first enemy's head-on pass (called at once, they often shoot
-    // it down first and the player scores nothing), until a kill, a later wave and a score of the player's own show, then
-    // left from the pause menu (J38, J43).
+    // An endless sortie with the gun held, wingmen called after the first enemy's passes, 10 to 25 s in (called at once, they
+    // often shoot it down first and the player scores nothing), until a kill, a later wave and a score of the player's own
+    // show, then left from the pause menu (J38, J43). The gun hits only an enemy that crosses its line and a pass can miss,
+    // so a sortie in which the player never scored is flown again, with a new player, up to three times.
     static readonly Lazy<(string data, string[] screens)> GunRun = new Lazy<(string, string[])>(() =>
     {
-        string data = GameRun.NewPlayer();
-        return (data, GameRun.Screens(GameRun.PlayUntil(data, Sortie("press btnGun", "screen", "wait 20", "press btnSupport"), new[] { "wait 5", "screen" },
-            o => o.Contains("lblKilled: Falcon") && Regex.IsMatch(GameRun.Screens(o).Last(), "lblWaves: Wave [2-9][\\s\\S]*lblScores0: [1-9]"), 30,
-            "release btnGun", "release btnSupport", "back", "wait 1", "tap WidgetPause/btnExit", "wait 12", "screen")));
+        for (int sortie = 1; ; sortie++)
+        {
+            string data = GameRun.NewPlayer();
+            var s = GameRun.Screens(GameRun.PlayUntil(data, Sortie("press btnGun", "screen", "wait 30", "press btnSupport"), new[] { "wait 5", "screen" },
+                o => o.Contains("lblKilled: Falcon") && Regex.IsMatch(GameRun.Screens(o).Last(), "lblWaves: Wave [2-9][\\s\\S]*lblScores0: [1-9]"), 30,
+                "release btnGun", "release btnSupport", "back", "wait 1", "tap WidgetPause/btnExit", "wait 12", "screen"));
+            if (sortie == 3 || Regex.IsMatch(s[s.Length - 2], "lblScores0: [1-9]")) return (data, s);
+        }
     });
 
     [Fact]

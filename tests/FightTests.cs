@@ -20,19 +20,21 @@ public class FightTests
     static int Number(string screen, string label) => int.Parse(Regex.Match(screen, label + @": ([\d,]+)").Groups[1].Value.Replace(",", ""));
 
 
-    // An endless sortie with the gun held, wingmen called after the first enemy's passes, 10 to 25 s in (called at once, they
-    // often shoot it down first and the player scores nothing), until a kill, a later wave and a score of the player's own
-    // show, then left from the pause menu (J38, J43). The gun hits only an enemy that crosses its line and a pass can miss,
-    // so a sortie in which the player never scored is flown again, with a new player, up to three times.
+    // An endless sortie with the gun held until a kill, a later wave and a score of the player's own show, then left from the
+    // pause menu (J38, J43). The wingmen are called only once the player has scored: called before, they often shoot the enemy
+    // down before it crosses the gun's line. A pass can miss, so a sortie in which the player has not scored within 60 s is left
+    // and flown again with a new player, at most five times.
     static readonly Lazy<(string data, string[] screens)> GunRun = new Lazy<(string, string[])>(() =>
     {
+        Func<string, bool> scored = o => Regex.IsMatch(o, "lblScores0: [1-9]");
         for (int sortie = 1; ; sortie++)
         {
             string data = GameRun.NewPlayer();
-            var s = GameRun.Screens(GameRun.PlayUntil(data, Sortie("press btnGun", "screen", "wait 30", "press btnSupport"), new[] { "wait 5", "screen" },
-                o => o.Contains("lblKilled: Falcon") && Regex.IsMatch(GameRun.Screens(o).Last(), "lblWaves: Wave [2-9][\\s\\S]*lblScores0: [1-9]"), 30,
+            var s = GameRun.Screens(GameRun.PlayUntil(data, Sortie("press btnGun", "screen"),
+                o => scored(o) ? new[] { "press btnSupport", "wait 5", "screen" } : new[] { "wait 5", "screen" },
+                o => scored(o) ? o.Contains("lblKilled: Falcon") && Regex.IsMatch(GameRun.Screens(o).Last(), "lblWaves: Wave [2-9]") : GameRun.Screens(o).Length > 13, 40,
                 "release btnGun", "release btnSupport", "back", "wait 1", "tap WidgetPause/btnExit", "wait 12", "screen"));
-            if (sortie == 3 || Regex.IsMatch(s[s.Length - 2], "lblScores0: [1-9]")) return (data, s);
+            if (sortie == 5 || Regex.IsMatch(s[s.Length - 2], "lblScores0: [1-9]")) return (data, s);
         }
     });
 

@@ -70,20 +70,19 @@ public static class GameRun
         return Run(data, options + " --script " + script, (line, p) => onLine?.Invoke(line));
     }
 
-    // Typed on the game's input instead: the commands, then `then` again until the output so far
-    // passes `done` (at most `most` times), then `after`; a run that waits on the game, not the clock.
-    public static string PlayUntil(string data, string[] commands, string[] then, Func<string, bool> done, int most, params string[] after)
+    // Typed on the game's input instead: the commands, then `then` of the output so far again until
+    // that output passes `done` (at most `most` times), then `after`; a run that waits on the game, not the clock.
+    public static string PlayUntil(string data, string[] commands, Func<string, string[]> then, Func<string, bool> done, int most, params string[] after)
     {
         var sofar = new System.Text.StringBuilder();
-        string[] round = then.Concat(new[] { "wait 0" }).ToArray();
         return Run(data, "", (line, p) =>
         {
             sofar.AppendLine(line);
             if (line != "> wait 0") return;
             bool stop = --most == 0 || done(sofar.ToString());
-            foreach (var c in stop ? after : round) p.StandardInput.WriteLine(c);
+            foreach (var c in stop ? after : then(sofar.ToString()).Concat(new[] { "wait 0" })) p.StandardInput.WriteLine(c);
             if (stop) p.StandardInput.Close();
-        }, commands.Concat(round).ToArray());
+        }, commands.Concat(then("")).Concat(new[] { "wait 0" }).ToArray());
     }
 
     static string Run(string data, string options, Action<string, Process> onLine, params string[] typed)

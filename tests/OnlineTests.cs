@@ -172,7 +172,7 @@ public class OnlineTests
         var screens = GameRun.Screens(GameRun.PlayUntil(data,
             new[] { "wait 8", "back", "wait 1", "back", "wait 1", "tap WidgetHome/btnNextFighter", "tap WidgetHome/btnStartMissionOrBuyFighter",
                 "wait 4", "back", "wait 1", "tap WidgetHome/btnStartMissionOrBuyFighter", "wait 1", "tap operationButtons4/BtnMain", "wait 15" },
-            new[] { "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree", "wait 10" }, o => o.Contains("[WidgetStrikeEnded]"), 120));
+            o => new[] { "screen", "tap WidgetWaiting4Spawn/btnSpawnedFree", "wait 10" }, o => o.Contains("[WidgetStrikeEnded]"), 120));
         // Both fleets whole at the start.
         Assert.Contains("lblOurNavyPrc: 100%\n  lblOppNavyPrc: 100%", screens.First(x => x.Contains("lblOurNavyPrc")).Replace("\r", ""));
         // The bots sank one fleet, ship by ship, and only that ends this match.

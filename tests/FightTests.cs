@@ -34,7 +34,7 @@ public class FightTests
                 o => scored(o) ? new[] { "press btnSupport", "wait 5", "screen" } : new[] { "wait 5", "screen" },
                 o => scored(o) ? o.Contains("lblKilled: Falcon") && Regex.IsMatch(GameRun.Screens(o).Last(), "lblWaves: Wave [2-9]") : GameRun.Screens(o).Length > 13, 40,
                 "release btnGun", "release btnSupport", "back", "wait 1", "tap WidgetPause/btnExit", "wait 12", "screen"));
-            if (sortie == 5 || Regex.IsMatch(s[s.Length - 2], "lblScores0: [1-9]")) return (data, s);
+            if (sortie == 5 || scored(s[s.Length - 2])) return (data, s);
         }
     });
 

@@ -79,8 +79,9 @@ public static class GameRun
         {
             sofar.AppendLine(line);
             if (line != "> wait 0") return;
-            bool stop = --most == 0 || done(sofar.ToString());
-            foreach (var c in stop ? after : then(sofar.ToString()).Concat(new[] { "wait 0" })) p.StandardInput.WriteLine(c);
+            string o = sofar.ToString();
+            bool stop = --most == 0 || done(o);
+            foreach (var c in stop ? after : then(o).Concat(new[] { "wait 0" })) p.StandardInput.WriteLine(c);
             if (stop) p.StandardInput.Close();
         }, commands.Concat(then("")).Concat(new[] { "wait 0" }).ToArray());
     }
